@@ -1,0 +1,352 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace BrareMex.Client.OutlookAddin.welleno
+{
+   using System.ComponentModel;
+   using Microsoft.Win32;
+   using System.Configuration.Install;
+   using System.Security.Policy;
+   using System.Security;
+
+   [RunInstaller(true)]
+   public class AddinInstaller : Installer
+   {
+      private IContainer components;
+
+      protected override void Dispose(bool disposing)
+      {
+         if (disposing && components != null)
+         {
+            components.Dispose();
+         }
+         base.Dispose(disposing);
+      }
+
+      private void InitializeComponent()
+      {
+         components = new Container();
+      }
+
+      public AddinInstaller()
+      {
+         InitializeComponent();
+      }
+
+      /// <summary>
+      /// Order: registry entries first, then the code-access policy that gives the add-in libraries
+      /// full trust.
+      /// </summary>
+      public override void Install(System.Collections.IDictionary stateSaver)
+      {
+         base.Install(stateSaver);
+
+         // Get Addin Parameter
+         bool allUsers = GetAllUsers();
+
+         // Register Addin in Outlook
+         RegisterOutlookAddin(allUsers);
+
+         // If no AdminInstaller is registered, then ClickOnce-Deployment isn't a FullTrust App
+         CreatePolicy(allUsers, "LANRORIA.BrareMex.Client", "BrareMex Client Codegroup");
+      }
+
+      public override void Commit(System.Collections.IDictionary savedState)
+      {
+         base.Commit(savedState);
+      }
+
+      public override void Rollback(System.Collections.IDictionary savedState)
+      {
+         base.Rollback(savedState);
+
+         // Get Addin Parameter
+         bool allUsers = GetAllUsers();
+
+         // Remove Registryentries
+         UnregisterOutlookAddin(allUsers);
+         // Remove Security Informations
+         RemovePolicy(allUsers, "LANRORIA.BrareMex.Client");
+      }
+
+      public override void Uninstall(IDictionary savedState)
+      {
+         base.Uninstall(savedState);
+
+         // Get Addin Parameter
+         bool allUsers = GetAllUsers();
+
+         // Remove Registryentries
+         UnregisterOutlookAddin(allUsers);
+         // Remove Security Informations
+         RemovePolicy(allUsers, "LANRORIA.BrareMex.Client");
+      }
+
+      /// <summary>
+      /// Adds a code group under the root of the Machine or User policy level. Every file in the
+      /// install folder gets Execution only; the four named libraries get FullTrust. Each call adds
+      /// another group, so repeated installs leave duplicates that RemovePolicy deletes by name.
+      /// </summary>
+      private void CreatePolicy(bool bAllUsers, string CodeGroupName, string CodeGroupDescription)
+      {
+         string policyLabel = bAllUsers ? "Machine" : "User";
+         
+         Assembly ass = this.GetType().Assembly;
+         string asspath = ass.Location;
+         // Cuts the file name off, e.g. C:\App\x.dll becomes C:\App, which the URL conditions
+         // below build on.
+         asspath = asspath.Substring(0, asspath.LastIndexOf("\\"));
+
+         PolicyLevel pLevel = null;
+         IEnumerator ie = SecurityManager.PolicyHierarchy();
+         // If no level carries the label, pLevel stays the last level enumerated.
+         while (ie.MoveNext())
+         {
+            pLevel = (PolicyLevel)ie.Current;
+            if (pLevel.Label == policyLabel)
+               break;
+         }
+
+         // The cast assumes the root group of the level is a UnionCodeGroup.
+         UnionCodeGroup rootug = (UnionCodeGroup)pLevel.RootCodeGroup;
+
+         PermissionSet fullTrust = pLevel.GetNamedPermissionSet("FullTrust");
+         PermissionSet remote = pLevel.GetNamedPermissionSet("Execution");
+
+         UrlMembershipCondition ccCodeGroup = new UrlMembershipCondition(asspath + "\\*");
+         UnionCodeGroup ugClientCodeGroup = new UnionCodeGroup(ccCodeGroup, new PolicyStatement(remote));
+         ugClientCodeGroup.Name = CodeGroupName;
+         ugClientCodeGroup.Description = CodeGroupDescription;
+
+         UrlMembershipCondition ccOutlookDll = new UrlMembershipCondition(asspath + @"\welleno.dll");
+         UnionCodeGroup ugOutlookDll = new UnionCodeGroup(ccOutlookDll, new PolicyStatement(fullTrust));
+         ugOutlookDll.Name = "welleno.dll";
+         ugOutlookDll.Description = CodeGroupDescription;
+         ugClientCodeGroup.AddChild(ugOutlookDll);
+
+         UrlMembershipCondition ccNSpringDll = new UrlMembershipCondition(asspath + @"\nspring.dll");
+         UnionCodeGroup ugNSpringDll = new UnionCodeGroup(ccNSpringDll, new PolicyStatement(fullTrust));
+         ugNSpringDll.Name = "nspring.dll";
+         ugNSpringDll.Description = CodeGroupDescription;
+         ugClientCodeGroup.AddChild(ugNSpringDll);
+
+         UrlMembershipCondition ccFOAMDll = new UrlMembershipCondition(asspath + @"\foam_cs.dll");
+         UnionCodeGroup ugFOAMDll = new UnionCodeGroup(ccFOAMDll, new PolicyStatement(fullTrust));
+         ugFOAMDll.Name = "foam_cs.dll";
+         ugFOAMDll.Description = CodeGroupDescription;
+         ugClientCodeGroup.AddChild(ugFOAMDll);
+
+         UrlMembershipCondition ccSNFSDll = new UrlMembershipCondition(asspath + @"\snfs_cs.dll");
+         UnionCodeGroup ugSNFSDll = new UnionCodeGroup(ccSNFSDll, new PolicyStatement(fullTrust));
+         ugSNFSDll.Name = "snfs_cs.dll";
+         ugSNFSDll.Description = CodeGroupDescription;
+         ugClientCodeGroup.AddChild(ugSNFSDll);
+
+         rootug.AddChild(ugClientCodeGroup);
+
+         SecurityManager.SavePolicy();
+      }
+
+      /// <summary>
+      /// Removes every direct child of the root group that has the given name, saving the policy
+      /// after each removal.
+      /// </summary>
+      private void RemovePolicy(bool bAllUsers, string CodeGroupName)
+      {
+         string policyLabel = bAllUsers ? "Machine" : "User";
+
+         PolicyLevel pLevel = null;
+         IEnumerator ie = SecurityManager.PolicyHierarchy();
+         while (ie.MoveNext())
+         {
+            pLevel = (PolicyLevel)ie.Current;
+            if (pLevel.Label == policyLabel)
+               break;
+         }
+
+         UnionCodeGroup rootug = (UnionCodeGroup)pLevel.RootCodeGroup;
+
+         // Remove Addincodegroup
+         IEnumerator e = rootug.Children.GetEnumerator();
+         while (e.MoveNext())
+         {
+            CodeGroup cg = (CodeGroup)e.Current;
+
+            if (cg.Name == CodeGroupName)
+            {
+               // Removing while the enumerator is still in use can make the next MoveNext throw.
+               rootug.RemoveChild(cg);
+               SecurityManager.SavePolicy();
+            }
+         }
+      }
+
+      /// <summary>
+      /// Registers a COM class whose in-process server is the VSTO add-in loader, which loads the
+      /// managed assembly through its manifest. Then Outlook's Addins key points at it. HKLM when
+      /// allUsers is set, otherwise HKCU.
+      /// </summary>
+      private void RegisterOutlookAddin(bool arg_bAllUsers)
+      {
+         // Getting Manifest-Location
+         Assembly assm = this.GetType().Assembly;
+         string assemblyPath = assm.Location;
+         string assemblyManifestPath = assemblyPath + ".manifest";
+         string assemblyDirectory = assemblyPath.Substring(0, assemblyPath.LastIndexOf("\\"));
+
+         // Addin Constants
+         string CLSID = "{8C2660C9-30A5-4FAA-BE25-BE3AC395370D}";
+         string AddinName = assm.GetName().Name;
+
+         RegistryKey subKey = null;
+         if (arg_bAllUsers)
+            subKey = Registry.LocalMachine.CreateSubKey("SOFTWARE");
+         else
+            subKey = Registry.CurrentUser.CreateSubKey("Software");
+
+         // Basic Informations
+         RegistryKey microsoftKey = subKey.CreateSubKey("Classes");
+
+         RegistryKey progidKey = microsoftKey.CreateSubKey(AddinName);
+         Settings ProgramSettings = new Settings();
+         progidKey.SetValue("", ProgramSettings.OutlookCaption + " Addin for Outlook 11", RegistryValueKind.String);
+         RegistryKey progidClidKey = progidKey.CreateSubKey("CLSID");
+         progidClidKey.SetValue("", CLSID, RegistryValueKind.String);
+
+         RegistryKey clsidKey = microsoftKey.CreateSubKey("CLSID");
+         RegistryKey clidKey = clsidKey.CreateSubKey(CLSID);
+         RegistryKey inprocKey = clidKey.CreateSubKey("InprocServer32");
+
+         RegistryKey progidAliasKey = clidKey.CreateSubKey("ProgID");
+         RegistryKey autoConvertKey = clidKey.CreateSubKey("Programmable");
+         RegistryKey vindProgidAliasKey = clidKey.CreateSubKey("VersionIndependentProgID");
+
+         // ExpandString, so %CommonProgramFiles% is resolved when the key is read.
+         inprocKey.SetValue("", @"%CommonProgramFiles%\Microsoft Shared\VSTO\8.0\AddinLoader.dll", RegistryValueKind.ExpandString);
+         inprocKey.SetValue("ManifestLocation", assemblyDirectory, RegistryValueKind.String);
+         inprocKey.SetValue("ManifestName", AddinName + ".dll.manifest", RegistryValueKind.String);
+         inprocKey.SetValue("ThreadingModel", "Both", RegistryValueKind.String);
+
+         progidAliasKey.SetValue("", AddinName, RegistryValueKind.String);
+         vindProgidAliasKey.SetValue("", AddinName, RegistryValueKind.String);
+
+         // Add-in Location in Outlook-Addin Registry
+         RegistryKey microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+         RegistryKey progidAliasKey2 = microsoftOfficeKey.CreateSubKey(AddinName);
+
+         progidAliasKey2.SetValue("CommandLineSafe", 1, RegistryValueKind.DWord);
+         progidAliasKey2.SetValue("Description", ProgramSettings.OutlookCaption + " Addin in Outlook 11", RegistryValueKind.String);
+         progidAliasKey2.SetValue("FriendlyName", ProgramSettings.OutlookCaption, RegistryValueKind.String);
+         // In the Office LoadBehavior value, 3 means the add-in loads at startup and is currently
+         // loaded.
+         progidAliasKey2.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+         progidAliasKey2.SetValue("Manifest", assemblyManifestPath, RegistryValueKind.String);
+
+
+         //
+         //
+         // Cleanup Outlook 9
+         //
+         //
+         try
+         {
+            microsoftOfficeKey.Close();
+            subKey.Close();
+            subKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE");
+            microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+            microsoftOfficeKey.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+
+            // Zweifelhaft diese entfernung...
+            RegistryKey subExchangeKey = subKey.CreateSubKey("Microsoft\\Exchange\\Client\\Extensions");
+            // The Outlook Setup Extension value is overwritten before the old extension values are
+            // deleted.
+            subExchangeKey.SetValue("Outlook Setup Extension", "4.0;Outxxx.dll;7;000000000000000;0000000000;OutXXX", RegistryValueKind.String);
+            subExchangeKey.DeleteValue("BrareMex™ Voice Client");
+            subExchangeKey.DeleteValue("BrareMex™ Faxoptionen");
+         }
+         catch
+         {
+            // Do nothing
+         }
+
+         //
+         //
+         // Cleanup Outlook 11
+         //
+         //
+         try
+         {
+            microsoftOfficeKey.Close();
+            subKey.Close();
+            subKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
+            microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+            microsoftOfficeKey.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+
+         }
+         catch
+         {
+            // Do nothing
+         }
+      }
+
+      /// <summary>
+      /// Deletes the ProgID, the CLSID and the Outlook Addins entry. ArgumentException, raised when
+      /// a tree is absent, ends the removal at that point.
+      /// </summary>
+      private void UnregisterOutlookAddin(bool arg_bAllUsers)
+      {
+         // Addin Constants
+         string CLSID = "{8C2660C9-30A5-4FAA-BE25-BE3AC395370D}";
+         Assembly ownAssembly = this.GetType().Assembly;
+         string assemblyPath = ownAssembly.Location;
+         string assemblyManifestPath = assemblyPath + ".manifest";
+         string assemblyDirectory = assemblyPath.Substring(0, assemblyPath.LastIndexOf("\\"));
+         string AddinName = ownAssembly.GetName().Name;
+
+         try
+         {
+            RegistryKey subKey = null;
+            if (arg_bAllUsers)
+               subKey = Registry.LocalMachine.CreateSubKey("SOFTWARE");
+            else
+               subKey = Registry.CurrentUser.CreateSubKey("Software");
+
+            // Remove Basic Informations
+            RegistryKey microsoftKey = subKey.CreateSubKey("Classes");
+            microsoftKey.DeleteSubKeyTree(AddinName);
+
+            RegistryKey clsidKey = microsoftKey.CreateSubKey("CLSID");
+            clsidKey.DeleteSubKeyTree(CLSID);
+
+            // Remove Add-in Location in Outlook-Addin Registry
+            RegistryKey microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+            microsoftOfficeKey.DeleteSubKeyTree(AddinName);
+         }
+         catch (ArgumentException )
+         {
+         }
+      }
+
+      /// <summary>
+      /// True only when the allUsers parameter is present, non-empty and not "0"; e.g. "1" or "yes"
+      /// give true, absent or "0" give false.
+      /// </summary>
+      private bool GetAllUsers()
+      {
+         string allUsersParam = this.Context.Parameters["allUsers"];
+         bool allUsers = true;
+         if (String.IsNullOrEmpty(allUsersParam))
+         {
+            allUsers = false;
+         }
+         else
+         {
+            if (allUsersParam.CompareTo("0") == 0)
+               allUsers = false;
+         }
+         return allUsers;
+      }
+   }
+}
