@@ -1,0 +1,1 @@
+int foam_placeholder;
