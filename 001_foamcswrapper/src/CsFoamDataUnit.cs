@@ -2748,10 +2748,10 @@ namespace foam_cswrapper
                             // reading the ANSI copy stops at that NUL. Example: "val[3]" becomes
                             // "val" plus NUL, with the index passed in left as it is.
                             sFixedType = arg_sFuzzyMemberName.Substring(0, iArrayStart) + '\0';
-                            // With index -1, the stored index becomes the position just after '['
-                            // in the string. For "val[3]" that is 4.
+                            // With index -1, the stored index is the number in the brackets.
+                            // For "val[3]" that is 3.
                             if (arg_iFuzzyIndex == -1)
-                                arg_iFuzzyIndex = arg_sFuzzyMemberName.LastIndexOf('[') + 1;
+                                Int32.TryParse(arg_sFuzzyMemberName.Substring(iArrayStart + 1, arg_sFuzzyMemberName.Length - iArrayStart - 2), out arg_iFuzzyIndex);
                         }
                         else
                             return null;
@@ -3941,37 +3941,37 @@ namespace foam_cswrapper
                             switch (nType)
                             {
                                 case FOAM_DATA_TYPE.FoamTypeBool:
-                                    setBool(sCorrectMemberName, arg_roSource.getBool(sCorrectMemberName, false, ref iErrorStorage, iCurrentIndex));
+                                    setBool(sCorrectMemberName, arg_roSource.getBool(sCorrectMemberName, false, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeChar:
-                                    setChar(sCorrectMemberName, arg_roSource.getChar(sCorrectMemberName, ' ', ref iErrorStorage, iCurrentIndex));
+                                    setChar(sCorrectMemberName, arg_roSource.getChar(sCorrectMemberName, ' ', ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeShort:
-                                    setShort(sCorrectMemberName, arg_roSource.getShort(sCorrectMemberName, (Int16)0, ref iErrorStorage, iCurrentIndex));
+                                    setShort(sCorrectMemberName, arg_roSource.getShort(sCorrectMemberName, (Int16)0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeUShort:
-                                    setUShort(sCorrectMemberName, arg_roSource.getUShort(sCorrectMemberName, (UInt16)0, ref iErrorStorage, iCurrentIndex));
+                                    setUShort(sCorrectMemberName, arg_roSource.getUShort(sCorrectMemberName, (UInt16)0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeLong:
-                                    setLong(sCorrectMemberName, arg_roSource.getLong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex));
+                                    setLong(sCorrectMemberName, arg_roSource.getLong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeULong:
-                                    setULong(sCorrectMemberName, arg_roSource.getULong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex));
+                                    setULong(sCorrectMemberName, arg_roSource.getULong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeLongLong:
-                                    setLongLong(sCorrectMemberName, arg_roSource.getLongLong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex));
+                                    setLongLong(sCorrectMemberName, arg_roSource.getLongLong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeULongLong:
-                                    setULongLong(sCorrectMemberName, arg_roSource.getULongLong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex));
+                                    setULongLong(sCorrectMemberName, arg_roSource.getULongLong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeFloat:
-                                    setFloat(sCorrectMemberName, arg_roSource.getFloat(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex));
+                                    setFloat(sCorrectMemberName, arg_roSource.getFloat(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeDouble:
-                                    setDouble(sCorrectMemberName, arg_roSource.getDouble(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex));
+                                    setDouble(sCorrectMemberName, arg_roSource.getDouble(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeString:
-                                    setString(sCorrectMemberName, arg_roSource.getString(sCorrectMemberName, null, ref iErrorStorage, iCurrentIndex));
+                                    setString(sCorrectMemberName, arg_roSource.getString(sCorrectMemberName, null, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeStruct:
                                     // The source's sub unit is wrapped without ownership, because

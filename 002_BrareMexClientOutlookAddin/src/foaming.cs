@@ -970,10 +970,10 @@ namespace BrareMex.Client.OutlookAddin
         ret_type = rdata.getFirstElement(ref element, ref pos);
 
         int ret_val = 0;
-        while (ret_type != FOAM_DATA_TYPE.FOAM_DATA_TYPE_ERROR)
+        while (ret_type != FOAM_DATA_TYPE.FoamTypeInvalid)
         {
           // Only sub-units are taken as sets. Plain values at this level are skipped.
-          if (ret_type == FOAM_DATA_TYPE.FOAM_DATA_TYPE_SUBUNIT)
+          if (ret_type == FOAM_DATA_TYPE.FoamTypeStruct)
           {
             CsFoamDataUnit tbEnt = new CsFoamDataUnit(rdata.getSubUnit(element));
             if (tbEnt.isData())

@@ -978,12 +978,12 @@ namespace BrareMex.Client.OutlookAddin
                 CsFoamDataUnit oFileData = new CsFoamDataUnit(oFileInfo.getSubUnit(FOAM_CFG_DATA));
                 FOAM_DATA_TYPE eed = oFileData.getFirstElement(ref sElem, ref ptHandle);
                 int iErrRec = 0;
-                // Elements are walked until getNextElement reports FOAM_DATA_TYPE.Unit, which ends
+                // Elements are walked until getNextElement reports FOAM_DATA_TYPE.FoamTypeInvalid, which ends
                 // the enumeration; only sub-units become configuration sets and plain values are
                 // skipped.
-                while(eed != FOAM_DATA_TYPE.Unit)
+                while(eed != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
-                    if(eed == FOAM_DATA_TYPE.SubUnit)
+                    if(eed == FOAM_DATA_TYPE.FoamTypeStruct)
                     {
                         CsFoamDataUnit oCfgSet = new CsFoamDataUnit(oFileData.getSubUnit(sElem));
                         if(oCfgSet.isData())
