@@ -6,10 +6,8 @@ namespace BrareMex.Client.OutlookAddin
 	using System.ComponentModel;
 	using System.Xml.Serialization;
 	using System.Reflection;
-	using ResourceExtractorBase;
 	using Microsoft.Win32;
 	using NSpring.Logging;
-	using FOCClientGlobals;
 	using Microsoft.Office.Core;
 	using Microsoft.Office.Interop.Outlook;
 

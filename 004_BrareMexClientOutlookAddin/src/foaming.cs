@@ -18,10 +18,8 @@ using Microsoft.CSharp;
 using System.Diagnostics;
 using Microsoft.Win32;
 using NSpring.Logging;
-using NSpring.Logging.Configuration;
 using System.Configuration;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
-using Resources;
 
 namespace BrareMex.Client.OutlookAddin
 {

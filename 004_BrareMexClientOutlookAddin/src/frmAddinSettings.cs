@@ -4,8 +4,6 @@ using System.Windows.Forms;
 
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
-using BrareMex.Client.Outlook;
-using Resources.OMClientOutlook;
 
 namespace BrareMex.Client.OutlookAddin
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using NSpring.Logging;
-using NSpring.Logging.Protocols;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace BrareMex.Client.OutlookAddin.welleno

@@ -58,7 +58,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
             // mnuFax
             // 
             this.mnuFax.Dynamic = true;
-            this.mnuFax.Image = global::BrareMex.Client.OutlookAddin.telriRio.OMClientAddin_Resources.fax16;
+            this.mnuFax.Image = global::BrareMex.Client.OutlookAddin.OMClientAddin_Resources.fax16;
             this.mnuFax.Label = "Fax";
             this.mnuFax.Name = "mnuFax";
             this.mnuFax.ShowImage = true;
@@ -67,7 +67,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
             // mnuSms
             // 
             this.mnuSms.Dynamic = true;
-            this.mnuSms.Image = global::BrareMex.Client.OutlookAddin.telriRio.OMClientAddin_Resources.mobile16;
+            this.mnuSms.Image = global::BrareMex.Client.OutlookAddin.OMClientAddin_Resources.mobile16;
             this.mnuSms.Label = "Text message";
             this.mnuSms.Name = "mnuSms";
             this.mnuSms.ShowImage = true;
@@ -82,7 +82,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
             // 
             // btnToMyPhone
             // 
-            this.btnToMyPhone.Image = global::BrareMex.Client.OutlookAddin.telriRio.OMClientAddin_Resources.ico_telephone_16y;
+            this.btnToMyPhone.Image = global::BrareMex.Client.OutlookAddin.OMClientAddin_Resources.ico_telephone_16y;
             this.btnToMyPhone.Label = "To My Phone";
             this.btnToMyPhone.Name = "btnToMyPhone";
             this.btnToMyPhone.ShowImage = true;
@@ -90,7 +90,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
             // 
             // btnPlayVoiceMsg
             // 
-            this.btnPlayVoiceMsg.Image = global::BrareMex.Client.OutlookAddin.telriRio.OMClientAddin_Resources.voice_unread_16;
+            this.btnPlayVoiceMsg.Image = global::BrareMex.Client.OutlookAddin.OMClientAddin_Resources.voice_unread_16;
             this.btnPlayVoiceMsg.Label = "Play Message";
             this.btnPlayVoiceMsg.Name = "btnPlayVoiceMsg";
             this.btnPlayVoiceMsg.ShowImage = true;

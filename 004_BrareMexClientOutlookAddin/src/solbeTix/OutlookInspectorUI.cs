@@ -12,11 +12,6 @@ using System.Reflection;
 using Microsoft.Win32;
 
 using NSpring.Logging;
-using NSpring.Logging.Formatting;
-using NSpring.Logging.Listeners;
-using OmClientCom;
-using OmClientCom.Logging;
-using OmClientPluginCs;
 
 using Outlook = Microsoft.Office.Interop.Outlook;
 using OlkRibbon = Microsoft.Office.Core;
@@ -83,8 +78,8 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 if (!Mail_CheckSend())
                 {
                     DialogResult Result = MessageBox.Show(
-                                BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("MaxSmsPartsMsg"),
-                                BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("MaxSmsPartsCpt"),
+                                OMClientAddin_Resources.ResourceManager.GetString("MaxSmsPartsMsg"),
+                                OMClientAddin_Resources.ResourceManager.GetString("MaxSmsPartsCpt"),
                                 MessageBoxButtons.YesNo,
                                 MessageBoxIcon.Question,
                                 MessageBoxDefaultButton.Button2);
@@ -247,13 +242,13 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     Outlook.ContactItem Contact = (Outlook.ContactItem)e.UserState;
                     string sContactName = Contact.FullName + " - ";
 
-                    OMClientAddin.InsertSmsButtonString(ref m_lstSmsItems, Contact.MobileTelephoneNumber, sContactName + BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("Mobile"));
-                    OMClientAddin.InsertSmsButtonString(ref m_lstSmsItems, Contact.PagerNumber, sContactName + BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("Pager"));
-                    OMClientAddin.InsertSmsButtonString(ref m_lstSmsItems, Contact.RadioTelephoneNumber, sContactName + BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("Radio"));
+                    OMClientAddin.InsertSmsButtonString(ref m_lstSmsItems, Contact.MobileTelephoneNumber, sContactName + OMClientAddin_Resources.ResourceManager.GetString("Mobile"));
+                    OMClientAddin.InsertSmsButtonString(ref m_lstSmsItems, Contact.PagerNumber, sContactName + OMClientAddin_Resources.ResourceManager.GetString("Pager"));
+                    OMClientAddin.InsertSmsButtonString(ref m_lstSmsItems, Contact.RadioTelephoneNumber, sContactName + OMClientAddin_Resources.ResourceManager.GetString("Radio"));
 
-                    OMClientAddin.InsertFaxButtonString(ref m_lstFaxItems, Contact.BusinessFaxNumber, sContactName + BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("Business"));
-                    OMClientAddin.InsertFaxButtonString(ref m_lstFaxItems, Contact.HomeFaxNumber, sContactName + BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("Home"));
-                    OMClientAddin.InsertFaxButtonString(ref m_lstFaxItems, Contact.OtherFaxNumber, sContactName + BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("Other"));
+                    OMClientAddin.InsertFaxButtonString(ref m_lstFaxItems, Contact.BusinessFaxNumber, sContactName + OMClientAddin_Resources.ResourceManager.GetString("Business"));
+                    OMClientAddin.InsertFaxButtonString(ref m_lstFaxItems, Contact.HomeFaxNumber, sContactName + OMClientAddin_Resources.ResourceManager.GetString("Home"));
+                    OMClientAddin.InsertFaxButtonString(ref m_lstFaxItems, Contact.OtherFaxNumber, sContactName + OMClientAddin_Resources.ResourceManager.GetString("Other"));
 
                     // The contact arrived from the worker as a COM object, so it is released here
                     // once its numbers have been copied.
@@ -268,7 +263,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     Outlook.ExchangeUser Contact = (Outlook.ExchangeUser)e.UserState;
                     string sContactName = Contact.Name + " - ";
 
-                    OMClientAddin.InsertSmsButtonString(ref m_lstSmsItems, Contact.MobileTelephoneNumber, sContactName + BrareMex.Client.OutlookAddin.solbeTix.OMClientAddin_Resources.ResourceManager.GetString("Mobile"));
+                    OMClientAddin.InsertSmsButtonString(ref m_lstSmsItems, Contact.MobileTelephoneNumber, sContactName + OMClientAddin_Resources.ResourceManager.GetString("Mobile"));
                 }
 
                 try
