@@ -77,9 +77,9 @@ namespace BrareMex.Client.OutlookAddin
             {
                 try
                 {
-                    // One instance and message mode, so each Read returns at most one client
-                    // message.
-                    s_pipeserver = new NamedPipeServerStream(mypipe.m_sPipeName, PipeDirection.InOut, 1/*max connection*/, PipeTransmissionMode.Message, PipeOptions.None);
+                    // One instance in byte mode (message mode is not supported on every
+                    // platform); a Read returns what the client has written so far.
+                    s_pipeserver = new NamedPipeServerStream(mypipe.m_sPipeName, PipeDirection.InOut, 1/*max connection*/, PipeTransmissionMode.Byte, PipeOptions.None);
 
                     OMClientAddin_Globals.g_log.Log(Level.Info, "FaxPipeServer: wait for connection");
                     s_pipeserver.WaitForConnection();

@@ -23,6 +23,13 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
         [System.Diagnostics.DebuggerNonUserCode()]
         [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "11.0.0.0")]
+        public OMClientAddin(Microsoft.Office.Tools.Outlook.Factory factory, System.IServiceProvider serviceProvider) :
+                base(factory, serviceProvider, "AddIn", "OMClientAddin") {
+            Globals.Factory = factory;
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "11.0.0.0")]
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
         protected override void Initialize() {
             base.Initialize();
@@ -135,6 +142,38 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
         protected override void OnShutdown() {
             this.CustomTaskPanes.Dispose();
             base.OnShutdown();
+        }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "11.0.0.0")]
+    internal sealed partial class Globals {
+
+        private Globals() {
+        }
+
+        private static ThisRibbonCollection _ThisRibbonCollection;
+
+        internal static OMClientAddin OMClientAddin { get; set; }
+
+        internal static Microsoft.Office.Tools.Outlook.Factory Factory { get; set; }
+
+        internal static ThisRibbonCollection Ribbons {
+            get {
+                if ((_ThisRibbonCollection == null)) {
+                    _ThisRibbonCollection = new ThisRibbonCollection(Factory.GetRibbonFactory());
+                }
+                return _ThisRibbonCollection;
+            }
+        }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "11.0.0.0")]
+    internal sealed partial class ThisRibbonCollection : Microsoft.Office.Tools.Ribbon.RibbonCollectionBase {
+
+        internal ThisRibbonCollection(Microsoft.Office.Tools.Ribbon.RibbonFactory factory) :
+                base(factory) {
         }
     }
 }

@@ -6,7 +6,6 @@ using Microsoft.Office.Interop.Outlook;
 using Office = Microsoft.Office.Core;
 using System.Windows.Forms;
 
-using BrareMex.Client.OutlookAddin.solbeTix.Properties;
 
 namespace BrareMex.Client.OutlookAddin.solbeTix
 {
@@ -260,6 +259,51 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
         {
             Startup += new System.EventHandler(ThisAddIn_Startup);
             Shutdown += new System.EventHandler(ThisAddIn_Shutdown);
+        }
+
+        /// <summary>
+        /// Creates the wrapper lists, wraps every main and item window Outlook opens from now on,
+        /// and the windows that are already open.
+        /// </summary>
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            g_lstOutlExplorers = new List<OutlookExplorerUI>();
+            g_lstOutlInspectors = new List<OutlookInspectorUI>();
+
+            m_oeOutlookExplorers = Application.Explorers;
+            m_oeOutlookExplorers.NewExplorer += new ExplorersEvents_NewExplorerEventHandler(Explorers_NewExplorer);
+            m_oiOutlookInspectors = Application.Inspectors;
+            m_oiOutlookInspectors.NewInspector += new InspectorsEvents_NewInspectorEventHandler(Inspectors_NewInspector);
+
+            foreach (Explorer explorer in m_oeOutlookExplorers)
+            {
+                Explorers_NewExplorer(explorer);
+            }
+            foreach (Inspector inspector in m_oiOutlookInspectors)
+            {
+                Inspectors_NewInspector(inspector);
+            }
+        }
+
+        /// <summary>
+        /// Detaches the wrappers of the windows still open, then releases the global parts.
+        /// </summary>
+        private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
+        {
+            foreach (OutlookExplorerUI explorer in g_lstOutlExplorers)
+            {
+                explorer.Detach();
+            }
+            g_lstOutlExplorers.Clear();
+
+            foreach (OutlookInspectorUI inspector in g_lstOutlInspectors)
+            {
+                inspector.Detach();
+            }
+            g_lstOutlInspectors.Clear();
+
+            // Deinit global stuff in OMClientAddin_Globals.
+            OMClientAddin_Globals.DeInitGlobalStuff();
         }
 
         #region Ribbon-Button-Manager

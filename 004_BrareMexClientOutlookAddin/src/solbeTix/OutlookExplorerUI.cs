@@ -7,7 +7,6 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 using NSpring.Logging;
 
-using BrareMex.Client.OutlookAddin.solbeTix.Properties;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 
@@ -30,6 +29,17 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 		private OutlookBackgroundWorker m_bwFindNumbers = null;
 
 		internal Microsoft.Office.Core.IRibbonUI m_ribbon = null;
+
+		/// <summary>
+		/// Wraps the explorer window: follows its selection and its closing, and attaches at once.
+		/// </summary>
+		internal OutlookExplorerUI(Outlook.Explorer arg_explorer)
+		{
+			m_oeOutlookExplorer = arg_explorer;
+			m_oeOutlookExplorer.SelectionChange += new Outlook.ExplorerEvents_10_SelectionChangeEventHandler(OutlookExplorerWindow_SelectionChange);
+			((Outlook.ExplorerEvents_10_Event)m_oeOutlookExplorer).Close += new Outlook.ExplorerEvents_10_CloseEventHandler(OutlookExplorerWindow_Close);
+			Attach();
+		}
 
 		#region Events
 		/// <summary>
@@ -113,6 +123,16 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 			{
 				OMClientAddin_Globals.g_log.Log(Level.Exception, "OutlookExplorer CurrentItemChanged: " + e.Message);
 			}
+		}
+
+		/// <summary>
+		/// The explorer window closes: the wrapper detaches and tells its owner through Close.
+		/// </summary>
+		private void OutlookExplorerWindow_Close()
+		{
+			Detach();
+			if (Close != null)
+				Close(this, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -310,6 +330,20 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 			m_ribbon = rib;
 			this.Attach();
 		}
+
+		/// <summary>
+		/// Stops following the explorer window and asks a running search to stop.
+		/// </summary>
+		internal void Detach()
+		{
+			if (!m_bAttached)
+				return;
+			OMClientAddin_Globals.g_log.Log(Level.Debug, "OutlookExplorer Detach()");
+			m_oeOutlookExplorer.SelectionChange -= new Outlook.ExplorerEvents_10_SelectionChangeEventHandler(OutlookExplorerWindow_SelectionChange);
+			((Outlook.ExplorerEvents_10_Event)m_oeOutlookExplorer).Close -= new Outlook.ExplorerEvents_10_CloseEventHandler(OutlookExplorerWindow_Close);
+			m_bwFindNumbers.CancelAsync();
+			m_bAttached = false;
+		}
 		#endregion
 
 		/// <summary>
@@ -356,7 +390,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 				// read. Any access after this point would fail.
 				if (oItem != null)
 				{
-				  Marshal.ReleaseComObject(oItem);
+				  if (Marshal.IsComObject(oItem)) Marshal.ReleaseComObject(oItem);
 				  oItem = null;
 				}
 			}

@@ -47,6 +47,43 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
         #endregion Variables
 
+        /// <summary>
+        /// Wraps the item window: takes its item, follows the item's and the window's events and
+        /// prepares the number search, which Attach starts.
+        /// </summary>
+        internal OutlookInspectorUI(Outlook.Inspector arg_inspector)
+        {
+            m_oiOutlookInspector = arg_inspector;
+            m_objCurrentItem = arg_inspector.CurrentItem;
+            m_oMail = m_objCurrentItem as Outlook.MailItem;
+            m_bIsMail = (m_oMail != null);
+            if (m_bIsMail)
+            {
+                // A mail that was neither sent nor received is being written.
+                m_bIsNewMail = !m_oMail.Sent;
+                m_iRcpCount = m_oMail.Recipients.Count;
+            }
+            m_bIsVoxMessage = Voxing.IsVoiceMessage(m_objCurrentItem);
+
+            m_bwFindNumbers = new OutlookBackgroundWorker();
+            m_bwFindNumbers.WorkerSupportsCancellation = true;
+            m_bwFindNumbers.WorkerReportsProgress = true;
+            m_bwFindNumbers.DoWork += new DoWorkEventHandler(bwFindNumbers_DoWork);
+            m_bwFindNumbers.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bwFindNumbers_RunWorkerCompleted);
+            m_bwFindNumbers.ProgressChanged += new ProgressChangedEventHandler(bwFindNumbers_ProgressChanged);
+
+            Outlook.ItemEvents_10_Event itemEvents = m_objCurrentItem as Outlook.ItemEvents_10_Event;
+            if (itemEvents != null)
+            {
+                itemEvents.Send += new Outlook.ItemEvents_10_SendEventHandler(itemEvents_Send);
+                itemEvents.BeforeCheckNames += new Outlook.ItemEvents_10_BeforeCheckNamesEventHandler(itemEvents_BeforeCheckNames);
+                itemEvents.PropertyChange += new Outlook.ItemEvents_10_PropertyChangeEventHandler(itemEvents_PropertyChange);
+                itemEvents.Open += new Outlook.ItemEvents_10_OpenEventHandler(itemEvents_Open);
+            }
+            ((Outlook.InspectorEvents_10_Event)m_oiOutlookInspector).Close += new Outlook.InspectorEvents_10_CloseEventHandler(OutlookWindow_Close);
+            m_oiOutlookInspector.PageChange += new Outlook.InspectorEvents_10_PageChangeEventHandler(OutlookWindow_PageChange);
+        }
+
         #region Events
 
         public event EventHandler Close;
@@ -183,6 +220,27 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
         }
 
         /// <summary>
+        /// The window closes: its events are no longer followed, the wrapper detaches and tells
+        /// its owner through Close.
+        /// </summary>
+        private void OutlookWindow_Close()
+        {
+            Outlook.ItemEvents_10_Event itemEvents = m_objCurrentItem as Outlook.ItemEvents_10_Event;
+            if (itemEvents != null)
+            {
+                itemEvents.Send -= new Outlook.ItemEvents_10_SendEventHandler(itemEvents_Send);
+                itemEvents.BeforeCheckNames -= new Outlook.ItemEvents_10_BeforeCheckNamesEventHandler(itemEvents_BeforeCheckNames);
+                itemEvents.PropertyChange -= new Outlook.ItemEvents_10_PropertyChangeEventHandler(itemEvents_PropertyChange);
+                itemEvents.Open -= new Outlook.ItemEvents_10_OpenEventHandler(itemEvents_Open);
+            }
+            ((Outlook.InspectorEvents_10_Event)m_oiOutlookInspector).Close -= new Outlook.InspectorEvents_10_CloseEventHandler(OutlookWindow_Close);
+            m_oiOutlookInspector.PageChange -= new Outlook.InspectorEvents_10_PageChangeEventHandler(OutlookWindow_PageChange);
+            Detach();
+            if (Close != null)
+                Close(this, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// Ribbon invalidation has to run on the UI thread. A call from another thread, such as the
         /// number-search worker, is marshalled through g_frmDummy. Without that form nothing is
         /// invalidated.
@@ -254,7 +312,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     // once its numbers have been copied.
                     if (Contact != null)
                     {
-                        Marshal.ReleaseComObject(Contact);
+                        if (Marshal.IsComObject(Contact)) Marshal.ReleaseComObject(Contact);
                         Contact = null;
                     }
                 }
@@ -441,6 +499,25 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 RaiseInvalidateControl("mnuFaxClient");
                 RaiseInvalidateControl("mnuSmsClient");
                 m_bwFindNumbers.RunWorkerAsync(m_objCurrentItem);
+            }
+        }
+
+        /// <summary>
+        /// Runs once per window, when the item opens or a page is shown: starts the number search.
+        /// For mail the search starts only while automatic search is on; contacts are always
+        /// searched.
+        /// </summary>
+        internal void Attach()
+        {
+            if (m_bAttached)
+                return;
+
+            OMClientAddin_Globals.g_log.Log(Level.Debug, "OutlookInspector Attach()");
+            m_bAttached = true;
+
+            if (!m_bIsMail || !OMClientAddin_Globals.g_Settings.NoAutoFindEmailInspector)
+            {
+                FindNumbers();
             }
         }
 
