@@ -3,6 +3,7 @@ using System;
 namespace BrareMex.Client.OutlookAddin
 {
 	using System;
+	using System.Collections.Generic;
 	using System.ComponentModel;
 	using System.Xml.Serialization;
 	using System.Reflection;
@@ -45,6 +46,29 @@ namespace BrareMex.Client.OutlookAddin
 						{
 							ShowToolbar();
 						}
+		List<OutlookExplorerUI> m_lstOutlExplorers;
+
+		/// <summary>
+		/// Wraps the explorer window and follows its activation, closing, selection and folder;
+		/// the toolbar is built at once when arg_bAttach is set, otherwise on the first activation.
+		/// </summary>
+		internal OutlookExplorerUI(Explorer arg_oeExplorer, List<OutlookExplorerUI> arg_lstOutlExplorers, bool arg_bAttach)
+		{
+			m_oeOutlookExplorer = arg_oeExplorer;
+			m_lstOutlExplorers = arg_lstOutlExplorers;
+
+			ExplorerEvents_10_Event evExplorer = (ExplorerEvents_10_Event)m_oeOutlookExplorer;
+			evExplorer.Activate += new ExplorerEvents_10_ActivateEventHandler(OnExplorerActivate);
+			evExplorer.Close += new ExplorerEvents_10_CloseEventHandler(OnExplorerClose);
+			evExplorer.SelectionChange += new ExplorerEvents_10_SelectionChangeEventHandler(ExplorerItemSelectionChanged);
+			evExplorer.FolderSwitch += new ExplorerEvents_10_FolderSwitchEventHandler(ExplorerItemFolderSwitched);
+
+			if (arg_bAttach)
+			{
+				Attach();
+			}
+		}
+
 		internal Explorer Explorer
 		{
 			get
@@ -201,6 +225,65 @@ namespace BrareMex.Client.OutlookAddin
 			m_bAttached = false;
 		}
 
+		/// <summary>
+		/// Builds the "BrareMex Client" toolbar at its saved place: the main popup with the settings
+		/// button and the voice popup with "to my phone" and "play".
+		/// </summary>
+		internal void Attach()
+		{
+			OMClientAddin_Globals.g_log.Log(Level.Verbose, "OutlookExplorer Attach()");
+
+			m_barToolBar = m_oeOutlookExplorer.CommandBars.Add("BrareMex Client", MsoBarPosition.msoBarTop, false, true);
+			if (OMClientAddin_Globals.g_Settings.ExplorerTbPositionWasSaved)
+			{
+				m_barToolBar.Position = OMClientAddin_Globals.g_Settings.ExplorerTbPosition;
+				m_barToolBar.RowIndex = OMClientAddin_Globals.g_Settings.ExplorerTbRowIndex;
+				m_barToolBar.Left     = OMClientAddin_Globals.g_Settings.ExplorerTbLeft;
+				m_barToolBar.Top      = OMClientAddin_Globals.g_Settings.ExplorerTbTop;
+			}
+
+			m_pop = (CommandBarPopup)m_barToolBar.Controls.Add(MsoControlType.msoControlPopup, missing, missing, missing, true);
+			m_pop.Caption = OMClientAddin_Globals.g_Settings.OutlookCaption;
+			m_popbtnSettings = (CommandBarButton)m_pop.Controls.Add(MsoControlType.msoControlButton, missing, missing, missing, true);
+			m_popbtnSettings.Caption = OMClientAddin_Resources.ResourceManager.GetString("Settings");
+			m_popbtnSettings.Click += new _CommandBarButtonEvents_ClickEventHandler(popbtnSettings_clicked);
+
+			m_popVoice = (CommandBarPopup)m_barToolBar.Controls.Add(MsoControlType.msoControlPopup, missing, missing, missing, true);
+			m_popVoice.Caption = OMClientAddin_Resources.ResourceManager.GetString("Use voice");
+			m_popbtnToMyPhone = (CommandBarButton)m_popVoice.Controls.Add(MsoControlType.msoControlButton, missing, missing, missing, true);
+			m_popbtnToMyPhone.Caption = OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone");
+			m_popbtnToMyPhone.Click += new _CommandBarButtonEvents_ClickEventHandler(popbtnToMyPhone_Click);
+			m_popbtnPlayVoiceMsg = (CommandBarButton)m_popVoice.Controls.Add(MsoControlType.msoControlButton, missing, missing, missing, true);
+			m_popbtnPlayVoiceMsg.Caption = OMClientAddin_Resources.ResourceManager.GetString("Play");
+			m_popbtnPlayVoiceMsg.Click += new _CommandBarButtonEvents_ClickEventHandler(popbtnPlayVoiceMsg_Click);
+
+			OMClientAddin_Globals.g_Settings.SettingsSaving += new Settings.SettingsSavingDelegate(Settings_SettingsSaving);
+			m_bAttached = true;
+
+			ShowToolbar();
+			CurrentItemChanged();
+		}
+
+		/// <summary>
+		/// The voice buttons act on the first selected item, so the voice popup is enabled only
+		/// while that item is a voice message.
+		/// </summary>
+		void CurrentItemChanged()
+		{
+			if (!m_bAttached)
+			{
+				return;
+			}
+			try
+			{
+				m_popVoice.Enabled = (m_oeOutlookExplorer.Selection.Count > 0) && Voxing.IsVoiceMessage(m_oeOutlookExplorer.Selection[1]);
+			}
+			catch (Exception ex)
+			{
+				OMClientAddin_Globals.g_log.Log(Level.Exception, "Explorer CurrentItemChanged:\n" + ex.Message);
+			}
+		}
+
 		void OnShowItemButtonClick(CommandBarButton Ctrl, ref bool CancelDefault)
 		{
 		}
@@ -255,6 +338,7 @@ namespace BrareMex.Client.OutlookAddin
 		private void OnExplorerClose()
 		{
 			Detach();
+			m_lstOutlExplorers.Remove(this);
 		}
 
 		/// <summary>
