@@ -77,9 +77,10 @@ namespace BrareMex.Client.OutlookAddin
             {
                 try
                 {
-                    // One instance in byte mode (message mode is not supported on every
-                    // platform); a Read returns what the client has written so far.
-                    s_pipeserver = new NamedPipeServerStream(mypipe.m_sPipeName, PipeDirection.InOut, 1/*max connection*/, PipeTransmissionMode.Byte, PipeOptions.None);
+                    // One instance and message mode, so each Read returns at most one client
+                    // message. Message mode exists only on Windows; elsewhere the pipe is in byte
+                    // mode, where a Read returns what the client has written so far.
+                    s_pipeserver = new NamedPipeServerStream(mypipe.m_sPipeName, PipeDirection.InOut, 1/*max connection*/, Environment.OSVersion.Platform == PlatformID.Win32NT ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte, PipeOptions.None);
 
                     OMClientAddin_Globals.g_log.Log(Level.Info, "FaxPipeServer: wait for connection");
                     s_pipeserver.WaitForConnection();
@@ -133,8 +134,10 @@ namespace BrareMex.Client.OutlookAddin
                     if (mypipe.OnPipeRead != null && !string.IsNullOrEmpty(sReadtext) && sReadtext == "close")
                         break;
                     // Blocks until the client has read the reply, so it isn't dropped by the
-                    // disconnect below.
-                    s_pipeserver.WaitForPipeDrain();
+                    // disconnect below. Only Windows has this; elsewhere the reply stays readable
+                    // for the client after the disconnect.
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                        s_pipeserver.WaitForPipeDrain();
                 }
                 catch (IOException ex)
                 {

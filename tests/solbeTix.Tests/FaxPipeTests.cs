@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using BrareMex.Client.OutlookAddin.solbeTix;
+using Microsoft.Win32.SafeHandles;
+using OfficeStandIn;
+using Xunit;
+
+/// <summary>solbeTix started once in a stand-in Outlook; a short folder for the fax client's files
+/// (a request holds at most 128 UTF-16 characters).</summary>
+public sealed class FaxPipeFixture : IDisposable
+{
+    internal readonly OutlookApplication Outlook = new OutlookApplication();
+    internal readonly string Files = Path.Combine(Path.GetTempPath(), "fx" + Guid.NewGuid().ToString("N").Substring(0, 6));
+    private readonly AddInRunner m_runner;
+
+    public FaxPipeFixture()
+    {
+        Profile.Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
+        // Mono's pipes are sockets in the temporary folder, and every process that starts an add-in
+        // opens this pipe name: this process keeps its own in the profile.
+        typeof(PipeStream).GetField("s_pipePrefix", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(Profile.Dir, "CoreFxPipe_"));
+        Fresh();
+        Directory.CreateDirectory(Files);
+        m_runner = AddInRunner.Start(Outlook, typeof(OMClientAddin).Assembly);
+    }
+
+    public void Dispose()
+    {
+        m_runner.Shutdown();
+        Fresh();
+        Directory.Delete(Files, true);
+    }
+
+    /// <summary>The add-in's globals as a new Outlook process finds them (a shut-down leaves the log
+    /// closed and the pipe server disposed with its pipe open), and no log file yet.</summary>
+    private static void Fresh()
+    {
+        Assembly addIn = typeof(OMClientAddin).Assembly;
+        Type globals = addIn.GetType("BrareMex.Client.OutlookAddin.OMClientAddin_Globals");
+        FieldInfo pipe = addIn.GetType("BrareMex.Client.OutlookAddin.FaxPipeServer").GetField("s_pipeserver", BindingFlags.Static | BindingFlags.NonPublic);
+        if (pipe.GetValue(null) != null) ((IDisposable)pipe.GetValue(null)).Dispose();
+        foreach (string field in new[] { "g_log", "g_pipeFaxSender" })
+            globals.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        foreach (string log in Directory.GetFiles(Profile.Dir, "Clientoutl.*.log", SearchOption.AllDirectories))
+            File.Delete(log);
+    }
+}
+
+public class FaxPipeTests : IClassFixture<FaxPipeFixture>
+{
+    private readonly FaxPipeFixture m_f;
+
+    public FaxPipeTests(FaxPipeFixture f)
+    {
+        m_f = f;
+    }
+
+    [Fact]
+    public void RequestIsSentAsFaxWithTheFilesAttached()
+    {
+        string a = FaxFile(m_f, "a.pdf"), b = FaxFile(m_f, "b.tif");
+        Assert.Equal("ThreadOK", Request("2;" + a + ";" + b + ";@@MAILADDRESS@@FAX:M0711 123;@@MAILNAME@@Hans;@@SUBJECT@@Angebot"));
+
+        OutlookMailItem mail = Mail(m_f, "Angebot", m => m.Folder != null);
+        Assert.Equal("Sent Items", mail.Folder.Name);
+        Assert.Contains("recipient olTo: Hans [FAX:0711123]", mail.Describe());
+        Assert.Contains("attachment: a.pdf (5 bytes)", mail.Describe());
+        Assert.Contains("attachment: b.tif (5 bytes)", mail.Describe());
+        // The files moved into the add-in's tempfax folder.
+        Assert.False(File.Exists(a));
+        Assert.True(File.Exists(Path.Combine(Profile.Dir, "FFUMS", "Clientoutl", "tempfax", "b.tif")));
+    }
+
+    [Fact]
+    public void PreviewRequestIsDisplayedNotSent()
+    {
+        string a = FaxFile(m_f, "c.pdf");
+        Assert.Equal("ThreadOK", Request("1;" + a + ";@@MAILADDRESS@@FAX:H0711 123;@@MAILNAME@@Eva;@@SUBJECT@@Vorschau;@@PREVIEW@@TRUE"));
+
+        OutlookMailItem mail = Mail(m_f, "Vorschau", m => m.Inspector != null);
+        Assert.False(mail.Sent);
+        Assert.Equal(Microsoft.Office.Interop.Outlook.OlImportance.olImportanceHigh, mail.Importance);
+        Assert.Contains("recipient olTo: Eva [FAX:0711123]", mail.Describe());
+        Assert.Contains("attachment: c.pdf", mail.Describe());
+    }
+
+    [Fact]
+    public void EmptyRequestIsAnsweredNotOk()
+    {
+        Assert.Equal("NOT OK", Request(""));
+    }
+
+    private static string FaxFile(FaxPipeFixture f, string name)
+    {
+        string path = Path.Combine(f.Files, name);
+        File.WriteAllText(path, "%PDF-");
+        return path;
+    }
+
+    /// <summary>The fax client's part: one UTF-16 request on a new connection, then the reply. An
+    /// empty request ends the client's side of the pipe (a socket here) without writing.</summary>
+    private static string Request(string text)
+    {
+        using (NamedPipeClientStream pipe = new NamedPipeClientStream(".", "FaxOutlAddinPipeServer_" + Environment.UserName))
+        {
+            pipe.Connect(10000);
+            byte[] bytes = Encoding.Unicode.GetBytes(text);
+            pipe.Write(bytes, 0, bytes.Length);
+            if (bytes.Length == 0)
+                ((Socket)typeof(SafePipeHandle).GetProperty("NamedPipeSocket", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pipe.SafePipeHandle)).Shutdown(SocketShutdown.Send);
+            byte[] reply = new byte[64];
+            int n = pipe.Read(reply, 0, reply.Length);
+            return (n > 1 && reply[1] == 0 ? Encoding.Unicode : Encoding.Default).GetString(reply, 0, n);
+        }
+    }
+
+    /// <summary>The mail the add-in builds on its own thread, once it is done.</summary>
+    private static OutlookMailItem Mail(FaxPipeFixture f, string subject, Func<OutlookMailItem, bool> done)
+    {
+        for (int i = 0; i < 200; i++)
+        {
+            OutlookMailItem mail = f.Outlook.AllItems.OfType<OutlookMailItem>().FirstOrDefault(m => m.Subject == subject && done(m));
+            if (mail != null)
+                return mail;
+            Thread.Sleep(50);
+        }
+        throw new TimeoutException("no mail \"" + subject + "\"");
+    }
+}
