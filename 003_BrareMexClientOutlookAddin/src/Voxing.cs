@@ -634,7 +634,8 @@ namespace BrareMex.Client.OutlookAddin
                         }
                         OMClientAddin_Globals.g_log.Log(Level.Verbose, "ToMyPhone: sent data");
 
-                        //Disconnect from the server and exit.
+                        //Receive the reply, disconnect from the server and exit.
+                        connfax.receiveDataTimeout(ref fdu_recv, 20);
                         connfax.disconnectFromServer();
 
                         // evaluate connection status

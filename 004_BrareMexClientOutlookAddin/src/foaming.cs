@@ -851,8 +851,10 @@ namespace BrareMex.Client.OutlookAddin
                      oVoiceQuery.setString("AllowedNumber_3", "");
 
                  oVoiceQuery.setString("User_Pin", OMClientAddin_Globals.g_Settings.VoxPin); 
-                 // Blank flags are sent as "~D" rather than an empty string; PIN and ToMyPhone
-                 // numbers are sent as they are.
+                 oVoiceQuery.setString("User_Script", OMClientAddin_Globals.g_Settings.VoxProject);
+                 oVoiceQuery.setString("User_Audio", OMClientAddin_Globals.g_Settings.VoxLanguage);
+                 // Blank flags are sent as "~D" rather than an empty string; PIN, project, language
+                 // and ToMyPhone numbers are sent as they are.
                  oVoiceQuery.setString("User_Log_Call", string.IsNullOrWhiteSpace(OMClientAddin_Globals.g_Settings.VoxLogCall) ? "~D" : OMClientAddin_Globals.g_Settings.VoxLogCall); 
                  oVoiceQuery.setString("User_EnableCallerNumberReporting", string.IsNullOrWhiteSpace(OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting) ? "~D" : OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting); 
                  oVoiceQuery.setString("User_EnableCalendarReporting", string.IsNullOrWhiteSpace(OMClientAddin_Globals.g_Settings.VoxEnableCalendarReporting) ? "~D" : OMClientAddin_Globals.g_Settings.VoxEnableCalendarReporting); 
