@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace OfficeStandIn
@@ -19,6 +20,9 @@ namespace OfficeStandIn
         public static IList<string> Describe(Form dialog)
         {
             List<string> lines = new List<string> { string.Format("dialog \"{0}\" ({1})", dialog.Text, dialog.GetType().Name) };
+            // Mono's message box draws its text: the user reads it all the same.
+            FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (text != null) lines.Add("  message \"" + text.GetValue(dialog) + "\"");
             Describe(dialog, "  ", lines);
             return lines;
         }
@@ -39,13 +43,13 @@ namespace OfficeStandIn
             if (c is RadioButton) return ((RadioButton)c).Checked.ToString();
             if (c is DateTimePicker) return ((DateTimePicker)c).Value.ToString("HH:mm dd.MM.yyyy", CultureInfo.InvariantCulture);
             if (c is ComboBox) return "[" + string.Join(", ", ((ComboBox)c).Items.Cast<object>()) + "]";
-            if (c is ListView) return "[" + string.Join(", ", ((ListView)c).Items.Cast<ListViewItem>().Select(i => (i.Selected ? "*" : "") + i.Text)) + "]";
+            if (c is ListView) return "[" + string.Join(", ", ((ListView)c).Items.Cast<ListViewItem>().Select(i => (i.Selected ? "*" : "") + i.Text.Replace("\n", " "))) + "]";
             return null;
         }
 
         /// <summary>Sets a control (found by name) as the user would: text boxes and combo boxes
         /// take the text (a combo box item of that text is selected), check boxes and option buttons
-        /// "true"/"false", a date picker "HH:mm dd.MM.yyyy", a list view selects the item of that text.</summary>
+        /// "true"/"false", a date picker "HH:mm dd.MM.yyyy", a list view selects the item of that text (line breaks as spaces).</summary>
         public static void Set(Form dialog, string name, string value)
         {
             Control c = Find(dialog, name);
@@ -61,7 +65,15 @@ namespace OfficeStandIn
             else if (c is ListView)
             {
                 foreach (ListViewItem item in ((ListView)c).Items)
-                    item.Selected = item.Text == value;
+                    item.Selected = item.Text.Replace("\n", " ") == value;
+                // A selection may swap the pages of a tab control: Mono then leaves the page it
+                // selects hidden, where Windows shows it.
+                foreach (TabControl tabs in dialog.Controls.OfType<TabControl>())
+                {
+                    int index = tabs.SelectedIndex;
+                    tabs.SelectedIndex = -1;
+                    tabs.SelectedIndex = index;
+                }
             }
             else c.Text = value;
         }

@@ -599,6 +599,7 @@ namespace OfficeStandIn
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("#{0} mail {1} {2} \"{3}\"", Number, Where, MessageClass, Subject);
             if (Sent) sb.Append(Folder != null && Folder.Name == "Inbox" ? " received from " + SenderName + " <" + SenderEmailAddress + ">" : " sent");
+            if (m_bUnRead) sb.Append(" unread");
             if (Inspector != null) sb.Append(" (open)");
             sb.AppendFormat("\n    To: {0}  CC: {1}  BCC: {2}  format: {3}  importance: {4}", To, CC, BCC, BodyFormat, Importance);
             foreach (OutlookRecipient r in m_recipients.List)
