@@ -714,11 +714,11 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToString(this["VoxEnableCalendarReporting", (object)("")]);
+                return System.Convert.ToString(this["VoxMwiMode", (object)("")]);
             }
             set
             {
-                this["VoxEnableCalendarReporting"] = value;
+                this["VoxMwiMode"] = value;
             }
         }
 
@@ -1153,8 +1153,8 @@ namespace BrareMex.Client.OutlookAddin {
                 Microsoft.Win32.RegistryKey keyUser = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuKeyClientOutlAddin);
                 if (keyUser == null)
                     keyUser = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmKeyClientOutlAddin);
-                if (keyUser == null)
-                    return;
+                if (keyUser != null)
+                {
                 o = keyUser.GetValue("FindNumberInContactColumns");
                 if (o == null)
                     FindNumberInContactColumns = FindNumberInContactDefaultColumns;
@@ -1232,6 +1232,7 @@ namespace BrareMex.Client.OutlookAddin {
                         sc.Add(col);
                     }
                     FindEmailContactFolders = sc;
+                }
                 }
                 m_bLoaded = true;
                 if (r != null)
@@ -1325,18 +1326,18 @@ namespace BrareMex.Client.OutlookAddin {
         private void SettingsSavingEventHandler(object sender, System.ComponentModel.CancelEventArgs e) {
             try
             {
-                Microsoft.Win32.Registry.SetValue(sHkcuKeyClientProgram, "numgrabmaxlen", NumbersMaxLen, Microsoft.Win32.RegistryValueKind.String);
-                Microsoft.Win32.Registry.SetValue(sHkcuKeyClientProgram, "numgrabminlen", NumbersMinLen, Microsoft.Win32.RegistryValueKind.String);
+                Microsoft.Win32.Registry.SetValue(sHkcuKeyClientProgram, "numgrabmaxlen", NumbersMaxLen.ToString(), Microsoft.Win32.RegistryValueKind.String);
+                Microsoft.Win32.Registry.SetValue(sHkcuKeyClientProgram, "numgrabminlen", NumbersMinLen.ToString(), Microsoft.Win32.RegistryValueKind.String);
                 if (CreateJournalEntries || OpenContacts)
                     Microsoft.Win32.Registry.SetValue(sHkcuKeyClientProgram, "notifyincomingoutlook", "1", Microsoft.Win32.RegistryValueKind.String);
                 if (!string.IsNullOrEmpty(VoxToMyPhone))
                     Microsoft.Win32.Registry.SetValue(sHkcuKeyClient, "tomyphonenumber", VoxToMyPhone, Microsoft.Win32.RegistryValueKind.String);
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuAddrExt);
+                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuAddrExt, true);
                 if (key == null)
                 {
                     if (Is64Bit)
-                        sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\Priroza\\AddrExt";
-                    key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmAddrExt);
+                        sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\AddrExt";
+                    key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmAddrExt, true);
                 }
                 if (key != null)
                 {
@@ -1584,7 +1585,7 @@ namespace BrareMex.Client.OutlookAddin {
 
                 Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuAddrExt);
                 if (Is64Bit)
-                    sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\Priroza\\AddrExt";
+                    sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\AddrExt";
                 if (key == null)
                     key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmAddrExt);
                 if (key != null)
@@ -1620,7 +1621,7 @@ namespace BrareMex.Client.OutlookAddin {
                 }
                 Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuFaxclient);
                 if (Is64Bit)
-                    sHklmFaxclient = "SOFTWARE\\Wow6432Node\\Priroza\\Priroza\\FaxClient";
+                    sHklmFaxclient = "SOFTWARE\\Wow6432Node\\Priroza\\FaxClient";
                 if (key2 == null)
                     key2 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmFaxclient);
                 if (key2 != null)

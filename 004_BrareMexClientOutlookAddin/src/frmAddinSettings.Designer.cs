@@ -357,6 +357,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.GetString("cboVoxMwiMode.Items4")});
 			this.cboVoxMwiMode.Name = "cboVoxMwiMode";
 			this.ttToolTip.SetToolTip(this.cboVoxMwiMode, resources.GetString("cboVoxMwiMode.ToolTip"));
+			this.cboVoxMwiMode.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
 			// 
 			// lblVoxMwiMode
 			// 
@@ -375,6 +376,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.GetString("cboVoxEnableCalendarReporting.Items2")});
 			this.cboVoxEnableCalendarReporting.Name = "cboVoxEnableCalendarReporting";
 			this.ttToolTip.SetToolTip(this.cboVoxEnableCalendarReporting, resources.GetString("cboVoxEnableCalendarReporting.ToolTip"));
+			this.cboVoxEnableCalendarReporting.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
 			// 
 			// lblVoxEnableCalendarReporting
 			// 
@@ -393,6 +395,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.GetString("cboVoxCallerNumberReporting.Items2")});
 			this.cboVoxCallerNumberReporting.Name = "cboVoxCallerNumberReporting";
 			this.ttToolTip.SetToolTip(this.cboVoxCallerNumberReporting, resources.GetString("cboVoxCallerNumberReporting.ToolTip"));
+			this.cboVoxCallerNumberReporting.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
 			// 
 			// lblVoxCallerNumberReporting
 			// 

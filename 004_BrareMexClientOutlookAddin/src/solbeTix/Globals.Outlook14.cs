@@ -241,7 +241,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 // for mail inspectors.
                 case "btnFindNumbers": return OMClientAddin_Globals.g_Settings.NoAutoFindEmailInspector;
                 case "mnuVoiceToMyPhone":
-                case "btnPlayVoiceMsg":
+                case "btnPlayVoice":
                 case "btnToMyPhone":
                     if (!string.IsNullOrWhiteSpace(OMClientAddin_Globals.g_Settings.FmsrvServer) && OMClientAddin_Globals.g_Settings.VoiceVisible && control.Context is Microsoft.Office.Interop.Outlook.Inspector)
                     {
@@ -394,6 +394,14 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                         }
                     }
                     break;
+                case "btnFindNumbers":
+                    {
+                        OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Debug, "OutlookExplorer FindNumbersClicked");
+                        var expUI = GetExplorer(control);
+                        if (expUI != null)
+                            expUI.FindNumbers();
+                    }
+                    break;
                 default:
                     break;
             }
@@ -437,6 +445,8 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 case "mnuSmsClient":
                 case "ctxmnuSmsClient":
                     return OMClientAddin_Resources.ResourceManager.GetString("Sms");
+                case "btnFindNumbers":
+                    return OMClientAddin_Resources.ResourceManager.GetString("FindNumbers");
                 default:
                     return "";
             }
