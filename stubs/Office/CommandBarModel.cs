@@ -11,7 +11,7 @@ namespace OfficeStandIn
     {
         public CommandBar this[object Index]
         {
-            get { return Index is string ? this.FirstOrDefault(b => b.Name == (string)Index) : this[Convert.ToInt32(Index) - 1]; }
+            get { return Index is string ? this.FirstOrDefault(b => b.Name == (string)Index) : base[Convert.ToInt32(Index) - 1]; }
         }
 
         public CommandBar Add(object Name, object Position, object MenuBar, object Temporary)
@@ -82,7 +82,7 @@ namespace OfficeStandIn
         private readonly object m_parent;
         internal OfficeCommandBarControls(object parent) { m_parent = parent; }
 
-        public CommandBarControl this[object Index] { get { return this[Convert.ToInt32(Index) - 1]; } }
+        public CommandBarControl this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
 
         public CommandBarControl Add(object Type, object Id, object Parameter, object Before, object Temporary)
         {

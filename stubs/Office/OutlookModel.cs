@@ -289,7 +289,7 @@ namespace OfficeStandIn
     {
         public MAPIFolder this[object Index]
         {
-            get { return Index is string ? this.First(f => f.Name == (string)Index) : this[Convert.ToInt32(Index) - 1]; }
+            get { return Index is string ? this.First(f => f.Name == (string)Index) : base[Convert.ToInt32(Index) - 1]; }
         }
     }
 
@@ -301,7 +301,7 @@ namespace OfficeStandIn
         private List<KeyValuePair<string, string>> m_lstTerms;
         private int m_iFindPos;
 
-        public object this[object Index] { get { return this[Convert.ToInt32(Index) - 1]; } }
+        public object this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
 
         public object Find(string Filter)
         {
@@ -318,7 +318,7 @@ namespace OfficeStandIn
         {
             while (m_lstTerms != null && m_iFindPos < Count)
             {
-                object item = this[m_iFindPos++];
+                object item = base[m_iFindPos++];
                 foreach (KeyValuePair<string, string> term in m_lstTerms)
                 {
                     System.Reflection.PropertyInfo p = item.GetType().GetProperty(term.Key);
@@ -333,19 +333,19 @@ namespace OfficeStandIn
 
     public class OutlookSelection : List<object>, Selection
     {
-        public object this[object Index] { get { return this[Convert.ToInt32(Index) - 1]; } }
+        public object this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
     }
 
     public class OutlookExplorers : List<Explorer>, Explorers
     {
-        public Explorer this[object Index] { get { return this[Convert.ToInt32(Index) - 1]; } }
+        public Explorer this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
         public event ExplorersEvents_NewExplorerEventHandler NewExplorer;
         internal void RaiseNewExplorer(Explorer e) { if (NewExplorer != null) NewExplorer(e); }
     }
 
     public class OutlookInspectors : List<Inspector>, Inspectors
     {
-        public Inspector this[object Index] { get { return this[Convert.ToInt32(Index) - 1]; } }
+        public Inspector this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
         public event InspectorsEvents_NewInspectorEventHandler NewInspector;
         internal void RaiseNewInspector(Inspector i) { if (NewInspector != null) NewInspector(i); }
     }
@@ -766,7 +766,7 @@ namespace OfficeStandIn
         private readonly OutlookApplication m_app;
         internal OutlookAttachments(OutlookApplication app) { m_app = app; }
 
-        public Attachment this[object Index] { get { return this[Convert.ToInt32(Index) - 1]; } }
+        public Attachment this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
 
         /// <summary>Attaches a copy of the file (Source is its path).</summary>
         public Attachment Add(object Source, object Type, object Position, object DisplayName)
@@ -818,7 +818,7 @@ namespace OfficeStandIn
 
     public class OutlookUserProperties : List<OutlookUserProperty>, UserProperties
     {
-        public UserProperty this[object Index] { get { return Index is string ? Find((string)Index, true) : this[Convert.ToInt32(Index) - 1]; } }
+        public UserProperty this[object Index] { get { return Index is string ? Find((string)Index, true) : base[Convert.ToInt32(Index) - 1]; } }
 
         public UserProperty Find(string Name, object Custom)
         {
