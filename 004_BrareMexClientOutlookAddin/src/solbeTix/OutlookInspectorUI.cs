@@ -692,7 +692,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                                     }
 
                                     // The length of the first SMS recipient decides the whole
-                                    // message. The method returns or breaks on it, so later
+                                    // message. The method returns on it, so later
                                     // recipients are never looked at.
                                     lSmsLength += sSubject.Length;
                                     lSmsLength += sBody.Length;
@@ -723,11 +723,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                                     }
                                     else
                                     {
-                                        // This is reached only when the count equals or exceeds
-                                        // SmsMaxParts with no remainder. The loop then stops
-                                        // without a decision, and the method falls through to
-                                        // return true.
-                                        break;
+                                        // This is reached only when the count exceeds
+                                        // SmsMaxParts with no remainder, so the text needs more
+                                        // parts than allowed.
+                                        return false;
                                     }
                                 }
                             }
