@@ -12,7 +12,7 @@ public class StartupTests
         Profile.Set(@"Software\Priroza\fomclient\outlook\addin", "LogLevel", "Debug");
         OutlookApplication outlook = new OutlookApplication();
         outlook.OpenExplorer(null);
-        AddInRunner runner = AddInRunner.Start(outlook, typeof(OMClientAddin).Assembly);
+        AddInRunner runner = Profile.Start(outlook);
         outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true).Display(false);
         runner.Shutdown();
 
