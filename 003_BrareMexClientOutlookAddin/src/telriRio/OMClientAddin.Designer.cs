@@ -11,6 +11,14 @@ namespace BrareMex.Client.OutlookAddin.telriRio
         [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
         private object missing;
 
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        public OMClientAddin(Microsoft.Office.Tools.Outlook.Factory factory, System.IServiceProvider serviceProvider) :
+                base(factory, serviceProvider, "AddIn", "OMClientAddin")
+        {
+            Globals.Factory = factory;
+        }
+
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         [System.Diagnostics.DebuggerNonUserCode]
         [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
@@ -146,6 +154,51 @@ namespace BrareMex.Client.OutlookAddin.telriRio
         {
             this.CustomTaskPanes.Dispose();
             base.OnShutdown();
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        protected override Microsoft.Office.Tools.Ribbon.IRibbonExtension[] CreateRibbonObjects()
+        {
+            return new Microsoft.Office.Tools.Ribbon.IRibbonExtension[] {
+                    new OutlookInspectorRibbonCompose(),
+                    new OutlookInspectorRibbonContact(),
+                    new OutlookInspectorRibbonReadmail()};
+        }
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+    internal sealed partial class Globals
+    {
+        private Globals()
+        {
+        }
+
+        private static ThisRibbonCollection _ThisRibbonCollection;
+
+        internal static OMClientAddin OMClientAddin { get; set; }
+
+        internal static Microsoft.Office.Tools.Outlook.Factory Factory { get; set; }
+
+        internal static ThisRibbonCollection Ribbons
+        {
+            get
+            {
+                if ((_ThisRibbonCollection == null))
+                {
+                    _ThisRibbonCollection = new ThisRibbonCollection(Factory.GetRibbonFactory());
+                }
+                return _ThisRibbonCollection;
+            }
+        }
+    }
+
+    internal sealed partial class ThisRibbonCollection : Microsoft.Office.Tools.Ribbon.RibbonCollectionBase
+    {
+        internal ThisRibbonCollection(Microsoft.Office.Tools.Ribbon.RibbonFactory factory) :
+                base(factory)
+        {
         }
     }
 }

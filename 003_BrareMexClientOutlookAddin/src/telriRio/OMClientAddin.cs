@@ -52,6 +52,53 @@ namespace BrareMex.Client.OutlookAddin.telriRio
 
         #region Intialize
         /// <summary>
+        /// Starts the global parts, creates the wrapper lists, and wraps every main and item window
+        /// Outlook opens from now on, and the windows that are already open.
+        /// </summary>
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            OMClientAddin_Globals.InitGlobalStuff(Application);
+
+            g_lstOutlExplorers = new List<OutlookExplorerUI>();
+            g_lstOutlInspectors = new List<OutlookInspectorUI>();
+
+            m_oeOutlookExplorers = Application.Explorers;
+            m_oeOutlookExplorers.NewExplorer += new outlook.ExplorersEvents_NewExplorerEventHandler(Explorers_NewExplorer);
+            m_oiOutlookInspectors = Application.Inspectors;
+            m_oiOutlookInspectors.NewInspector += new outlook.InspectorsEvents_NewInspectorEventHandler(Inspectors_NewInspector);
+
+            foreach (outlook.Explorer explorer in m_oeOutlookExplorers)
+            {
+                Explorers_NewExplorer(explorer);
+            }
+            foreach (outlook.Inspector inspector in m_oiOutlookInspectors)
+            {
+                Inspectors_NewInspector(inspector);
+            }
+        }
+
+        /// <summary>
+        /// Detaches the wrappers of the windows still open, then releases the global parts.
+        /// </summary>
+        private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
+        {
+            foreach (OutlookExplorerUI explorer in g_lstOutlExplorers)
+            {
+                explorer.Detach();
+            }
+            g_lstOutlExplorers.Clear();
+
+            foreach (OutlookInspectorUI inspector in g_lstOutlInspectors)
+            {
+                inspector.Detach();
+            }
+            g_lstOutlInspectors.Clear();
+
+            // Deinit global stuff in OMClientAddin_Globals.
+            OMClientAddin_Globals.DeInitGlobalStuff();
+        }
+
+        /// <summary>
         /// Explorers.NewExplorer Event: Generiert die eigene
         /// Explorer-Klasse um den OM-DMS-Ribbon einzuhängen.
         /// </summary>

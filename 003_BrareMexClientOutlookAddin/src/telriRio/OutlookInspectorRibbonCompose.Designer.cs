@@ -7,6 +7,12 @@ namespace BrareMex.Client.OutlookAddin.telriRio
         /// </summary>
         private System.ComponentModel.IContainer components = null;
 
+        public OutlookInspectorRibbonCompose()
+            : base(Globals.Factory.GetRibbonFactory())
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Clean up any resources being used.
         /// </summary>

@@ -30,12 +30,51 @@ namespace BrareMex.Client.OutlookAddin.telriRio
         bool m_bCheckingNamesAllready = false;
         frmFaxOptions m_dlgFaxOptions = null;
         internal RibbonBase m_ribbon;
-        DateTime dtDefaultOutlookTime;
+        DateTime dtDefaultOutlookTime = DateTime.Now;
         int m_iRcpCount;
         string m_sPrevNewTo;
         string m_sPrevNewCC;
         string m_sPrevNewBCC;
         #endregion
+
+        /// <summary>
+        /// Wraps the item window: takes its item, follows the item's and the window's events and
+        /// prepares the number search, which Attach starts.
+        /// </summary>
+        internal OutlookInspectorUI(Microsoft.Office.Interop.Outlook.Inspector arg_inspector)
+        {
+            m_oiOutlookInspector = arg_inspector;
+            m_objCurrentItem = arg_inspector.CurrentItem;
+            m_oMail = m_objCurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
+            m_bIsMail = (m_oMail != null);
+            if (m_bIsMail)
+            {
+                // A mail that was neither sent nor received is being written.
+                m_bIsNewMail = !m_oMail.Sent;
+                m_iRcpCount = m_oMail.Recipients.Count;
+            }
+            m_bIsVoxMessage = Voxing.IsVoiceMessage(m_objCurrentItem);
+
+            m_bwFindNumbers = new OutlookBackgroundWorker();
+            m_bwFindNumbers.WorkerSupportsCancellation = true;
+            m_bwFindNumbers.WorkerReportsProgress = true;
+            m_bwFindNumbers.DoWork += new System.ComponentModel.DoWorkEventHandler(bwFindNumbers_DoWork);
+            m_bwFindNumbers.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bwFindNumbers_RunWorkerCompleted);
+            m_bwFindNumbers.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(bwFindNumbers_ProgressChanged);
+
+            Microsoft.Office.Interop.Outlook.ItemEvents_10_Event itemEvents = m_objCurrentItem as Microsoft.Office.Interop.Outlook.ItemEvents_10_Event;
+            if (itemEvents != null)
+            {
+                itemEvents.Send += new Microsoft.Office.Interop.Outlook.ItemEvents_10_SendEventHandler(itemEvents_Send);
+                itemEvents.BeforeCheckNames += new Microsoft.Office.Interop.Outlook.ItemEvents_10_BeforeCheckNamesEventHandler(itemEvents_BeforeCheckNames);
+                itemEvents.PropertyChange += new Microsoft.Office.Interop.Outlook.ItemEvents_10_PropertyChangeEventHandler(itemEvents_PropertyChange);
+                itemEvents.Open += new Microsoft.Office.Interop.Outlook.ItemEvents_10_OpenEventHandler(itemEvents_Open);
+            }
+            Microsoft.Office.Interop.Outlook.InspectorEvents_10_Event inspectorEvents = m_oiOutlookInspector;
+            inspectorEvents.Close += new Microsoft.Office.Interop.Outlook.InspectorEvents_10_CloseEventHandler(OutlookWindow_Close);
+            inspectorEvents.PageChange += new Microsoft.Office.Interop.Outlook.InspectorEvents_10_PageChangeEventHandler(OutlookWindow_PageChange);
+            inspectorEvents.Activate += new Microsoft.Office.Interop.Outlook.InspectorEvents_10_ActivateEventHandler(OutlookWindow_Activate);
+        }
 
         #region Event-Things
 
@@ -70,11 +109,6 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                     // and unsent.
                     Cancel = true;
                 }
-            }
-            if (Cancel == false)
-            {
-                if (m_oMail != null)
-                    m_oMail.Send();
             }
         }
 
@@ -199,6 +233,31 @@ namespace BrareMex.Client.OutlookAddin.telriRio
         private void OutlookWindow_Activate()
         {
         }
+
+        /// <summary>
+        /// The window closes: its events are no longer followed, the wrapper detaches and tells
+        /// its owner through Close.
+        /// </summary>
+        private void OutlookWindow_Close()
+        {
+            Microsoft.Office.Interop.Outlook.ItemEvents_10_Event itemEvents = m_objCurrentItem as Microsoft.Office.Interop.Outlook.ItemEvents_10_Event;
+            if (itemEvents != null)
+            {
+                itemEvents.Send -= new Microsoft.Office.Interop.Outlook.ItemEvents_10_SendEventHandler(itemEvents_Send);
+                itemEvents.BeforeCheckNames -= new Microsoft.Office.Interop.Outlook.ItemEvents_10_BeforeCheckNamesEventHandler(itemEvents_BeforeCheckNames);
+                itemEvents.PropertyChange -= new Microsoft.Office.Interop.Outlook.ItemEvents_10_PropertyChangeEventHandler(itemEvents_PropertyChange);
+                itemEvents.Open -= new Microsoft.Office.Interop.Outlook.ItemEvents_10_OpenEventHandler(itemEvents_Open);
+            }
+            Microsoft.Office.Interop.Outlook.InspectorEvents_10_Event inspectorEvents = m_oiOutlookInspector;
+            inspectorEvents.Close -= new Microsoft.Office.Interop.Outlook.InspectorEvents_10_CloseEventHandler(OutlookWindow_Close);
+            inspectorEvents.PageChange -= new Microsoft.Office.Interop.Outlook.InspectorEvents_10_PageChangeEventHandler(OutlookWindow_PageChange);
+            inspectorEvents.Activate -= new Microsoft.Office.Interop.Outlook.InspectorEvents_10_ActivateEventHandler(OutlookWindow_Activate);
+            Detach();
+            if (Close != null)
+            {
+                Close(this, EventArgs.Empty);
+            }
+        }
        
 
         /// <summary>
@@ -291,7 +350,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                     // must not be used after this, including elsewhere.
                     if (contactItem != null)
                     {
-                        Marshal.ReleaseComObject(contactItem);
+                        if (Marshal.IsComObject(contactItem)) Marshal.ReleaseComObject(contactItem);
                         contactItem = null;
                     }
                 }
@@ -559,6 +618,26 @@ namespace BrareMex.Client.OutlookAddin.telriRio
             RaiseInvalidateControl("mnuSmsClient");
 
             m_bwFindNumbers.RunWorkerAsync(m_objCurrentItem);
+        }
+
+        /// <summary>
+        /// Runs once per window, when the item opens, a page is shown or the ribbon loads: starts
+        /// the number search. For mail the search starts only while automatic search is on;
+        /// contacts are always searched.
+        /// </summary>
+        internal void Attach()
+        {
+            if (m_bAttached)
+            {
+                return;
+            }
+            OMClientAddin_Globals.g_log.Log(Level.Debug, "OutlookInspector Attach()");
+            m_bAttached = true;
+
+            if (!m_bIsMail || !OMClientAddin_Globals.g_Settings.NoAutoFindEmailInspector)
+            {
+                FindNumbers();
+            }
         }
 
         /// <summary>
