@@ -23,7 +23,7 @@ namespace OfficeStandIn
             return bar;
         }
 
-        /// <summary>The control whose Tag or Caption (without '&amp;') is the key, in any bar or popup.</summary>
+        /// <summary>The control whose Tag or Caption (without '&amp;' and surrounding blanks) is the key, in any bar or popup.</summary>
         public CommandBarControl FindControl(string key)
         {
             foreach (OfficeCommandBar bar in this)
@@ -99,7 +99,7 @@ namespace OfficeStandIn
         {
             foreach (OfficeCommandBarControl c in this)
             {
-                if (key != null && (c.Tag == key || (c.Caption ?? "").Replace("&", "") == key)) return c;
+                if (key != null && (c.Tag == key || (c.Caption ?? "").Replace("&", "").Trim() == key)) return c;
                 OfficeCommandBarPopup popup = c as OfficeCommandBarPopup;
                 CommandBarControl inner = popup == null ? null : popup.OwnControls.Find(key);
                 if (inner != null) return inner;
