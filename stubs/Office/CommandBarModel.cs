@@ -111,7 +111,7 @@ namespace OfficeStandIn
         {
             foreach (OfficeCommandBarControl c in this)
             {
-                yield return string.Format("{0}{1} \"{2}\" tag={3} visible={4} enabled={5}", indent, c is OfficeCommandBarPopup ? "popup" : "button", c.Caption, c.Tag, c.Visible, c.Enabled);
+                yield return string.Format("{0}{1} \"{2}\" tag={3} visible={4} enabled={5}", indent, c is OfficeCommandBarPopup ? "popup" : "button", (c.Caption ?? "").Trim(), c.Tag, c.Visible, c.Enabled);
                 OfficeCommandBarPopup popup = c as OfficeCommandBarPopup;
                 if (popup != null)
                     foreach (string line in popup.OwnControls.Describe(indent + "  "))

@@ -1,0 +1,140 @@
+using System.IO;
+using System.Linq;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+using OfficeStandIn;
+using Xunit;
+
+public class JobTests : IClassFixture<AddIn>
+{
+    private const string Schema = "http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-";
+    private readonly AddIn m_addIn;
+
+    public JobTests(AddIn addIn) { m_addIn = addIn; }
+
+    private OutlookMailItem NewMail(string to)
+    {
+        return Ui.Run(() =>
+        {
+            OutlookMailItem mail = (OutlookMailItem)m_addIn.Outlook.CreateItem(OlItemType.olMailItem);
+            mail.Display(false);
+            mail.To = to;
+            mail.Subject = "Termin";
+            return mail;
+        });
+    }
+
+    private void FaxOptions(OutlookMailItem mail, params string[] settings)
+    {
+        Ui.WithDialog(() => m_addIn.Runner.Press(mail.Inspector, "Fax Options"), d =>
+        {
+            for (int i = 0; i < settings.Length; i += 2) Dialogs.Set(d, settings[i], settings[i + 1]);
+            Dialogs.Click(d, "OK");
+        });
+    }
+
+    [Fact]
+    public void FaxOptionsAreStoredOnTheMail()
+    {
+        OutlookMailItem mail = NewMail("Buero: 0711 123456");
+        FaxOptions(mail, "chkNoCover", "true", "optResFine", "true");
+
+        Assert.Equal(true, mail.UserProperties.Find("FCoverpageOff", true).Value);
+        Assert.Equal(true, mail.UserProperties.Find("FResolution", true).Value);
+        Assert.Null(mail.UserProperties.Find("FFaxPolling", true));
+        Assert.Equal("False", mail.PropertyAccessor.GetProperty(Schema + "FFaxPolling"));
+        Assert.Equal("Drafts", mail.Folder.Name);
+        // Check-names ran first: the number became a fax recipient.
+        Assert.Equal("FAX", mail.Recipients[1].AddressEntry.Type);
+    }
+
+    [Fact]
+    public void SendNowAfterSendLaterStoresTheWindowsTimeNotYearOne()
+    {
+        OutlookMailItem mail = NewMail("Buero: 0711 123456");
+        FaxOptions(mail, "optSendTimeLater", "true", "dtSendTimeLater", "09:30 24.12.2030");
+        Assert.Equal("09:30 24.12.2030", mail.UserProperties.Find("FSendTime", true).Value);
+        FaxOptions(mail, "optSendTimeNow", "true");
+        Assert.DoesNotContain("0001", (string)mail.UserProperties.Find("FSendTime", true).Value);
+    }
+
+    [Fact]
+    public void ContactMenusListItsNumbersAndAnEntryOpensANewFaxOrSms()
+    {
+        OutlookContactItem contact = Ui.Run(() =>
+        {
+            OutlookContactItem c = (OutlookContactItem)m_addIn.Outlook.CreateItem(OlItemType.olContactItem);
+            c.FullName = "Hans Muster";
+            c.BusinessFaxNumber = "0711 123456";
+            c.MobileTelephoneNumber = "0171 98765";
+            c.Save();
+            c.Display(false);
+            return c;
+        });
+
+        Assert.Contains(Ui.Wait(() => m_addIn.Runner.Press(contact.Inspector, "mnuFax"), l => l.Count > 2), l => l.Contains("Hans Muster - Business: 0711 123456"));
+        Ui.Run(() => m_addIn.Runner.Press(contact.Inspector, "Hans Muster - Business: 0711 123456"));
+        AddressEntry fax = ((MailItem)m_addIn.Outlook.ActiveInspector().CurrentItem).Recipients[1].AddressEntry;
+        Assert.Equal(new[] { "FAX", "0711 123456", "Hans Muster - Business" }, new[] { fax.Type, fax.Address, fax.Name });
+
+        Assert.Contains(Ui.Run(() => m_addIn.Runner.Press(contact.Inspector, "mnuSms")), l => l.Contains("Hans Muster - Mobile: 0171 98765"));
+        Ui.Run(() => m_addIn.Runner.Press(contact.Inspector, "Hans Muster - Mobile: 0171 98765"));
+        AddressEntry sms = ((MailItem)m_addIn.Outlook.ActiveInspector().CurrentItem).Recipients[1].AddressEntry;
+        Assert.Equal(new[] { "SMS", "0171 98765" }, new[] { sms.Type, sms.Address });
+    }
+
+    [Fact]
+    public void ReadMailPlaysTheVoiceMessageAndCallsMyPhone()
+    {
+        OutlookMailItem voice = Ui.Run(() => m_addIn.Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true));
+        Ui.Run(() => voice.Display(false));
+
+        Ui.Run(() => m_addIn.Runner.Press(voice.Inspector, "Play Message"));
+        Assert.NotEmpty(Ui.Wait(() => Directory.GetFiles(Profile.TempVox, "*VoiceMessage.wav"), f => f.Length > 0));
+
+        int calls = m_addIn.Calls().Length;
+        Ui.Run(() => m_addIn.Runner.Press(voice.Inspector, "To My Phone"));
+        string job = Ui.Wait(() => m_addIn.Calls(), f => f.Length > calls).OrderBy(f => f).Last();
+        string call = File.ReadAllText(job);
+        Assert.Contains("STRING VoiceAddress: \"8201\"", call);
+        Assert.Contains("STRING PhoneNumber: \"01701234567\"", call);
+        Assert.Equal(OutlookApplication.Wave(1), File.ReadAllBytes(job.Replace(".fmj", "_VoiceMessage.wav")));
+    }
+
+    [Fact]
+    public void CheckNamesRewritesNumbersAndSendAsksBeforeAnOverlongSms()
+    {
+        OutlookMailItem mail = NewMail("Hans Muster: 0171 98765; Buero: 0711 123456; anna@example.org");
+        Assert.True(Ui.Run(() => mail.CheckNames()));
+        Assert.Equal(new[] { "Hans Muster [SMS:017198765]", "Buero [FAX:0711123456]", "anna@example.org [SMTP:anna@example.org]" },
+            mail.Recipients.Cast<Recipient>().Select(r => r.Name + " [" + r.AddressEntry.Type + ":" + r.Address + "]"));
+
+        mail.Body = new string('x', 3 * 160 + 1);
+        Ui.WithDialog(() => mail.Send(), d => Dialogs.Click(d, "No"));
+        Assert.False(mail.Sent);
+        mail.Body = "Bis morgen";
+        Ui.Run(() => mail.Send());
+        Assert.Equal("Sent Items", mail.Folder.Name);
+    }
+
+    [Fact]
+    public void MainWindowToolbarOpensTheSettingsAndActsOnTheSelectedVoiceMessage()
+    {
+        OutlookExplorer explorer = (OutlookExplorer)m_addIn.Outlook.ActiveExplorer();
+        CommandBar bar = explorer.CommandBars["BrareMex Client"];
+        CommandBarPopup voice = (CommandBarPopup)bar.Controls[2];
+        Ui.Run(() => explorer.Select(m_addIn.Outlook.ReceiveMail("Bob", "bob@example.org", "Hallo", "Text", false)));
+        Assert.False(voice.Enabled);
+        Ui.Run(() => explorer.Select(m_addIn.Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true)));
+        Assert.True(voice.Enabled);
+
+        int calls = m_addIn.Calls().Length;
+        Ui.Run(() => m_addIn.Runner.Press(explorer, "To my Phone"));
+        Assert.Equal(calls + 1, Ui.Wait(() => m_addIn.Calls().Length, n => n > calls));
+
+        string dialog = null;
+        Ui.WithDialog(() => ((OfficeCommandBarButton)((CommandBarPopup)bar.Controls[1]).Controls[1]).Press(),
+            d => { dialog = d.GetType().Name; Dialogs.Click(d, "Cancel"); });
+        Assert.Equal("frmAddinSettings", dialog);
+    }
+}
