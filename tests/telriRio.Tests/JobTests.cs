@@ -99,6 +99,8 @@ public class JobTests : IClassFixture<AddIn>
         Assert.Contains("STRING VoiceAddress: \"8201\"", call);
         Assert.Contains("STRING PhoneNumber: \"01701234567\"", call);
         Assert.Equal(OutlookApplication.Wave(1), File.ReadAllBytes(job.Replace(".fmj", "_VoiceMessage.wav")));
+        // The server's reply marks the message read.
+        Assert.False(Ui.Wait(() => voice.UnRead, u => !u));
     }
 
     [Fact]
@@ -109,7 +111,8 @@ public class JobTests : IClassFixture<AddIn>
         Assert.Equal(new[] { "Hans Muster [SMS:017198765]", "Buero [FAX:0711123456]", "anna@example.org [SMTP:anna@example.org]" },
             mail.Recipients.Cast<Recipient>().Select(r => r.Name + " [" + r.AddressEntry.Type + ":" + r.Address + "]"));
 
-        mail.Body = new string('x', 3 * 160 + 1);
+        // Subject, line break and body fill four whole parts; the user may send three.
+        mail.Body = new string('x', 4 * 160 - "Termin".Length - 2);
         Ui.WithDialog(() => mail.Send(), d => Dialogs.Click(d, "No"));
         Assert.False(mail.Sent);
         mail.Body = "Bis morgen";

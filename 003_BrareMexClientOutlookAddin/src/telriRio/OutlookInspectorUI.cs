@@ -927,7 +927,8 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                                     }
                                     else
                                     {
-                                        break;
+                                        // more whole parts than allowed
+                                        return false;
                                     }
                                 }
                             }
