@@ -534,10 +534,9 @@ namespace BrareMex.Client.OutlookAddin
         {
             get
             {
-                // The direct cast only succeeds if the cached object is already an MsoBarPosition,
-                // meaning it was set in this session. The default string or a value read from the
-                // registry throws InvalidCastException.
-                return (Microsoft.Office.Core.MsoBarPosition) this["InspectorTbPosition", "msoBarTop"];
+                // The cached value is an MsoBarPosition set in this session, or the enum name
+                // (Save writes ToString) or a number read from the registry.
+                return (Microsoft.Office.Core.MsoBarPosition) Enum.Parse(typeof(Microsoft.Office.Core.MsoBarPosition), this["InspectorTbPosition", "msoBarTop"].ToString());
             }
             set
             {
@@ -1252,6 +1251,30 @@ namespace BrareMex.Client.OutlookAddin
             }
         }
 
+        internal string VoxEnableCalendarReporting
+        {
+            get
+            {
+                return Convert.ToString(this["VoxEnableCalendarReporting", ""]);
+            }
+            set
+            {
+                this["VoxEnableCalendarReporting"] = value;
+            }
+        }
+
+        internal string VoxMwiMode
+        {
+            get
+            {
+                return Convert.ToString(this["VoxMwiMode", ""]);
+            }
+            set
+            {
+                this["VoxMwiMode"] = value;
+            }
+        }
+
         internal string AddrExtFaxPrefix
         {
             get
@@ -1910,16 +1933,11 @@ namespace BrareMex.Client.OutlookAddin
                 if (key == null)
                     key = Registry.LocalMachine.OpenSubKey(sHklmKeyClientOutlAddin);
 
-                if (key == null)
-                {
-                    // Returning here skips m_bLoaded = true but still runs the m_bLoading reset
-                    // below. Every later property access therefore calls Load again as long as
-                    // neither key exists.
-                    return;
-                }
+                // Without either key (a fresh profile) the lists below take their defaults and the
+                // load completes.
 
 
-                o = key.GetValue("FindNumberInContactColumns");
+                o = (key == null) ? null : key.GetValue("FindNumberInContactColumns");
                 if (o == null)
                 {
                     FindNumberInContactColumns = FindNumberInContactDefaultColumns;
@@ -1938,7 +1956,7 @@ namespace BrareMex.Client.OutlookAddin
                     FindNumberInContactColumns = sc;
                 }
 
-                o = key.GetValue("FindNumberInAddrBookColumns");
+                o = (key == null) ? null : key.GetValue("FindNumberInAddrBookColumns");
                 if (o == null)
                 {
                     FindNumberInAddrBookColumns = FindNumberInAddrBookDefaultColumns;
@@ -1954,7 +1972,7 @@ namespace BrareMex.Client.OutlookAddin
                     FindNumberInAddrBookColumns = sc;
                 }
 
-                o = key.GetValue("FindEmailInAddrBookColumns");
+                o = (key == null) ? null : key.GetValue("FindEmailInAddrBookColumns");
                 if (o == null)
                 {
                     FindEmailInAddrBookColumns = FindEmailInAddrBookDefaultColumns;
@@ -1970,7 +1988,7 @@ namespace BrareMex.Client.OutlookAddin
                     FindEmailInAddrBookColumns = sc;
                 }
 
-                o = key.GetValue("FindEmailInContactColumns");
+                o = (key == null) ? null : key.GetValue("FindEmailInContactColumns");
                 if (o == null)
                 {
                     FindEmailInContactColumns = FindEmailInContactDefaultColumns;
@@ -1985,7 +2003,7 @@ namespace BrareMex.Client.OutlookAddin
                     }
                     FindEmailInContactColumns = sc;
                 }
-                o = key.GetValue("FindNumberContactFolders");
+                o = (key == null) ? null : key.GetValue("FindNumberContactFolders");
                 if (o == null)
                 {
                     // No stored folder list means an empty collection, which is cached, so the
@@ -2003,7 +2021,7 @@ namespace BrareMex.Client.OutlookAddin
                     FindNumberContactFolders = sc;
                 }
 
-                o = key.GetValue("FindEmailContactFolders");
+                o = (key == null) ? null : key.GetValue("FindEmailContactFolders");
                 if (o == null)
                 {
                     FindEmailContactFolders = new System.Collections.Specialized.StringCollection();
@@ -2340,7 +2358,7 @@ namespace BrareMex.Client.OutlookAddin
                 // The 64-bit machine path is set on this field and kept for later reads and saves.
                 if (Settings.Is64Bit)
                 {
-                    sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\Priroza\\AddrExt";
+                    sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\AddrExt";
                 }
                 if (addrExtKey == null)
                 {
@@ -2400,7 +2418,7 @@ namespace BrareMex.Client.OutlookAddin
                 RegistryKey faxKey = Registry.CurrentUser.OpenSubKey(sHkcuFaxclient);
                 if (Settings.Is64Bit)
                 {
-                    sHklmFaxclient = "SOFTWARE\\Wow6432Node\\Priroza\\Priroza\\FaxClient";
+                    sHklmFaxclient = "SOFTWARE\\Wow6432Node\\Priroza\\FaxClient";
                 }
                 if (faxKey == null)
                 {
@@ -2526,7 +2544,7 @@ namespace BrareMex.Client.OutlookAddin
                 {
                     if (Settings.Is64Bit)
                     {
-                        sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\Priroza\\AddrExt";
+                        sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\AddrExt";
                     }
                     key = Registry.LocalMachine.OpenSubKey(sHklmAddrExt, true);
                 }
