@@ -18,6 +18,31 @@ namespace BrareMex.Client.OutlookAddin.welleno
         private List<OutlookExplorerUI> m_lstOutlExplorers;
         private static Microsoft.Office.Interop.Outlook.InspectorsEvents_NewInspectorEventHandler 
                 s_evNewInspector; // EventInspectors
+        /// <summary>
+        /// Holds each item window's wrapper, and so its event handlers, while the window is open.
+        /// </summary>
+        private static List<OutlookInspectorUI> s_lstOutlInspectors = new List<OutlookInspectorUI>();
+
+        /// <summary>
+        /// Starts the global parts, then wraps every main and item window Outlook opens from now
+        /// on and the main window that is already open.
+        /// </summary>
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            OMClientAddin_Globals.InitGlobalStuff(this.Application);
+            this.m_lstOutlExplorers = new List<OutlookExplorerUI>();
+
+            this.m_oeOutlookExplorers = this.Application.Explorers;
+            this.m_oeOutlookExplorers.NewExplorer += new Microsoft.Office.Interop.Outlook.ExplorersEvents_NewExplorerEventHandler(HandleExplorerWrapperAdded);
+            this.m_oiOutlookInspectors = this.Application.Inspectors;
+            s_evNewInspector = new Microsoft.Office.Interop.Outlook.InspectorsEvents_NewInspectorEventHandler(newInspector_Fired);
+            this.m_oiOutlookInspectors.NewInspector += s_evNewInspector;
+
+            foreach (Microsoft.Office.Interop.Outlook.Explorer pE in this.m_oeOutlookExplorers)
+            {
+                HandleExplorerWrapperAdded(pE);
+            }
+        }
 
         private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
         {
@@ -55,8 +80,10 @@ namespace BrareMex.Client.OutlookAddin.welleno
 
         static void newInspector_Fired(Microsoft.Office.Interop.Outlook.Inspector Inspector)
         {
-            // The wrapper is not stored anywhere here.
+            // The wrapper is kept in the list until its window closes.
             OutlookInspectorUI pUI1 = new OutlookInspectorUI(Inspector, false);
+            s_lstOutlInspectors.Add(pUI1);
+            ((Microsoft.Office.Interop.Outlook.InspectorEvents_10_Event)Inspector).Close += delegate { s_lstOutlInspectors.Remove(pUI1); };
         }
 
         # endregion

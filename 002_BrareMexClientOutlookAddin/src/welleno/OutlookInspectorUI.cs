@@ -32,6 +32,9 @@ namespace BrareMex.Client.OutlookAddin.welleno
         private Microsoft.Office.Core.CommandBarButton m_popbtnPlayVoiceMsg = null;
         private Microsoft.Office.Core.CommandBarButton m_popbtnFaxOptions = null;
         private Microsoft.Office.Core.CommandBarButton m_poptoolsbtnFaxOptions = null;
+        private Microsoft.Office.Core.CommandBarPopup m_popFax = null;
+        private Microsoft.Office.Core.CommandBarPopup m_popSms = null;
+        private OutlookBackgroundWorker m_bwFindNumbers = null;
         /// <summary>
         /// This guard is set while BeforeCheckNames rewrites the recipients.
         /// </summary>
@@ -44,7 +47,189 @@ namespace BrareMex.Client.OutlookAddin.welleno
         /// This is the send time written to an existing FSendTime property when the user turns
         /// "send later" off.
         /// </summary>
-        private DateTime dtDefaultOutlookTime;
+        private DateTime dtDefaultOutlookTime = DateTime.Now;
+
+        /// <summary>
+        /// Wraps the item window and its item. The toolbar is built at once when arg_bAttach is
+        /// set, otherwise when the window is activated; closing the window releases the item.
+        /// </summary>
+        internal OutlookInspectorUI(Outlook.Inspector arg_oiInspector, bool arg_bAttach)
+        {
+            m_oiOutlookInspector = arg_oiInspector;
+            m_objOutlookItem = arg_oiInspector.CurrentItem;
+            m_oMail = m_objOutlookItem as Outlook.MailItem;
+            m_bIsMail = (m_oMail != null);
+            if (m_bIsMail)
+            {
+                // A mail that was neither sent nor received is being written.
+                m_bIsNewMail = !m_oMail.Sent;
+            }
+
+            Outlook.InspectorEvents_10_Event evInspector = (Outlook.InspectorEvents_10_Event)m_oiOutlookInspector;
+            evInspector.Activate += new Outlook.InspectorEvents_10_ActivateEventHandler(ReattachInspector);
+            evInspector.Close += new Outlook.InspectorEvents_10_CloseEventHandler(ReleaseInspectorItem);
+
+            if (arg_bAttach)
+            {
+                Attach();
+            }
+        }
+
+        /// <summary>
+        /// Builds the "BrareMex Client" toolbar at its saved place, follows the mail's send and
+        /// check-names events and starts the number search, which enables the voice menu for
+        /// voice messages and fills the Fax and SMS menus. Does nothing while attached.
+        /// </summary>
+        internal void Attach()
+        {
+            if (m_bAttached)
+            {
+                return;
+            }
+            OMClientAddin_Globals.g_log.Log(Level.Verbose, "OutlookInspector Attach()");
+
+            m_tbToolBar = m_oiOutlookInspector.CommandBars.Add(DEFAULT_COMMANDBAR_NAME, Microsoft.Office.Core.MsoBarPosition.msoBarTop, false, true);
+            if (OMClientAddin_Globals.g_Settings.InspectorTbPositionWasSaved)
+            {
+                m_tbToolBar.Position = OMClientAddin_Globals.g_Settings.InspectorTbPosition;
+                m_tbToolBar.RowIndex = OMClientAddin_Globals.g_Settings.InspectorTbRowIndex;
+                m_tbToolBar.Left = OMClientAddin_Globals.g_Settings.InspectorTbLeft;
+                m_tbToolBar.Top = OMClientAddin_Globals.g_Settings.InspectorTbTop;
+            }
+            m_tbToolBar.Visible = true;
+
+            // The fax options are offered only on a mail that is being written.
+            m_poptools = (Microsoft.Office.Core.CommandBarPopup)m_tbToolBar.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlPopup, missing, missing, missing, true);
+            m_poptools.Caption = OMClientAddin_Globals.g_Settings.OutlookCaption;
+            m_poptools.Visible = m_bIsNewMail && OMClientAddin_Globals.g_Settings.FaxOptionsVisible;
+            m_poptoolsbtnFaxOptions = (Microsoft.Office.Core.CommandBarButton)m_poptools.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_poptoolsbtnFaxOptions.Caption = OMClientAddin_Resources.ResourceManager.GetString("FaxOptions");
+            m_poptoolsbtnFaxOptions.Click += new Microsoft.Office.Core._CommandBarButtonEvents_ClickEventHandler(popbtnFaxOptions_Click);
+            m_popbtnFaxOptions = (Microsoft.Office.Core.CommandBarButton)m_tbToolBar.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_popbtnFaxOptions.Caption = OMClientAddin_Resources.ResourceManager.GetString("FaxOptions");
+            m_popbtnFaxOptions.Visible = m_poptools.Visible;
+            m_popbtnFaxOptions.Click += new Microsoft.Office.Core._CommandBarButtonEvents_ClickEventHandler(popbtnFaxOptions_Click);
+
+            m_popVoice = (Microsoft.Office.Core.CommandBarPopup)m_tbToolBar.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlPopup, missing, missing, missing, true);
+            m_popVoice.Caption = OMClientAddin_Resources.ResourceManager.GetString("Use voice");
+            m_popVoice.Visible = (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxNumber) && OMClientAddin_Globals.g_Settings.VoiceVisible);
+            m_popbtnToMyPhone = (Microsoft.Office.Core.CommandBarButton)m_popVoice.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_popbtnToMyPhone.Caption = OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone");
+            m_popbtnToMyPhone.Click += new Microsoft.Office.Core._CommandBarButtonEvents_ClickEventHandler(popbtnToMyPhone_Click);
+            m_popbtnPlayVoiceMsg = (Microsoft.Office.Core.CommandBarButton)m_popVoice.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlButton, missing, missing, missing, true);
+            m_popbtnPlayVoiceMsg.Caption = OMClientAddin_Resources.ResourceManager.GetString("Play");
+            m_popbtnPlayVoiceMsg.Click += new Microsoft.Office.Core._CommandBarButtonEvents_ClickEventHandler(popbtnPlayVoiceMsg_Click);
+
+            // The number menus show once the search has found a number for them.
+            m_popFax = (Microsoft.Office.Core.CommandBarPopup)m_tbToolBar.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlPopup, missing, missing, missing, true);
+            m_popFax.Caption = OMClientAddin_Resources.ResourceManager.GetString("Fax");
+            m_popFax.Visible = false;
+            m_popSms = (Microsoft.Office.Core.CommandBarPopup)m_tbToolBar.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlPopup, missing, missing, missing, true);
+            m_popSms.Caption = OMClientAddin_Resources.ResourceManager.GetString("Sms");
+            m_popSms.Visible = false;
+
+            if (m_bIsMail)
+            {
+                Outlook.ItemEvents_10_Event evItem = (Outlook.ItemEvents_10_Event)m_oMail;
+                evItem.Send += new Outlook.ItemEvents_10_SendEventHandler(itemEvents_Send);
+                evItem.BeforeCheckNames += new Outlook.ItemEvents_10_BeforeCheckNamesEventHandler(itemEvents_BeforeCheckNames);
+            }
+            m_bAttached = true;
+
+            m_bwFindNumbers = new OutlookBackgroundWorker();
+            m_bwFindNumbers.WorkerSupportsCancellation = true;
+            m_bwFindNumbers.WorkerReportsProgress = true;
+            m_bwFindNumbers.DoWork += new System.ComponentModel.DoWorkEventHandler(bwFindNumbers_DoWork);
+            m_bwFindNumbers.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(bwFindNumbers_ProgressChanged);
+            m_bwFindNumbers.RunWorkerAsync(m_objOutlookItem);
+        }
+
+        /// <summary>
+        /// Stops the number search and the mail's events, saves the toolbar's place and deletes
+        /// the toolbar. Does nothing unless attached.
+        /// </summary>
+        internal void Detach()
+        {
+            if (!m_bAttached)
+            {
+                return;
+            }
+            OMClientAddin_Globals.g_log.Log(Level.Verbose, "OutlookInspector Detach()");
+            m_bAttached = false;
+            m_bwFindNumbers.CancelAsync();
+
+            if (m_bIsMail)
+            {
+                Outlook.ItemEvents_10_Event evItem = (Outlook.ItemEvents_10_Event)m_oMail;
+                evItem.Send -= new Outlook.ItemEvents_10_SendEventHandler(itemEvents_Send);
+                evItem.BeforeCheckNames -= new Outlook.ItemEvents_10_BeforeCheckNamesEventHandler(itemEvents_BeforeCheckNames);
+            }
+
+            SaveSettings();
+            m_tbToolBar.Delete();
+            m_tbToolBar = null;
+        }
+
+        private void bwFindNumbers_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            e.Result = InspectThis(e.Argument, (OutlookBackgroundWorker)sender, e);
+        }
+
+        /// <summary>
+        /// A contact the search found adds its mobile, pager and radio numbers to the SMS menu and
+        /// its fax numbers to the Fax menu. Numbers found in the text have no menu here.
+        /// </summary>
+        private void bwFindNumbers_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+        {
+            Outlook.ContactItem Contact = e.UserState as Outlook.ContactItem;
+            if (Contact == null || !m_bAttached)
+            {
+                return;
+            }
+            AddNumberButton(m_popSms, "SMS", Contact.FullName, "Mobile", Contact.MobileTelephoneNumber);
+            AddNumberButton(m_popSms, "SMS", Contact.FullName, "Pager", Contact.PagerNumber);
+            AddNumberButton(m_popSms, "SMS", Contact.FullName, "Radio", Contact.RadioTelephoneNumber);
+            AddNumberButton(m_popFax, "FAX", Contact.FullName, "Business", Contact.BusinessFaxNumber);
+            AddNumberButton(m_popFax, "FAX", Contact.FullName, "Home", Contact.HomeFaxNumber);
+            AddNumberButton(m_popFax, "FAX", Contact.FullName, "Other", Contact.OtherFaxNumber);
+        }
+
+        /// <summary>
+        /// Adds "Name - kind: number" to the menu unless the number is empty or already listed
+        /// (the search can report a contact more than once). The button keeps the recipient of
+        /// the new message in its Parameter.
+        /// </summary>
+        private void AddNumberButton(Microsoft.Office.Core.CommandBarPopup arg_pop, string arg_sType, string arg_sName, string arg_sKind, string arg_sNumber)
+        {
+            if (string.IsNullOrEmpty(arg_sNumber))
+            {
+                return;
+            }
+            string sCaption = arg_sName + " - " + OMClientAddin_Resources.ResourceManager.GetString(arg_sKind) + ": " + arg_sNumber;
+            foreach (Microsoft.Office.Core.CommandBarControl ctl in arg_pop.Controls)
+            {
+                if (ctl.Caption == sCaption)
+                {
+                    return;
+                }
+            }
+            Microsoft.Office.Core.CommandBarButton btn = (Microsoft.Office.Core.CommandBarButton)arg_pop.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlButton, missing, missing, missing, true);
+            btn.Caption = sCaption;
+            btn.Parameter = String.Format("{0} [{1}:{2}]", arg_sName, arg_sType, arg_sNumber);
+            btn.Click += new Microsoft.Office.Core._CommandBarButtonEvents_ClickEventHandler(popbtnNumber_Click);
+            arg_pop.Visible = true;
+        }
+
+        /// <summary>
+        /// Opens a new message to the fax or SMS number of the pressed menu entry.
+        /// </summary>
+        private void popbtnNumber_Click(Microsoft.Office.Core.CommandBarButton Ctrl, ref bool CancelDefault)
+        {
+            Outlook.MailItem oMail = (Outlook.MailItem)OMClientAddin_Globals.g_MapiSession.Application.CreateItem(Outlook.OlItemType.olMailItem);
+            oMail.To = Ctrl.Parameter;
+            oMail.Recipients.ResolveAll();
+            oMail.Display(false);
+        }
 
         internal Outlook.Inspector Inspector
         {
@@ -687,6 +872,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
             // The result is stored for popbtnFaxOptions_Click, which reruns this method only while
             // no fax or SMS recipient has been detected.
             m_bIsFaxMessage = bFaxSetted;
+            this.m_bCheckingNamesAllready = false;
         }
 
         /// <param name="sAddrExtPrefix">
@@ -1219,7 +1405,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
                     Detach();
                     if (m_objOutlookItem != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(m_objOutlookItem);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(m_objOutlookItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(m_objOutlookItem);
                         m_objOutlookItem = null;
                     }
 
