@@ -136,10 +136,13 @@ public class ToolbarTests
         OutlookMailItem mail = NewMail("0171 98765");
         mail.CheckNames();
         // The server allows 3 parts of 160 characters.
-        mail.Body = new string('x', 3 * 160 + 1);
-        AddIn.Answer(dialog => Dialogs.Click(dialog, "No"));
-        mail.Send();
-        Assert.False(mail.Sent);
+        foreach (int length in new[] { 3 * 160 + 1, 4 * 160 })
+        {
+            mail.Body = new string('x', length);
+            AddIn.Answer(dialog => Dialogs.Click(dialog, "No"));
+            mail.Send();
+            Assert.False(mail.Sent);
+        }
         mail.Body = new string('x', 3 * 160);
         mail.Send();
         Assert.True(mail.Sent);

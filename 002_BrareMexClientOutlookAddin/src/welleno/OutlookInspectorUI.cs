@@ -442,7 +442,8 @@ namespace BrareMex.Client.OutlookAddin.welleno
                                     if (lngParts >= OMClientAddin_Globals.g_Settings.SmsMaxParts
                                         && lngRest > 0)
                                         return false;
-                                    break;
+                                    // more than n-sms without partial bytes
+                                    return false;
                                 }
                             }
                         }
