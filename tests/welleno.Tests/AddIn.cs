@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BrareMex.Client.OutlookAddin.welleno;
@@ -14,19 +16,20 @@ public class WellenoCollection : ICollectionFixture<AddIn> { }
 
 /// <summary>The welleno add-in, started once for all tests (its globals are static) in a profile
 /// without add-in settings of the user, against the server stand-in on a copy of its data, with
-/// Outlook's main window already open. Disposing it quits Outlook and checks the shut-down.</summary>
+/// Outlook's main window already open. Outlook and the add-in live on one UI thread with its
+/// message loop, as in Outlook; Ui runs the user's actions there. Disposing it quits Outlook and
+/// checks the shut-down.</summary>
 public sealed class AddIn : IDisposable
 {
     internal const string UserAddinKey = @"HKEY_CURRENT_USER\Software\Priroza\fomclient\outlook\addin";
     internal readonly OutlookApplication Outlook = new OutlookApplication();
-    internal readonly AddInRunner Runner;
+    internal AddInRunner Runner;
     internal readonly string Data = Path.Combine(Profile.Dir, "fmsdata");
     private readonly Process m_server;
+    private Control m_ui;
 
     public AddIn()
     {
-        // The add-in's forms must not take over the test threads' synchronization context.
-        WindowsFormsSynchronizationContext.AutoInstall = false;
         string from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fmsdata");
         foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
         {
@@ -51,8 +54,33 @@ public sealed class AddIn : IDisposable
             key.SetValue("InspectorTbPositionWasSaved", "1");
             key.SetValue("InspectorTbPosition", "msoBarLeft");
         }
-        Outlook.OpenExplorer(null);
-        Runner = AddInRunner.Start(Outlook, typeof(OMFlexAddin).Assembly);
+
+        Thread ui = new Thread(() =>
+        {
+            Control control = new Control();
+            control.CreateControl();
+            m_ui = control;
+            Application.Run();
+        }) { IsBackground = true };
+        ui.SetApartmentState(ApartmentState.STA);
+        ui.Start();
+        Until(() => m_ui != null);
+        Ui(() =>
+        {
+            Outlook.OpenExplorer(null);
+            Runner = AddInRunner.Start(Outlook, typeof(OMFlexAddin).Assembly);
+        });
+    }
+
+    /// <summary>Runs the action on the UI thread and waits for it.</summary>
+    internal void Ui(Action act)
+    {
+        m_ui.Invoke(act);
+    }
+
+    internal T Ui<T>(Func<T> act)
+    {
+        return (T)m_ui.Invoke(act);
     }
 
     internal string[] Spool()
@@ -61,18 +89,23 @@ public sealed class AddIn : IDisposable
         return Directory.Exists(spool) ? Directory.GetFiles(spool, "*.fmj") : new string[0];
     }
 
-    /// <summary>Waits (handling the window messages of this thread) until the condition holds.</summary>
+    /// <summary>Waits until the voice workers have reported back, as a user waits for the call or
+    /// the player: a press while one of them runs is refused.</summary>
+    internal void VoxDone()
+    {
+        object vox = typeof(OMFlexAddin).Assembly.GetType("BrareMex.Client.OutlookAddin.OMClientAddin_Globals").GetField("g_vox", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Until(() => Ui(() => new[] { "m_bwPlayVox", "m_bwToMyPhoneVox" }.All(f => !((BackgroundWorker)vox.GetType().GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(vox)).IsBusy)));
+    }
+
+    /// <summary>Waits until the condition holds, while the UI thread goes on with its messages.</summary>
     internal static void Until(Func<bool> condition)
     {
         for (int i = 0; i < 200 && !condition(); i++)
-        {
-            Application.DoEvents();
             Thread.Sleep(50);
-        }
         Assert.True(condition());
     }
 
-    /// <summary>The user's hand in the next modal dialog the add-in shows on this thread.</summary>
+    /// <summary>The user's hand in the next modal dialog the add-in shows (called on the UI thread).</summary>
     internal static void Answer(Action<Form> act)
     {
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -88,7 +121,8 @@ public sealed class AddIn : IDisposable
 
     public void Dispose()
     {
-        Runner.Shutdown();
+        Ui(() => Runner.Shutdown());
+        Ui(() => Application.ExitThread());
         m_server.Kill();
         Assert.EndsWith("---End !!!---", Profile.Log().Trim());
     }
