@@ -113,9 +113,9 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
 			Assembly currentAssembly = this.GetType().Assembly;
 			string dllPath = currentAssembly.Location;
-			// This is the folder part of the assembly path, up to the last backslash. For example,
+			// This is the folder part of the assembly path, up to the last separator. For example,
 			// C:\App\x.dll gives C:\App. The .vsto manifest is expected next to the assembly.
-			string dllDir = dllPath.Substring(0, dllPath.LastIndexOf("\\"));
+			string dllDir = dllPath.Substring(0, dllPath.LastIndexOf(Path.DirectorySeparatorChar));
 
 			string manifestPath = dllDir + "\\solbeTix.vsto";
 			string friendlyName = "solbeTix";
@@ -267,7 +267,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 			string friendlyName = "solbeTix";
 			Assembly currentAssembly = this.GetType().Assembly;
 			string dllPath = currentAssembly.Location;
-			string dllDir = dllPath.Substring(0, dllPath.LastIndexOf("\\"));
+			string dllDir = dllPath.Substring(0, dllPath.LastIndexOf(Path.DirectorySeparatorChar));
 			string manifestPath = dllDir + "\\solbeTix.vsto";
 
 			Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): ManifestPath = " + manifestPath);
@@ -540,7 +540,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 						RegistryKey rkHky = null;
 
 						rkHky = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
-						RegistryKey rkWorking = rkHky.CreateSubKey(@"Software\Microsoft\VSTO\Security\Inclusion");
+						RegistryKey rkWorking = rkHky.CreateSubKey(@"Microsoft\VSTO\Security\Inclusion");
 						RegistryKey manifestKey = rkWorking.CreateSubKey(Guid.NewGuid().ToString());
 						manifestKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
 						manifestKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
