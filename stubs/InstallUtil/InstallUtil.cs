@@ -14,7 +14,8 @@ using System.Reflection;
 //   without the leading / or -; Mono's InstallContext turns the values 1 and yes into "true").
 //   Messages logged through the Context are printed unless /LogToConsole=false.
 //   Install runs Install on each installer, then Commit on each; when an Install throws, Rollback
-//   runs on each installer that was started and the exit code is 1. /u runs Uninstall on each.
+//   runs on each installer that was started (an error there is shown and the rollback goes on)
+//   and the exit code is 1. /u runs Uninstall on each.
 public static class InstallUtil
 {
     public static int Main(string[] args)
@@ -68,7 +69,15 @@ public static class InstallUtil
             foreach (Installer installer in started)
             {
                 Console.WriteLine("Rollback " + installer.GetType().FullName);
-                installer.Rollback(new Hashtable());
+                try
+                {
+                    installer.Rollback(new Hashtable());
+                }
+                catch (Exception rollbackEx)
+                {
+                    // as installutil does: the error is shown and the rollback goes on
+                    Console.WriteLine(rollbackEx.GetType().Name + " in Rollback: " + rollbackEx.Message);
+                }
             }
             return 1;
         }
