@@ -97,7 +97,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
          string asspath = ass.Location;
          // Cuts the file name off, e.g. C:\App\x.dll becomes C:\App, which the URL conditions
          // below build on.
-         asspath = asspath.Substring(0, asspath.LastIndexOf("\\"));
+         asspath = asspath.Substring(0, asspath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
          PolicyLevel pLevel = null;
          IEnumerator ie = SecurityManager.PolicyHierarchy();
@@ -194,7 +194,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
          Assembly assm = this.GetType().Assembly;
          string assemblyPath = assm.Location;
          string assemblyManifestPath = assemblyPath + ".manifest";
-         string assemblyDirectory = assemblyPath.Substring(0, assemblyPath.LastIndexOf("\\"));
+         string assemblyDirectory = assemblyPath.Substring(0, assemblyPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
          // Addin Constants
          string CLSID = "{8C2660C9-30A5-4FAA-BE25-BE3AC395370D}";
@@ -302,7 +302,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
          Assembly ownAssembly = this.GetType().Assembly;
          string assemblyPath = ownAssembly.Location;
          string assemblyManifestPath = assemblyPath + ".manifest";
-         string assemblyDirectory = assemblyPath.Substring(0, assemblyPath.LastIndexOf("\\"));
+         string assemblyDirectory = assemblyPath.Substring(0, assemblyPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
          string AddinName = ownAssembly.GetName().Name;
 
          try

@@ -82,7 +82,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
         {
             Assembly assembly = GetType().Assembly;
             string location = assembly.Location;
-            string directory = location.Substring(0, location.LastIndexOf("\\"));
+            string directory = location.Substring(0, location.LastIndexOf(Path.DirectorySeparatorChar));
             string manifestPath = directory + "\\telriRio.vsto";
 
             string registryKeyName =
@@ -204,7 +204,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
 
             Assembly assembly = GetType().Assembly;
             string location = assembly.Location;
-            string directory = location.Substring(0, location.LastIndexOf("\\"));
+            string directory = location.Substring(0, location.LastIndexOf(Path.DirectorySeparatorChar));
             string manifestPath = directory + @"\telriRio.vsto";
 
             // Remove this installation from the inclusion list.
