@@ -1,12 +1,3 @@
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.InteropServices;
-using System.Text;
-using System.Threading;
-using foam_cswrapper;
-
 // Stand-in for the fax / SMS / voice server (fmsrv), which drives telephone lines and cannot be
 // had here. One process on one loopback port plays every component the add-ins talk to over
 // FOAM: control (RegListReq), configuration (cfg Get), info (rpcinfo) and voice (MSXVoiceClient).
@@ -28,6 +19,15 @@ using foam_cswrapper;
 //   spool/                          PlaySingleMessage: <job>.fmj (the request without the
 //                                   message) and <job>_<FileName> (the message); no call is made
 //   snfs/                           the SNFS export, SNFS_ROOT for the SNFS stand-in
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using foam_cswrapper;
+
 class FoamServer
 {
     [DllImport("foam64")]

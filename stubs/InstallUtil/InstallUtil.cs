@@ -1,10 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Configuration.Install;
-using System.Reflection;
-
 // Stand-in for the .NET Framework's installutil.exe, the part of a setup that runs an assembly's
 // [RunInstaller(true)] installers. Mono's installutil cannot run them: it gives an installer no
 // InstallContext (Context stays null), refuses /name=value options and runs Install for /u too.
@@ -16,6 +9,13 @@ using System.Reflection;
 //   Install runs Install on each installer, then Commit on each; when an Install throws, Rollback
 //   runs on each installer that was started (an error there is shown and the rollback goes on)
 //   and the exit code is 1. /u runs Uninstall on each.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.Reflection;
+
 public static class InstallUtil
 {
     public static int Main(string[] args)
