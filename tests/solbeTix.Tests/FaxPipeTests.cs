@@ -5,50 +5,19 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using BrareMex.Client.OutlookAddin.solbeTix;
 using Microsoft.Win32.SafeHandles;
 using OfficeStandIn;
 using Xunit;
 
-/// <summary>solbeTix started once in a stand-in Outlook; a short folder for the fax client's files
-/// (a request holds at most 128 UTF-16 characters).</summary>
-public sealed class FaxPipeFixture : IDisposable
+/// <summary>solbeTix started once in a stand-in Outlook; the fax client's files in the profile's
+/// short folder (a request holds at most 128 UTF-16 characters).</summary>
+public sealed class FaxPipeFixture : AddIn
 {
-    internal readonly OutlookApplication Outlook = new OutlookApplication();
-    internal readonly string Files = Path.Combine(Path.GetTempPath(), "fx" + Guid.NewGuid().ToString("N").Substring(0, 6));
-    private readonly AddInRunner m_runner;
-
-    public FaxPipeFixture()
+    public FaxPipeFixture() : base(typeof(OMClientAddin).Assembly)
     {
-        Profile.Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
-        // Mono's pipes are sockets in the temporary folder, and every process that starts an add-in
-        // opens this pipe name: this process keeps its own in the profile.
-        typeof(PipeStream).GetField("s_pipePrefix", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(Profile.Dir, "CoreFxPipe_"));
-        Fresh();
-        Directory.CreateDirectory(Files);
-        m_runner = AddInRunner.Start(Outlook, typeof(OMClientAddin).Assembly);
-    }
-
-    public void Dispose()
-    {
-        m_runner.Shutdown();
-        Fresh();
-        Directory.Delete(Files, true);
-    }
-
-    /// <summary>The add-in's globals as a new Outlook process finds them (a shut-down leaves the log
-    /// closed and the pipe server disposed with its pipe open), and no log file yet.</summary>
-    private static void Fresh()
-    {
-        Assembly addIn = typeof(OMClientAddin).Assembly;
-        Type globals = addIn.GetType("BrareMex.Client.OutlookAddin.OMClientAddin_Globals");
-        FieldInfo pipe = addIn.GetType("BrareMex.Client.OutlookAddin.FaxPipeServer").GetField("s_pipeserver", BindingFlags.Static | BindingFlags.NonPublic);
-        if (pipe.GetValue(null) != null) ((IDisposable)pipe.GetValue(null)).Dispose();
-        foreach (string field in new[] { "g_log", "g_pipeFaxSender" })
-            globals.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        foreach (string log in Directory.GetFiles(Profile.Dir, "Clientoutl.*.log", SearchOption.AllDirectories))
-            File.Delete(log);
+        Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
+        Start();
     }
 }
 
@@ -74,7 +43,7 @@ public class FaxPipeTests : IClassFixture<FaxPipeFixture>
         Assert.Contains("attachment: b.tif (5 bytes)", mail.Describe());
         // The files moved into the add-in's tempfax folder.
         Assert.False(File.Exists(a));
-        Assert.True(File.Exists(Path.Combine(Profile.Dir, "FFUMS", "Clientoutl", "tempfax", "b.tif")));
+        Assert.True(File.Exists(Path.Combine(m_f.Dir, "FFUMS", "Clientoutl", "tempfax", "b.tif")));
     }
 
     [Fact]
@@ -98,7 +67,7 @@ public class FaxPipeTests : IClassFixture<FaxPipeFixture>
 
     private static string FaxFile(FaxPipeFixture f, string name)
     {
-        string path = Path.Combine(f.Files, name);
+        string path = Path.Combine(f.Dir, name);
         File.WriteAllText(path, "%PDF-");
         return path;
     }
@@ -123,13 +92,8 @@ public class FaxPipeTests : IClassFixture<FaxPipeFixture>
     /// <summary>The mail the add-in builds on its own thread, once it is done.</summary>
     private static OutlookMailItem Mail(FaxPipeFixture f, string subject, Func<OutlookMailItem, bool> done)
     {
-        for (int i = 0; i < 200; i++)
-        {
-            OutlookMailItem mail = f.Outlook.AllItems.OfType<OutlookMailItem>().FirstOrDefault(m => m.Subject == subject && done(m));
-            if (mail != null)
-                return mail;
-            Thread.Sleep(50);
-        }
-        throw new TimeoutException("no mail \"" + subject + "\"");
+        OutlookMailItem mail = Ui.Wait(() => f.Outlook.AllItems.OfType<OutlookMailItem>().FirstOrDefault(m => m.Subject == subject && done(m)), m => m != null);
+        Assert.NotNull(mail);
+        return mail;
     }
 }

@@ -5,11 +5,13 @@ using Xunit;
 
 /// <summary>The TrustInstaller run as a setup runs it (stubs/InstallUtil) in the test profile's
 /// registry, with HKLM\SOFTWARE\Wow6432Node as on 64-bit Windows (32-bit Outlook).</summary>
-public class InstallerTests
+public class InstallerTests : AddIn
 {
     private const string Addin = @"Software\Microsoft\Office\Outlook\Addins\solbeTix";
     private const string Wow = @"SOFTWARE\Wow6432Node\";
     private const string UserSettings = Wow + @"Microsoft\Office\14.0\User Settings\solbeTix";
+
+    public InstallerTests() : base(typeof(TrustInstaller).Assembly) { }
 
     private static int InstallUtil(params string[] options)
     {
@@ -18,8 +20,6 @@ public class InstallerTests
 
     private static RegistryKey Machine(string office)
     {
-        _ = Profile.Dir;
-        Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE", false);
         Registry.LocalMachine.CreateSubKey(Wow + office).Close();
         return Registry.LocalMachine;
     }

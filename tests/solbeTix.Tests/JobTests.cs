@@ -1,34 +1,41 @@
 using System.IO;
 using System.Linq;
+using BrareMex.Client.OutlookAddin.solbeTix;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
 using OfficeStandIn;
 using Xunit;
 
 /// <summary>The add-in's jobs, each run as Outlook, Office and the user run it.</summary>
-public class JobTests
+public class JobTests : AddIn
 {
-    private readonly OutlookApplication m_outlook = new OutlookApplication();
+    public JobTests() : base(typeof(OMClientAddin).Assembly) { }
 
     private OutlookMailItem NewMail()
     {
-        OutlookMailItem mail = (OutlookMailItem)m_outlook.CreateItem(OlItemType.olMailItem);
-        mail.Display(false);
-        return mail;
+        return Ui.Run(() =>
+        {
+            OutlookMailItem mail = (OutlookMailItem)Outlook.CreateItem(OlItemType.olMailItem);
+            mail.Display(false);
+            return mail;
+        });
     }
 
     [Fact]
     public void EachWindowKindGetsItsRibbon()
     {
-        Profile.Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
-        AddInRunner runner = Profile.Start(m_outlook);
-        OutlookExplorer explorer = m_outlook.OpenExplorer(null);
-        OutlookMailItem read = m_outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
-        read.Display(false);
-        OutlookContactItem contact = (OutlookContactItem)m_outlook.CreateItem(OlItemType.olContactItem);
-        contact.Display(false);
-        string ribbons = string.Join("\n", new object[] { explorer, NewMail().Inspector, read.Inspector, contact.Inspector }.SelectMany(runner.Describe));
-        runner.Shutdown();
+        Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
+        Start();
+        string ribbons = Ui.Run(() =>
+        {
+            OutlookExplorer explorer = Outlook.OpenExplorer(null);
+            OutlookMailItem read = Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
+            read.Display(false);
+            OutlookContactItem contact = (OutlookContactItem)Outlook.CreateItem(OlItemType.olContactItem);
+            contact.Display(false);
+            return string.Join("\n", new object[] { explorer, NewMail().Inspector, read.Inspector, contact.Inspector }.SelectMany(Runner.Describe));
+        });
+        Stop();
 
         Assert.Contains("dynamicMenu id=Mail_mnuFaxClient tag=mnuFaxClient label=\"Fax\" visible=True", ribbons);
         Assert.Contains("button id=btnFaxOptions tag=btnFaxOptions label=\"Fax options\" visible=True", ribbons);
@@ -39,12 +46,11 @@ public class JobTests
     [Fact]
     public void SettingsDialogSavesToTheRegistryOnOk()
     {
-        Profile.Set(@"Software\Priroza\AddrExt", "FaxPrefix", "[TELEFAX:");
-        AddInRunner runner = Profile.Start(m_outlook);
-        OutlookExplorer explorer = m_outlook.OpenExplorer(null);
-        Profile.InDialog(d => { Dialogs.Set(d, "txtFaxPrefix", "[FAX:"); Dialogs.Click(d, "OK"); });
-        runner.Press(explorer, "Mail_btnSettingsClientAddin");
-        runner.Shutdown();
+        Set(@"Software\Priroza\AddrExt", "FaxPrefix", "[TELEFAX:");
+        Start();
+        OutlookExplorer explorer = Ui.Run(() => Outlook.OpenExplorer(null));
+        Ui.WithDialog(() => Runner.Press(explorer, "Mail_btnSettingsClientAddin"), d => { Dialogs.Set(d, "txtFaxPrefix", "[FAX:"); Dialogs.Click(d, "OK"); });
+        Stop();
 
         Assert.Equal("[FAX:", Registry.GetValue(@"HKEY_CURRENT_USER\Software\Priroza\AddrExt", "FaxPrefix", null));
         Assert.Equal("[FAX:", Registry.GetValue(@"HKEY_CURRENT_USER\Software\Priroza\fomclient\outlook\addin", "AddrExtFaxPrefix", null));
@@ -53,11 +59,10 @@ public class JobTests
     [Fact]
     public void FaxOptionsAreStoredOnTheMail()
     {
-        AddInRunner runner = Profile.Start(m_outlook);
+        Start();
         OutlookMailItem mail = NewMail();
-        Profile.InDialog(d => { Dialogs.Set(d, "chkNoCover", "true"); Dialogs.Set(d, "optResFine", "true"); Dialogs.Click(d, "OK"); });
-        runner.Press(mail.Inspector, "btnFaxOptions");
-        runner.Shutdown();
+        Ui.WithDialog(() => Runner.Press(mail.Inspector, "btnFaxOptions"), d => { Dialogs.Set(d, "chkNoCover", "true"); Dialogs.Set(d, "optResFine", "true"); Dialogs.Click(d, "OK"); });
+        Stop();
 
         Assert.Equal(true, mail.UserProperties.Find("FCoverpageOff", true).Value);
         Assert.Equal(true, mail.UserProperties.Find("FResolution", true).Value);
@@ -67,66 +72,80 @@ public class JobTests
     [Fact]
     public void FoundNumbersOpenANewFaxAndSms()
     {
-        AddInRunner runner = Profile.Start(m_outlook);
-        OutlookContactItem hans = (OutlookContactItem)m_outlook.CreateItem(OlItemType.olContactItem);
-        hans.FullName = "Hans Muster";
-        hans.Email1Address = "hans@example.org";
-        hans.BusinessFaxNumber = "0711 123456";
-        hans.MobileTelephoneNumber = "0171 98765";
-        hans.Save();
-        OutlookExplorer explorer = m_outlook.OpenExplorer(null);
-        explorer.Select(m_outlook.ReceiveMail("Hans Muster", "hans@example.org", "Offer", "", false));
-        Assert.Contains("label=\"Find Numbers\"", runner.Press(explorer, "Mail_mnuFaxClient")[0]);
-        runner.Press(explorer, "btnFindNumbers");
-        Assert.True(Profile.Until(() => runner.Press(explorer, "Mail_mnuFaxClient").Count > 2));
-        runner.Press(explorer, "Hans Muster - Business: 0711 123456");
-        runner.Press(explorer, "Mail_mnuSmsClient");
-        runner.Press(explorer, "Hans Muster - Mobile: 0171 98765");
-        runner.Shutdown();
+        Start();
+        OutlookExplorer explorer = Ui.Run(() =>
+        {
+            OutlookContactItem hans = (OutlookContactItem)Outlook.CreateItem(OlItemType.olContactItem);
+            hans.FullName = "Hans Muster";
+            hans.Email1Address = "hans@example.org";
+            hans.BusinessFaxNumber = "0711 123456";
+            hans.MobileTelephoneNumber = "0171 98765";
+            hans.Save();
+            OutlookExplorer e = Outlook.OpenExplorer(null);
+            e.Select(Outlook.ReceiveMail("Hans Muster", "hans@example.org", "Offer", "", false));
+            return e;
+        });
+        Assert.Contains("label=\"Find Numbers\"", Ui.Run(() => Runner.Press(explorer, "Mail_mnuFaxClient"))[0]);
+        Ui.Run(() => Runner.Press(explorer, "btnFindNumbers"));
+        Ui.Until(() => Runner.Press(explorer, "Mail_mnuFaxClient").Count > 2);
+        Ui.Run(() =>
+        {
+            Runner.Press(explorer, "Hans Muster - Business: 0711 123456");
+            Runner.Press(explorer, "Mail_mnuSmsClient");
+            Runner.Press(explorer, "Hans Muster - Mobile: 0171 98765");
+        });
+        Stop();
 
-        AddressEntry[] to = m_outlook.AllItems.OfType<OutlookMailItem>().Where(m => !m.Sent).Select(m => m.Recipients[1].AddressEntry).ToArray();
+        AddressEntry[] to = Outlook.AllItems.OfType<OutlookMailItem>().Where(m => !m.Sent).Select(m => m.Recipients[1].AddressEntry).ToArray();
         Assert.Equal(new[] { "FAX:0711 123456", "SMS:0171 98765" }, to.Select(a => a.Type + ":" + a.Address));
     }
 
     [Fact]
     public void PlayVoiceSavesTheMessage()
     {
-        Profile.Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
-        AddInRunner runner = Profile.Start(m_outlook);
-        OutlookMailItem voice = m_outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
-        voice.Display(false);
-        runner.Press(voice.Inspector, "btnPlayVoice");
-        string[] saved = null;
-        Assert.True(Profile.Until(() => (saved = Directory.GetFiles(Profile.Dir, "*VoiceMessage.wav", SearchOption.AllDirectories)).Length > 0));
+        Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
+        Start();
+        Ui.Run(() =>
+        {
+            OutlookMailItem voice = Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
+            voice.Display(false);
+            Runner.Press(voice.Inspector, "btnPlayVoice");
+        });
+        string[] saved = Ui.Wait(() => Directory.GetFiles(Dir, "*VoiceMessage.wav", SearchOption.AllDirectories), f => f.Length > 0);
+        Assert.NotEmpty(saved);
         Assert.Equal(OutlookApplication.Wave(1), File.ReadAllBytes(saved[0]));
-        runner.Shutdown();
+        Stop();
     }
 
     [Fact]
     public void CheckNamesRewritesNumbersToFaxAndSms()
     {
-        AddInRunner runner = Profile.Start(m_outlook);
+        Start();
         OutlookMailItem mail = NewMail();
-        mail.To = "Hans Muster: 0711 123456; 0171 98765";
-        mail.CheckNames();
-        runner.Shutdown();
+        Ui.Run(() =>
+        {
+            mail.To = "Hans Muster: 0711 123456; 0171 98765";
+            mail.CheckNames();
+        });
+        Stop();
 
-        Assert.Equal("Hans Muster [FAX:0711123456]; 0171 98765 [SMS:017198765]", Profile.Recipients(mail));
+        Assert.Equal("Hans Muster [FAX:0711123456]; 0171 98765 [SMS:017198765]", Recipients(mail));
     }
 
     [Fact]
     public void SendAsksBeforeATooLongSms()
     {
-        AddInRunner runner = Profile.Start(m_outlook);
+        Start();
         OutlookMailItem mail = NewMail();
-        mail.Body = new string('x', 200);
-        mail.To = "0171 98765";
-        Profile.InDialog(d => Dialogs.Click(d, "No"));
-        mail.Send();
+        Ui.Run(() =>
+        {
+            mail.Body = new string('x', 200);
+            mail.To = "0171 98765";
+        });
+        Ui.WithDialog(() => mail.Send(), d => Dialogs.Click(d, "No"));
         Assert.False(mail.Sent);
-        Profile.InDialog(d => Dialogs.Click(d, "Yes"));
-        mail.Send();
-        runner.Shutdown();
+        Ui.WithDialog(() => mail.Send(), d => Dialogs.Click(d, "Yes"));
+        Stop();
 
         Assert.True(mail.Sent);
     }

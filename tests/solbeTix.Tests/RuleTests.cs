@@ -1,63 +1,71 @@
+using BrareMex.Client.OutlookAddin.solbeTix;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
 using OfficeStandIn;
 using Xunit;
 
 /// <summary>The rules the jobs rest on: address forms, SMS parts, voice visibility, settings keys.</summary>
-public class RuleTests
+public class RuleTests : AddIn
 {
-    private readonly OutlookApplication m_outlook = new OutlookApplication();
+    public RuleTests() : base(typeof(OMClientAddin).Assembly) { }
 
     private OutlookMailItem NewMail(string body, string to)
     {
-        OutlookMailItem mail = (OutlookMailItem)m_outlook.CreateItem(OlItemType.olMailItem);
-        mail.Display(false);
-        mail.Body = body;
-        mail.To = to;
-        return mail;
+        return Ui.Run(() =>
+        {
+            OutlookMailItem mail = (OutlookMailItem)Outlook.CreateItem(OlItemType.olMailItem);
+            mail.Display(false);
+            mail.Body = body;
+            mail.To = to;
+            return mail;
+        });
     }
 
     [Fact]
     public void CheckNamesKeepsAddressFormsAndFields()
     {
-        AddInRunner runner = Profile.Start(m_outlook);
+        Start();
         OutlookMailItem mail = NewMail("", "Hans Muster [FAX:0711 123]; Eva|0171 2345678; +49 171 2345678; anna@example.org");
-        mail.CC = "Karl: 089 7654321";
-        mail.CheckNames();
-        runner.Shutdown();
+        Ui.Run(() =>
+        {
+            mail.CC = "Karl: 089 7654321";
+            mail.CheckNames();
+        });
+        Stop();
 
         Assert.Equal("Karl [FAX:0897654321]; Hans Muster [FAX:0711 123]; Eva [SMS:01712345678]; "
-            + "+49 171 2345678 [SMS:+491712345678]; anna@example.org [SMTP:anna@example.org]", Profile.Recipients(mail));
+            + "+49 171 2345678 [SMS:+491712345678]; anna@example.org [SMTP:anna@example.org]", Recipients(mail));
         Assert.Equal("Karl", mail.CC);
     }
 
     [Fact]
     public void SmsOfWholePartsFitsOnlyUpToTheAllowedCount()
     {
-        AddInRunner runner = Profile.Start(m_outlook);
-        bool asked = false;
-        Profile.InDialog(d => { asked = true; Dialogs.Click(d, "No"); });
+        Start();
         OutlookMailItem onePart = NewMail(new string('x', 160), "0171 98765");
-        onePart.Send();
-        Assert.True(onePart.Sent && !asked);
+        // A question here would hold the send until the step fails.
+        Ui.Run(() => onePart.Send());
+        Assert.True(onePart.Sent);
         OutlookMailItem twoParts = NewMail(new string('x', 320), "0171 98765");
-        twoParts.Send();
-        runner.Shutdown();
+        Ui.WithDialog(() => twoParts.Send(), d => Dialogs.Click(d, "No"));
+        Stop();
 
-        Assert.True(asked);
         Assert.False(twoParts.Sent);
     }
 
     [Fact]
     public void VoiceControlsNeedAServerName()
     {
-        Profile.Set(@"Software\Priroza\fomclient", "fmsname", "");
-        Profile.Set(@"Software\Priroza\fomclient\outlook\addin", "FmsrvServer", "");
-        AddInRunner runner = Profile.Start(m_outlook);
-        OutlookMailItem voice = m_outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
-        voice.Display(false);
-        string ribbon = string.Join("\n", runner.Describe(voice.Inspector));
-        runner.Shutdown();
+        Set(@"Software\Priroza\fomclient", "fmsname", "");
+        Set(@"Software\Priroza\fomclient\outlook\addin", "FmsrvServer", "");
+        Start();
+        string ribbon = Ui.Run(() =>
+        {
+            OutlookMailItem voice = Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
+            voice.Display(false);
+            return string.Join("\n", Runner.Describe(voice.Inspector));
+        });
+        Stop();
 
         Assert.Contains("button id=btnPlayVoice tag=btnPlayVoice label=\"Play\" visible=False", ribbon);
         Assert.Contains("button id=btnToMyPhone tag=btnToMyPhone label=\"To my Phone\" visible=False", ribbon);
@@ -66,26 +74,16 @@ public class RuleTests
     [Fact]
     public void SettingsLoadWithoutUserKeysEndsAndReadsTheMachineKey()
     {
-        Profile.Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
-        Registry.CurrentUser.DeleteSubKeyTree(@"Software\Priroza\fomclient\outlook", false);
-        Registry.CurrentUser.DeleteSubKeyTree(@"Software\Priroza\AddrExt", false);
+        // The profile has no add-in or AddrExt key of the user.
+        Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
         using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Wow6432Node\Priroza\AddrExt"))
             key.SetValue("FaxPrefix", "[TELEFAX:");
-        try
-        {
-            AddInRunner runner = Profile.Start(m_outlook);
-            OutlookMailItem mail = NewMail("", "0711 123456");
-            mail.CheckNames();
-            runner.Shutdown();
+        Start();
+        OutlookMailItem mail = NewMail("", "0711 123456");
+        Ui.Run(() => mail.CheckNames());
+        Stop();
 
-            Assert.Contains("Load Settings - End", Profile.Log());
-            Assert.Equal("0711 123456 [TELEFAX:0711123456]", Profile.Recipients(mail));
-        }
-        finally
-        {
-            // The user key, empty, gives later loads the default address forms again.
-            Registry.LocalMachine.DeleteSubKeyTree(@"Software\Wow6432Node\Priroza\AddrExt");
-            Registry.CurrentUser.CreateSubKey(@"Software\Priroza\AddrExt").Close();
-        }
+        Assert.Contains("Load Settings - End", Log());
+        Assert.Equal("0711 123456 [TELEFAX:0711123456]", Recipients(mail));
     }
 }

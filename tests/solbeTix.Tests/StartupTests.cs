@@ -1,22 +1,22 @@
 using System.Text.RegularExpressions;
 using BrareMex.Client.OutlookAddin.solbeTix;
-using OfficeStandIn;
 using Xunit;
 
-public class StartupTests
+public class StartupTests : AddIn
 {
+    public StartupTests() : base(typeof(OMClientAddin).Assembly) { }
+
     [Fact]
     public void StartupWrapsTheWindowsAndShutdownReleasesThem()
     {
-        Profile.Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
-        Profile.Set(@"Software\Priroza\fomclient\outlook\addin", "LogLevel", "Debug");
-        OutlookApplication outlook = new OutlookApplication();
-        outlook.OpenExplorer(null);
-        AddInRunner runner = Profile.Start(outlook);
-        outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true).Display(false);
-        runner.Shutdown();
+        Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
+        Set(@"Software\Priroza\fomclient\outlook\addin", "LogLevel", "Debug");
+        Ui.Run(() => Outlook.OpenExplorer(null));
+        Start();
+        Ui.Run(() => Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true).Display(false));
+        Stop();
 
-        string log = Profile.Log();
+        string log = Log();
         Assert.Contains("Load Settings - End", log);
         // The voice check needs the server name, which came from the registry.
         Assert.Contains("IPM.NOTE.FFVOICE found", log);
