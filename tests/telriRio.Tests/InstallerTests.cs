@@ -5,11 +5,13 @@ using Xunit;
 
 /// <summary>The TrustInstaller run as a setup runs it (stubs/InstallUtil) in the test profile's
 /// registry, with HKLM\SOFTWARE\Wow6432Node as on 64-bit Windows.</summary>
-public class InstallerTests
+public class InstallerTests : AddIn
 {
     private const string Addin = @"Software\Microsoft\Office\Outlook\Addins\telriRio";
     private const string Inclusion = @"Software\Microsoft\VSTO\Security\Inclusion";
     private const string UserSettings = @"SOFTWARE\Wow6432Node\Microsoft\Office\12.0\User Settings";
+
+    public InstallerTests() : base(typeof(TrustInstaller).Assembly) { }
 
     private static int InstallUtil(params string[] options)
     {
@@ -19,7 +21,6 @@ public class InstallerTests
     [Fact]
     public void InstallForTheUserThenUninstall()
     {
-        _ = Profile.Dir;
         Assert.Equal(0, InstallUtil());
         Assert.Equal(3, Registry.CurrentUser.OpenSubKey(Addin).GetValue("LoadBehavior"));
         Assert.EndsWith("telriRio.vsto|vstolocal", (string)Registry.CurrentUser.OpenSubKey(Addin).GetValue("Manifest"));
@@ -34,8 +35,6 @@ public class InstallerTests
     [Fact]
     public void InstallForAllUsersThenUninstallLeaveInstructionsInOfficesUserSettings()
     {
-        _ = Profile.Dir;
-        Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE", false);
         Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Wow6432Node").Close();
         // Without Office 2007's User Settings key the installer gives up on it (an InstallException it catches).
         Assert.Equal(0, InstallUtil("/allUsers=1"));

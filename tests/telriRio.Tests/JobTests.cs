@@ -1,16 +1,29 @@
 using System.IO;
 using System.Linq;
+using BrareMex.Client.OutlookAddin.telriRio;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 using OfficeStandIn;
 using Xunit;
 
-public class JobTests : IClassFixture<AddIn>
+/// <summary>telriRio started once in a stand-in Outlook with its main window open, against the
+/// server stand-in.</summary>
+public sealed class TelriRio : AddIn
+{
+    public TelriRio() : base(typeof(OMClientAddin).Assembly)
+    {
+        Set(@"Software\Priroza\fomclient\outlook\addin", "FmsrvPort", Serve());
+        Ui.Run(() => Outlook.OpenExplorer(null));
+        Start();
+    }
+}
+
+public class JobTests : IClassFixture<TelriRio>
 {
     private const string Schema = "http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-";
-    private readonly AddIn m_addIn;
+    private readonly TelriRio m_addIn;
 
-    public JobTests(AddIn addIn) { m_addIn = addIn; }
+    public JobTests(TelriRio addIn) { m_addIn = addIn; }
 
     private OutlookMailItem NewMail(string to)
     {
@@ -90,7 +103,7 @@ public class JobTests : IClassFixture<AddIn>
         Ui.Run(() => voice.Display(false));
 
         Ui.Run(() => m_addIn.Runner.Press(voice.Inspector, "Play Message"));
-        Assert.NotEmpty(Ui.Wait(() => Directory.GetFiles(Profile.TempVox, "*VoiceMessage.wav"), f => f.Length > 0));
+        Assert.NotEmpty(Ui.Wait(() => Directory.GetFiles(Path.Combine(m_addIn.Dir, "FFUMS", "Clientoutl", "tempvox"), "*VoiceMessage.wav"), f => f.Length > 0));
 
         int calls = m_addIn.Calls().Length;
         Ui.Run(() => m_addIn.Runner.Press(voice.Inspector, "To My Phone"));
