@@ -16,6 +16,13 @@ using Xunit;
 [Collection("welleno")]
 public class InstallerTests
 {
+    private readonly Welleno m_addIn;
+
+    public InstallerTests(Welleno addIn)
+    {
+        m_addIn = addIn;
+    }
+
     [Theory]
     [InlineData("allUsers=0", @"HKEY_CURRENT_USER\Software\")]
     [InlineData("allUsers=1", @"HKEY_LOCAL_MACHINE\SOFTWARE\")]
@@ -24,7 +31,7 @@ public class InstallerTests
         // Mono saves every policy level, the machine's under /etc/mono: point them at a folder that is not there
         IEnumerator levels = SecurityManager.PolicyHierarchy();
         while (levels.MoveNext())
-            typeof(PolicyLevel).GetField("_location", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels.Current, Path.Combine(Profile.Dir, "none", "policy"));
+            typeof(PolicyLevel).GetField("_location", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(levels.Current, Path.Combine(m_addIn.Dir, "none", "policy"));
         AddinInstaller installer = new AddinInstaller { Context = new InstallContext(null, new[] { option }) };
 
         Assert.ThrowsAny<Exception>(() => installer.Install(new Hashtable()));

@@ -1,18 +1,51 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using BrareMex.Client.OutlookAddin.welleno;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
 using OfficeStandIn;
 using Xunit;
 
+[CollectionDefinition("welleno")]
+public class WellenoCollection : ICollectionFixture<Welleno> { }
+
+/// <summary>welleno, started once for all tests (its Globals.OMFlexAddin can be set once in a
+/// process) in a profile without add-in settings of the user, against the server stand-in, with
+/// Outlook's main window already open. Disposing it quits Outlook and checks the shut-down.</summary>
+public sealed class Welleno : AddIn
+{
+    public Welleno() : base(typeof(OMFlexAddin).Assembly)
+    {
+        string port = Serve();
+        // Settings of the machine for 32-bit Office; the item window toolbar was left docked on the left.
+        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Wow6432Node\Priroza\fomclient\outlook\addin"))
+        {
+            key.SetValue("FmsrvPort", port);
+            key.SetValue("InspectorTbPositionWasSaved", "1");
+            key.SetValue("InspectorTbPosition", "msoBarLeft");
+        }
+        Ui.Run(() => Outlook.OpenExplorer(null));
+        Start();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        Assert.EndsWith("---End !!!---", Log().Trim());
+    }
+}
+
 [Collection("welleno")]
 public class ToolbarTests
 {
-    private readonly AddIn m_addIn;
+    private const string UserAddinKey = @"HKEY_CURRENT_USER\Software\Priroza\fomclient\outlook\addin";
+    private readonly Welleno m_addIn;
 
-    public ToolbarTests(AddIn addIn)
+    public ToolbarTests(Welleno addIn)
     {
         m_addIn = addIn;
     }
@@ -44,6 +77,14 @@ public class ToolbarTests
         }
     }
 
+    /// <summary>Waits until the voice workers have reported back, as a user waits for the call or
+    /// the player: a press while one of them runs is refused.</summary>
+    private static void VoxDone()
+    {
+        object vox = typeof(OMFlexAddin).Assembly.GetType("BrareMex.Client.OutlookAddin.OMClientAddin_Globals").GetField("g_vox", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Ui.Until(() => new[] { "m_bwPlayVox", "m_bwToMyPhoneVox" }.All(f => !((BackgroundWorker)vox.GetType().GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(vox)).IsBusy));
+    }
+
     private OutlookMailItem NewMail(string to)
     {
         OutlookMailItem mail = (OutlookMailItem)m_addIn.Outlook.CreateItem(OlItemType.olMailItem);
@@ -55,7 +96,7 @@ public class ToolbarTests
     [Fact]
     public void StartupWrapsTheOpenMainWindowWithTheSettingsLoaded()
     {
-        m_addIn.Ui(() =>
+        Ui.Run(() =>
         {
             Assert.True(Explorer.CommandBars["BrareMex Client"].Visible);
             // The voice menu needs the voice box number, which the server sends once the settings have loaded.
@@ -66,49 +107,47 @@ public class ToolbarTests
     [Fact]
     public void SettingsDialogIsSavedWithTheToolbarPlace()
     {
-        m_addIn.Ui(() =>
+        Ui.Run(() =>
         {
-            AddIn.Answer(dialog => Dialogs.Click(dialog, "btnOK"));
-            m_addIn.Runner.Press(Explorer, "External contact.");
+            Ui.WithDialog(() => m_addIn.Runner.Press(Explorer, "External contact."), dialog => Dialogs.Click(dialog, "btnOK"));
         });
-        Assert.Equal("msoBarTop", Registry.GetValue(AddIn.UserAddinKey, "ExplorerTbPosition", null));
+        Assert.Equal("msoBarTop", Registry.GetValue(UserAddinKey, "ExplorerTbPosition", null));
     }
 
     [Theory, InlineData(false), InlineData(true)]
     public void ToMyPhoneAsksTheServerToCall(bool inItemWindow)
     {
-        string[] before = m_addIn.Spool();
-        m_addIn.Ui(() => Press(Voice(), inItemWindow, "To my Phone"));
-        AddIn.Until(() => m_addIn.Spool().Length > before.Length);
-        Assert.Contains("PhoneNumber: \"01701234567\"", File.ReadAllText(m_addIn.Spool().Except(before).Single()));
-        m_addIn.VoxDone();
+        string[] before = m_addIn.Calls();
+        Ui.Run(() => Press(Voice(), inItemWindow, "To my Phone"));
+        Ui.Until(() => m_addIn.Calls().Length > before.Length);
+        Assert.Contains("PhoneNumber: \"01701234567\"", File.ReadAllText(m_addIn.Calls().Except(before).Single()));
+        VoxDone();
     }
 
     [Theory, InlineData(false), InlineData(true)]
     public void PlaySavesTheVoiceMessageToOpenIt(bool inItemWindow)
     {
         List<string> journal = new List<string>(m_addIn.Outlook.TakeJournal());
-        m_addIn.Ui(() => Press(Voice(), inItemWindow, "Play"));
-        AddIn.Until(() =>
+        Ui.Run(() => Press(Voice(), inItemWindow, "Play"));
+        Ui.Until(() =>
         {
             journal.AddRange(m_addIn.Outlook.TakeJournal());
             return journal.Any(line => line.StartsWith("saved file: ") && line.EndsWith("VoiceMessage.wav (16044 bytes)"));
         });
-        m_addIn.VoxDone();
+        VoxDone();
     }
 
     [Fact]
     public void FaxOptionsAreStoredOnTheMail()
     {
-        m_addIn.Ui(() =>
+        Ui.Run(() =>
         {
             OutlookMailItem mail = NewMail("Hans Muster [FAX:0711 123456]");
-            AddIn.Answer(dialog =>
+            Ui.WithDialog(() => m_addIn.Runner.Press(mail.Inspector, "Fax options"), dialog =>
             {
                 Dialogs.Set(dialog, "chkNoCover", "true");
                 Dialogs.Click(dialog, "btnOK");
             });
-            m_addIn.Runner.Press(mail.Inspector, "Fax options");
             Assert.Equal(true, mail.UserProperties.Find("FCoverpageOff", true).Value);
         });
     }
@@ -116,7 +155,7 @@ public class ToolbarTests
     [Fact]
     public void NumberMenusOfTheSendersContactOpenANewFax()
     {
-        OutlookMailItem mail = m_addIn.Ui(() =>
+        OutlookMailItem mail = Ui.Run(() =>
         {
             OutlookContactItem contact = (OutlookContactItem)m_addIn.Outlook.CreateItem(OlItemType.olContactItem);
             contact.FullName = "Erika Beispiel";
@@ -128,8 +167,8 @@ public class ToolbarTests
             received.Display(false);
             return received;
         });
-        AddIn.Until(() => m_addIn.Ui(() => Control(mail.Inspector, "Erika Beispiel - Mobile: 0171 98765") != null));
-        m_addIn.Ui(() =>
+        Ui.Until(() => Ui.Run(() => Control(mail.Inspector, "Erika Beispiel - Mobile: 0171 98765") != null));
+        Ui.Run(() =>
         {
             m_addIn.Runner.Press(mail.Inspector, "Erika Beispiel - Business: 0711 2223334");
             Recipient fax = ((MailItem)m_addIn.Outlook.ActiveInspector().CurrentItem).Recipients[1];
@@ -140,7 +179,7 @@ public class ToolbarTests
     [Fact]
     public void CheckNamesRewritesNumbersEachTime()
     {
-        m_addIn.Ui(() =>
+        Ui.Run(() =>
         {
             OutlookMailItem mail = NewMail("0171 98765");
             Assert.True(mail.CheckNames());
@@ -154,7 +193,7 @@ public class ToolbarTests
     [Fact]
     public void SendAsksBeforeAnSmsLongerThanItsParts()
     {
-        m_addIn.Ui(() =>
+        Ui.Run(() =>
         {
             OutlookMailItem mail = NewMail("0171 98765");
             mail.CheckNames();
@@ -162,8 +201,7 @@ public class ToolbarTests
             foreach (int length in new[] { 3 * 160 + 1, 4 * 160 })
             {
                 mail.Body = new string('x', length);
-                AddIn.Answer(dialog => Dialogs.Click(dialog, "No"));
-                mail.Send();
+                Ui.WithDialog(() => mail.Send(), dialog => Dialogs.Click(dialog, "No"));
                 Assert.False(mail.Sent);
             }
             mail.Body = new string('x', 3 * 160);
@@ -175,14 +213,14 @@ public class ToolbarTests
     [Fact]
     public void ItemToolbarTakesItsStoredPlaceAndSavesItsNewOne()
     {
-        m_addIn.Ui(() =>
+        Ui.Run(() =>
         {
             OutlookMailItem mail = NewMail("");
             CommandBar bar = mail.Inspector.CommandBars["BrareMex Client"];
             Assert.Equal(MsoBarPosition.msoBarLeft, bar.Position);
             bar.Position = MsoBarPosition.msoBarBottom;
             mail.Inspector.Close(OlInspectorClose.olDiscard);
-            Assert.Equal("msoBarBottom", Registry.GetValue(AddIn.UserAddinKey, "InspectorTbPosition", null));
+            Assert.Equal("msoBarBottom", Registry.GetValue(UserAddinKey, "InspectorTbPosition", null));
         });
     }
 }
