@@ -72,7 +72,6 @@ namespace NSpring.Logging
         public bool IsExceptionAutoFlushEnabled { get; set; }
         public int AutoFlushInterval { get; set; }
         public bool IsContextEnabled { get; set; }
-        public bool IsOpen { get { return m_writer != null; } }
 
         /// <summary>The file the path pattern names today.</summary>
         public string FilePath

@@ -449,13 +449,6 @@ namespace OfficeStandIn
             m_app.Closed(this);
         }
 
-        /// <summary>The user switching to another page of the window.</summary>
-        public string ChangePage(string page)
-        {
-            if (PageChange != null) PageChange(ref page);
-            return page;
-        }
-
         event InspectorEvents_10_ActivateEventHandler InspectorEvents_10_Event.Activate { add { m_evActivate += value; } remove { m_evActivate -= value; } }
         event InspectorEvents_10_CloseEventHandler InspectorEvents_10_Event.Close { add { m_evClose += value; } remove { m_evClose -= value; } }
         public event InspectorEvents_10_PageChangeEventHandler PageChange;
