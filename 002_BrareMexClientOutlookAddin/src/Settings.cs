@@ -1098,7 +1098,7 @@ namespace BrareMex.Client.OutlookAddin
         {
             get
             {
-                return Convert.ToString(this["FmsrvPort", "3216"]);
+                return Convert.ToString(this["FmsrvPort", ""]);
             }
             set
             {

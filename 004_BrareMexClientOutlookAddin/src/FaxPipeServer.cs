@@ -79,8 +79,9 @@ namespace BrareMex.Client.OutlookAddin
                 {
                     // One instance and message mode, so each Read returns at most one client
                     // message. Message mode exists only on Windows; elsewhere the pipe is in byte
-                    // mode, where a Read returns what the client has written so far.
-                    s_pipeserver = new NamedPipeServerStream(mypipe.m_sPipeName, PipeDirection.InOut, 1/*max connection*/, Environment.OSVersion.Platform == PlatformID.Win32NT ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte, PipeOptions.None);
+                    // mode, where a Read returns what the client has written so far, and is
+                    // asynchronous, so a read for more can be given up.
+                    s_pipeserver = new NamedPipeServerStream(mypipe.m_sPipeName, PipeDirection.InOut, 1/*max connection*/, Environment.OSVersion.Platform == PlatformID.Win32NT ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte, Environment.OSVersion.Platform == PlatformID.Win32NT ? PipeOptions.None : PipeOptions.Asynchronous);
 
                     OMClientAddin_Globals.g_log.Log(Level.Info, "FaxPipeServer: wait for connection");
                     s_pipeserver.WaitForConnection();
@@ -90,10 +91,32 @@ namespace BrareMex.Client.OutlookAddin
                     String sReadtext = null;
                     if (s_pipeserver.CanRead)
                     {
-                        // Only the first 256 bytes of a message are read, which is 128 UTF-16
-                        // characters.
+                        // The reads go on until the message is complete (message mode), or, in
+                        // byte mode, until the client, which waits for the reply, has written
+                        // nothing more for a moment. The bytes are decoded once all are in, as a
+                        // UTF-16 character can straddle two reads.
                         byte[] bytBuffer = new byte[256];
+                        MemoryStream msRead = new MemoryStream();
                         int nRead = s_pipeserver.Read(bytBuffer, 0, 256);
+                        while (nRead > 0)
+                        {
+                            msRead.Write(bytBuffer, 0, nRead);
+                            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                                nRead = s_pipeserver.IsMessageComplete ? 0 : s_pipeserver.Read(bytBuffer, 0, 256);
+                            else
+                            {
+                                try
+                                {
+                                    nRead = s_pipeserver.ReadAsync(bytBuffer, 0, 256, new CancellationTokenSource(200).Token).Result;
+                                }
+                                catch (AggregateException)
+                                {
+                                    nRead = 0;
+                                }
+                            }
+                        }
+                        bytBuffer = msRead.ToArray();
+                        nRead = bytBuffer.Length;
                         if (nRead > 0)
                         {
                             if (nRead > 1)

@@ -751,7 +751,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string FmsrvPort {
             get {
-                return System.Convert.ToString(this["FmsrvPort", (object)("3216")]);
+                return System.Convert.ToString(this["FmsrvPort", (object)("")]);
             }
             set {
                 this["FmsrvPort"] = value;

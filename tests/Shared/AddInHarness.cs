@@ -73,9 +73,9 @@ public class AddIn : IDisposable
         Runner = null;
     }
 
-    /// <summary>Starts the server stand-in on a copy of its data and points the profile at it as
-    /// user BUERO\mmuster (voicebox 8201); returns its port, a free one.</summary>
-    internal string Serve()
+    /// <summary>Starts the server stand-in on a copy of its data, on a free port, and points the
+    /// client configuration (fmsname, fmsport) at it as user BUERO\mmuster (voicebox 8201).</summary>
+    internal void Serve()
     {
         string source = AppDomain.CurrentDomain.BaseDirectory;
         while (!Directory.Exists(Path.Combine(source, "stubs")))
@@ -94,10 +94,10 @@ public class AddIn : IDisposable
                 lock (Requests) Requests.Add(line);
         }) { IsBackground = true }.Start();
         Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");
+        Set(@"Software\Priroza\fomclient", "fmsport", port);
         Set(@"Software\Priroza\fomclient", "configurationset", "Zentrale");
         Set(@"Software\Priroza\fomclient", "username", @"BUERO\mmuster");
         Set(@"Software\Priroza\fomclient\program", "cfgpw", "1");
-        return port;
     }
 
     /// <summary>The calls the server stand-in has recorded.</summary>

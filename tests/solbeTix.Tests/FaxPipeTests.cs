@@ -10,8 +10,8 @@ using Microsoft.Win32.SafeHandles;
 using OfficeStandIn;
 using Xunit;
 
-/// <summary>solbeTix started once in a stand-in Outlook; the fax client's files in the profile's
-/// short folder (a request holds at most 128 UTF-16 characters).</summary>
+/// <summary>solbeTix started once in a stand-in Outlook; the fax client's files in a temporary
+/// folder of the profile.</summary>
 public sealed class FaxPipeFixture : AddIn
 {
     public FaxPipeFixture() : base(typeof(OMClientAddin).Assembly)
@@ -33,13 +33,15 @@ public class FaxPipeTests : IClassFixture<FaxPipeFixture>
     [Fact]
     public void RequestIsSentAsFaxWithTheFilesAttached()
     {
-        string a = FaxFile(m_f, "a.pdf"), b = FaxFile(m_f, "b.tif");
-        Assert.Equal("ThreadOK", Request("2;" + a + ";" + b + ";@@MAILADDRESS@@FAX:M0711 123;@@MAILNAME@@Hans;@@SUBJECT@@Angebot"));
+        string a = FaxFile(m_f, "Angebot 4711.pdf"), b = FaxFile(m_f, "b.tif");
+        string request = "2;" + a + ";" + b + ";@@MAILADDRESS@@FAX:M0711 123;@@MAILNAME@@Hans Mustermann;@@SUBJECT@@Angebot 4711 vom 14.12.";
+        Assert.True(request.Length > 128, request);
+        Assert.Equal("ThreadOK", Request(request));
 
-        OutlookMailItem mail = Mail(m_f, "Angebot", m => m.Folder != null);
+        OutlookMailItem mail = Mail(m_f, "Angebot 4711 vom 14.12.", m => m.Folder != null);
         Assert.Equal("Sent Items", mail.Folder.Name);
-        Assert.Contains("recipient olTo: Hans [FAX:0711123]", mail.Describe());
-        Assert.Contains("attachment: a.pdf (5 bytes)", mail.Describe());
+        Assert.Contains("recipient olTo: Hans Mustermann [FAX:0711123]", mail.Describe());
+        Assert.Contains("attachment: Angebot 4711.pdf (5 bytes)", mail.Describe());
         Assert.Contains("attachment: b.tif (5 bytes)", mail.Describe());
         // The files moved into the add-in's tempfax folder.
         Assert.False(File.Exists(a));
@@ -67,7 +69,7 @@ public class FaxPipeTests : IClassFixture<FaxPipeFixture>
 
     private static string FaxFile(FaxPipeFixture f, string name)
     {
-        string path = Path.Combine(f.Dir, name);
+        string path = Path.Combine(Directory.CreateDirectory(Path.Combine(f.Dir, "Ausgehende Faxe")).FullName, name);
         File.WriteAllText(path, "%PDF-");
         return path;
     }

@@ -15,7 +15,7 @@ public sealed class ServerFixture : AddIn
 
     public ServerFixture() : base(typeof(OMClientAddin).Assembly)
     {
-        Set(@"Software\Priroza\fomclient\outlook\addin", "FmsrvPort", Serve());
+        Serve();
         Ui.Run(() => Outlook.OpenExplorer(null));
         Start();
         AtStart = Ui.Wait(() => { lock (Requests) return Requests.ToArray(); }, r => r.Any(l => l.EndsWith("GetMSXUserProps 8201")));

@@ -12,7 +12,7 @@ public sealed class TelriRio : AddIn
 {
     public TelriRio() : base(typeof(OMClientAddin).Assembly)
     {
-        Set(@"Software\Priroza\fomclient\outlook\addin", "FmsrvPort", Serve());
+        Serve();
         Ui.Run(() => Outlook.OpenExplorer(null));
         Start();
     }

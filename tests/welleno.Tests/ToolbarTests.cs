@@ -20,11 +20,10 @@ public sealed class Welleno : AddIn
 {
     public Welleno() : base(typeof(OMFlexAddin).Assembly)
     {
-        string port = Serve();
+        Serve();
         // Settings of the machine for 32-bit Office; the item window toolbar was left docked on the left.
         using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Wow6432Node\Priroza\fomclient\outlook\addin"))
         {
-            key.SetValue("FmsrvPort", port);
             key.SetValue("InspectorTbPositionWasSaved", "1");
             key.SetValue("InspectorTbPosition", "msoBarLeft");
         }
