@@ -3,8 +3,10 @@
  * It holds the 27 entry points that 005_snfscswrapper imports and does their work on local folders:
  * the folder named by the environment variable SNFS_ROOT plays the SNFS server's storage, and each
  * export is a subfolder of it. A mount "[host:port]/EXPORT[/sub]" maps an alias onto
- * $SNFS_ROOT/EXPORT[/sub]; a path "alias/rel" maps onto that folder plus rel. Timeouts are accepted
- * and ignored. Errors are POSIX errno values, kept per thread for snfs_errno and snfs_strerror.
+ * $SNFS_ROOT/EXPORT[/sub]; a local mount "PATH" (no '[', the wrapper's Mount(path)) maps it onto the
+ * folder PATH of this machine. A path "alias/rel" maps onto that folder plus rel, the alias being the
+ * longest mounted one it starts with (an alias may hold '/' or '\\'). Timeouts are accepted and
+ * ignored. Errors are POSIX errno values, kept per thread for snfs_errno and snfs_strerror.
  */
 #include <dirent.h>
 #include <errno.h>
@@ -43,12 +45,19 @@ static int32_t fail(int e)
     return -1;
 }
 
-static struct mount *find_mount(const char *alias, size_t len)
+/* The longest mounted alias that spec starts with, followed by '/', '\\' or the end. */
+static struct mount *find_mount(const char *spec)
 {
-    struct mount *m;
+    struct mount *m, *best = NULL;
+    size_t len;
     for (m = g_mounts; m; m = m->next)
-        if (strlen(m->alias) == len && memcmp(m->alias, alias, len) == 0) return m;
-    return NULL;
+    {
+        len = strlen(m->alias);
+        if (strncmp(spec, m->alias, len) == 0 && (!spec[len] || spec[len] == '/' || spec[len] == '\\')
+            && (!best || len > strlen(best->alias)))
+            best = m;
+    }
+    return best;
 }
 
 /* "alias/rel" -> "<root>/rel". With local != 0 a path whose first part is no mounted alias is taken as a
@@ -56,20 +65,20 @@ static struct mount *find_mount(const char *alias, size_t len)
 static int resolve(const char *spec, char *out, int local)
 {
     char path[PATH_MAX];
-    char *p, *slash;
+    char *p, *rest;
     struct mount *m;
     int n;
 
     if (!spec || !*spec) return fail(EINVAL);
     if (strlen(spec) >= sizeof(path)) return fail(ENAMETOOLONG);
     strcpy(path, spec);
-    for (p = path; *p; p++)
-        if (*p == '\\') *p = '/';
-    slash = strchr(path, '/');
     pthread_mutex_lock(&g_lock);
-    m = find_mount(path, slash ? (size_t)(slash - path) : strlen(path));
+    m = find_mount(path);
+    rest = path + (m ? strlen(m->alias) : 0);
+    for (p = rest; *p; p++)
+        if (*p == '\\') *p = '/';
     if (m)
-        n = snprintf(out, PATH_MAX, "%s%s", m->root, slash ? slash : "");
+        n = snprintf(out, PATH_MAX, "%s%s", m->root, rest);
     pthread_mutex_unlock(&g_lock);
     if (!m)
     {
@@ -99,25 +108,30 @@ int32_t snfs_mount_timeout(const char *pathspec, const char *alias, uint32_t to_
     struct mount *m = NULL;
     char *end;
     long port;
-    int busy;
+    int busy, n;
 
-    if (!alias || !*alias || strpbrk(alias, "/\\")) return fail(EINVAL);
-    if (!pathspec || pathspec[0] != '[' || !(close = strchr(pathspec, ']')) || close[1] != '/' || !close[2])
-        return fail(EINVAL);
-    for (colon = NULL, p = pathspec + 1; p < close; p++)
-        if (*p == ':') colon = p;
-    if (!colon) return fail(EINVAL);
-    port = strtol(colon + 1, &end, 10);
-    if (colon == pathspec + 1 || end != close || colon + 1 == close || port < 1 || port > 65535 || !root || !*root)
-        return fail(EHOSTUNREACH);
-    if (snprintf(dir, sizeof(dir), "%s/%s", root, close + 2) >= (int)sizeof(dir)) return fail(ENAMETOOLONG);
+    if (!alias || !*alias || !pathspec) return fail(EINVAL);
+    if (pathspec[0] != '[')
+        n = snprintf(dir, sizeof(dir), "%s", pathspec);
+    else
+    {
+        if (!(close = strchr(pathspec, ']')) || close[1] != '/' || !close[2]) return fail(EINVAL);
+        for (colon = NULL, p = pathspec + 1; p < close; p++)
+            if (*p == ':') colon = p;
+        if (!colon) return fail(EINVAL);
+        port = strtol(colon + 1, &end, 10);
+        if (colon == pathspec + 1 || end != close || colon + 1 == close || port < 1 || port > 65535 || !root || !*root)
+            return fail(EHOSTUNREACH);
+        n = snprintf(dir, sizeof(dir), "%s/%s", root, close + 2);
+    }
+    if (n >= (int)sizeof(dir)) return fail(ENAMETOOLONG);
     for (end = dir; *end; end++)
         if (*end == '\\') *end = '/';
     if (stat(dir, &st) != 0 || !realpath(dir, real)) return fail(errno);
     if (!S_ISDIR(st.st_mode)) return fail(ENOTDIR);
 
     pthread_mutex_lock(&g_lock);
-    busy = find_mount(alias, strlen(alias)) != NULL;
+    busy = (m = find_mount(alias)) && strcmp(m->alias, alias) == 0;
     if (!busy && (m = malloc(sizeof(*m))))
     {
         m->alias = strdup(alias);

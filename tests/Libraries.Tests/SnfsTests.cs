@@ -88,6 +88,18 @@ public class SnfsTests : IDisposable
     }
 
     [Fact]
+    public void LocalMountUsesDefaultAlias()
+    {
+        File.WriteAllText(Path.Combine(m_sRoot, "local.txt"), "lokal");
+        CsSnfsClient c = new CsSnfsClient(m_sRoot);
+        string s;
+        Assert.Equal("ALIAS_" + m_sRoot, c.Alias);
+        Assert.True(c.ReadTextFile("local.txt", out s));
+        Assert.Equal("lokal", s);
+        Assert.True(c.UMount());
+    }
+
+    [Fact]
     public void FileLengthGivesSize()
     {
         File.WriteAllBytes(Local("f.bin"), new byte[5000]);
@@ -110,7 +122,7 @@ public class SnfsTests : IDisposable
     public void BadMountSpecFails()
     {
         CsSnfsClient c = new CsSnfsClient();
-        Assert.False(c.Mount("EXP", "C1"));
+        Assert.False(c.Mount("[EXP", "C1"));
         Assert.Equal(22, c.GetError());
         Assert.False(c.Mount("", "", "EXP", "C1"));
         Assert.Equal(113, c.GetError());
