@@ -36,11 +36,10 @@ namespace OfficeStandIn
             m_services = new RuntimeServices(app);
         }
 
-        public OutlookApplication Outlook { get { return m_app; } }
         public object AddIn { get; private set; }
 
         /// <summary>Loads the add-in class of the assembly (the one marked [StartupObject]) as the
-        /// VSTO runtime does, loads the ribbons of the windows already open, then raises Startup.</summary>
+        /// VSTO runtime does and loads the ribbons of the windows already open.</summary>
         public static AddInRunner Start(OutlookApplication app, Assembly addInAssembly)
         {
             AddInRunner runner = new AddInRunner(app);
@@ -69,7 +68,6 @@ namespace OfficeStandIn
             app.WindowClosed += runner.OnWindowClosed;
             foreach (Explorer e in app.Explorers) runner.OnWindowOpened(e);
             foreach (Inspector i in app.Inspectors) runner.OnWindowOpened(i);
-            app.RaiseStartup();
             return runner;
         }
 

@@ -8,14 +8,11 @@ namespace Microsoft.Office.Core
 {
     public enum MsoBarPosition { msoBarLeft = 0, msoBarTop = 1, msoBarRight = 2, msoBarBottom = 3, msoBarFloating = 4, msoBarPopup = 5, msoBarMenuBar = 6 }
     public enum MsoControlType { msoControlCustom = 0, msoControlButton = 1, msoControlEdit = 2, msoControlDropdown = 3, msoControlComboBox = 4, msoControlPopup = 10 }
-    public enum MsoButtonStyle { msoButtonAutomatic = 0, msoButtonIcon = 1, msoButtonCaption = 2, msoButtonIconAndCaption = 3, msoButtonIconAndWrapCaption = 7, msoButtonIconAndCaptionBelow = 11, msoButtonWrapCaption = 14, msoButtonIconAndWrapCaptionBelow = 15 }
-    public enum MsoBarProtection { msoBarNoProtection = 0, msoBarNoCustomize = 1, msoBarNoResize = 2, msoBarNoMove = 4, msoBarNoChangeVisible = 8, msoBarNoChangeDock = 16, msoBarNoVerticalDock = 32, msoBarNoHorizontalDock = 64 }
 
     public delegate void _CommandBarButtonEvents_ClickEventHandler(CommandBarButton Ctrl, ref bool CancelDefault);
 
     public interface _CommandBars : IEnumerable
     {
-        int Count { get; }
         CommandBar this[object Index] { get; }
         CommandBar Add(object Name, object Position, object MenuBar, object Temporary);
     }
@@ -26,41 +23,27 @@ namespace Microsoft.Office.Core
         string Name { get; set; }
         CommandBarControls Controls { get; }
         MsoBarPosition Position { get; set; }
-        MsoBarProtection Protection { get; set; }
         int RowIndex { get; set; }
         int Left { get; set; }
         int Top { get; set; }
         int Width { get; set; }
         int Height { get; set; }
         bool Visible { get; set; }
-        bool Enabled { get; set; }
-        CommandBarControl FindControl(object Type, object Id, object Tag, object Visible, object Recursive);
         void Delete();
     }
     public interface CommandBarControls : IEnumerable
     {
-        int Count { get; }
         CommandBarControl this[object Index] { get; }
         CommandBarControl Add(object Type, object Id, object Parameter, object Before, object Temporary);
     }
     public interface CommandBarControl
     {
         string Caption { get; set; }
-        string Tag { get; set; }
         string Parameter { get; set; }
-        string TooltipText { get; set; }
         bool Visible { get; set; }
         bool Enabled { get; set; }
-        bool BeginGroup { get; set; }
-        MsoControlType Type { get; }
-        object Parent { get; }
-        void Delete(object Temporary);
     }
-    public interface _CommandBarButton : CommandBarControl
-    {
-        MsoButtonStyle Style { get; set; }
-        int FaceId { get; set; }
-    }
+    public interface _CommandBarButton : CommandBarControl { }
     public interface _CommandBarButtonEvents_Event
     {
         event _CommandBarButtonEvents_ClickEventHandler Click;

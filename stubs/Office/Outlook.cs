@@ -15,14 +15,6 @@ namespace Microsoft.Office.Interop.Outlook
     public enum OlMailRecipientType { olOriginator = 0, olTo = 1, olCC = 2, olBCC = 3 }
     public enum OlInspectorClose { olSave = 0, olDiscard = 1, olPromptForSave = 2 }
 
-    public delegate void ApplicationEvents_11_StartupEventHandler();
-    public delegate void ApplicationEvents_11_MAPILogonCompleteEventHandler();
-    public delegate void ApplicationEvents_11_QuitEventHandler();
-    public delegate void ApplicationEvents_11_ItemSendEventHandler(object Item, ref bool Cancel);
-    public delegate void ApplicationEvents_11_ViewContextMenuDisplayEventHandler(CommandBar CommandBar, View View);
-    public delegate void ApplicationEvents_11_ShortcutContextMenuDisplayEventHandler(CommandBar CommandBar, OutlookBarShortcut Shortcut);
-    public delegate void ApplicationEvents_11_FolderContextMenuDisplayEventHandler(CommandBar CommandBar, MAPIFolder Folder);
-    public delegate void ApplicationEvents_11_StoreContextMenuDisplayEventHandler(CommandBar CommandBar, Store Store);
     public delegate void ExplorersEvents_NewExplorerEventHandler(Explorer Explorer);
     public delegate void InspectorsEvents_NewInspectorEventHandler(Inspector Inspector);
     public delegate void ExplorerEvents_10_ActivateEventHandler();
@@ -33,36 +25,21 @@ namespace Microsoft.Office.Interop.Outlook
     public delegate void InspectorEvents_10_CloseEventHandler();
     public delegate void InspectorEvents_10_PageChangeEventHandler(ref string ActivePageName);
     public delegate void ItemEvents_10_OpenEventHandler(ref bool Cancel);
-    public delegate void ItemEvents_10_CloseEventHandler(ref bool Cancel);
     public delegate void ItemEvents_10_SendEventHandler(ref bool Cancel);
     public delegate void ItemEvents_10_BeforeCheckNamesEventHandler(ref bool Cancel);
     public delegate void ItemEvents_10_PropertyChangeEventHandler(string Name);
-    public delegate void ItemEvents_10_ForwardEventHandler(object Forward, ref bool Cancel);
 
     public interface _Application
     {
         NameSpace Session { get; }
-        NameSpace GetNamespace(string Type);
         Explorers Explorers { get; }
         Inspectors Inspectors { get; }
         Explorer ActiveExplorer();
         Inspector ActiveInspector();
         object CreateItem(OlItemType ItemType);
         string Version { get; }
-        void Quit();
     }
-    public interface ApplicationEvents_11_Event
-    {
-        event ApplicationEvents_11_StartupEventHandler Startup;
-        event ApplicationEvents_11_MAPILogonCompleteEventHandler MAPILogonComplete;
-        event ApplicationEvents_11_QuitEventHandler Quit;
-        event ApplicationEvents_11_ItemSendEventHandler ItemSend;
-        event ApplicationEvents_11_ViewContextMenuDisplayEventHandler ViewContextMenuDisplay;
-        event ApplicationEvents_11_ShortcutContextMenuDisplayEventHandler ShortcutContextMenuDisplay;
-        event ApplicationEvents_11_FolderContextMenuDisplayEventHandler FolderContextMenuDisplay;
-        event ApplicationEvents_11_StoreContextMenuDisplayEventHandler StoreContextMenuDisplay;
-    }
-    public interface Application : _Application, ApplicationEvents_11_Event { }
+    public interface Application : _Application { }
 
     public interface NameSpace
     {
@@ -82,13 +59,10 @@ namespace Microsoft.Office.Interop.Outlook
     }
     public interface Folders : IEnumerable
     {
-        int Count { get; }
         MAPIFolder this[object Index] { get; }
     }
     public interface Items : IEnumerable
     {
-        int Count { get; }
-        object this[object Index] { get; }
         object Find(string Filter);
         object FindNext();
     }
@@ -98,22 +72,14 @@ namespace Microsoft.Office.Interop.Outlook
         object this[object Index] { get; }
     }
 
-    public interface _Explorers : IEnumerable
-    {
-        int Count { get; }
-        Explorer this[object Index] { get; }
-    }
+    public interface _Explorers : IEnumerable { }
     public interface ExplorersEvents_Event
     {
         event ExplorersEvents_NewExplorerEventHandler NewExplorer;
     }
     public interface Explorers : _Explorers, ExplorersEvents_Event { }
 
-    public interface _Inspectors : IEnumerable
-    {
-        int Count { get; }
-        Inspector this[object Index] { get; }
-    }
+    public interface _Inspectors : IEnumerable { }
     public interface InspectorsEvents_Event
     {
         event InspectorsEvents_NewInspectorEventHandler NewInspector;
@@ -122,11 +88,9 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface _Explorer
     {
-        Application Application { get; }
         MAPIFolder CurrentFolder { get; set; }
         Selection Selection { get; }
         CommandBars CommandBars { get; }
-        string Caption { get; }
         void Activate();
         void Close();
     }
@@ -141,11 +105,8 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface _Inspector
     {
-        Application Application { get; }
         object CurrentItem { get; }
         CommandBars CommandBars { get; }
-        string Caption { get; }
-        void Activate();
         void Close(OlInspectorClose SaveMode);
     }
     public interface InspectorEvents_10_Event
@@ -160,17 +121,13 @@ namespace Microsoft.Office.Interop.Outlook
     public interface ItemEvents_10_Event
     {
         event ItemEvents_10_OpenEventHandler Open;
-        event ItemEvents_10_CloseEventHandler Close;
         event ItemEvents_10_SendEventHandler Send;
         event ItemEvents_10_BeforeCheckNamesEventHandler BeforeCheckNames;
         event ItemEvents_10_PropertyChangeEventHandler PropertyChange;
-        event ItemEvents_10_ForwardEventHandler Forward;
     }
 
     public interface _MailItem
     {
-        Application Application { get; }
-        string EntryID { get; }
         string MessageClass { get; set; }
         string Subject { get; set; }
         string Body { get; set; }
@@ -190,37 +147,26 @@ namespace Microsoft.Office.Interop.Outlook
         bool Submitted { get; }
         System.DateTime SentOn { get; }
         bool UnRead { get; set; }
-        Inspector GetInspector { get; }
         void Display(object Modal);
         void Send();
         void Save();
-        void Close(OlInspectorClose SaveMode);
     }
     public interface MailItem : _MailItem, ItemEvents_10_Event { }
 
     public interface _ContactItem
     {
-        Application Application { get; }
-        string EntryID { get; }
-        string MessageClass { get; set; }
         string FullName { get; set; }
         string FullNameAndCompany { get; }
         string LastNameAndFirstName { get; }
         string LastFirstSpaceOnly { get; }
         string LastFirstAndSuffix { get; }
         string LastFirstSpaceOnlyCompany { get; }
-        string CompanyName { get; set; }
-        string Email1Address { get; set; }
         string MobileTelephoneNumber { get; set; }
         string PagerNumber { get; set; }
         string RadioTelephoneNumber { get; set; }
         string BusinessFaxNumber { get; set; }
         string HomeFaxNumber { get; set; }
         string OtherFaxNumber { get; set; }
-        Inspector GetInspector { get; }
-        void Display(object Modal);
-        void Save();
-        void Close(OlInspectorClose SaveMode);
     }
     public interface ContactItem : _ContactItem, ItemEvents_10_Event { }
 
@@ -229,7 +175,6 @@ namespace Microsoft.Office.Interop.Outlook
         int Count { get; }
         Recipient this[object Index] { get; }
         Recipient Add(string Name);
-        void Remove(int Index);
         bool ResolveAll();
     }
     public interface Recipient
@@ -239,14 +184,12 @@ namespace Microsoft.Office.Interop.Outlook
         AddressEntry AddressEntry { get; }
         bool Resolved { get; }
         int Type { get; set; }
-        bool Resolve();
     }
     public interface AddressEntry
     {
         string Name { get; set; }
         string Address { get; set; }
         string Type { get; set; }
-        ExchangeUser GetExchangeUser();
     }
     public interface ExchangeUser
     {
@@ -257,29 +200,22 @@ namespace Microsoft.Office.Interop.Outlook
     public interface Attachments : IEnumerable
     {
         int Count { get; }
-        Attachment this[object Index] { get; }
         Attachment Add(object Source, object Type, object Position, object DisplayName);
     }
     public interface Attachment
     {
         string FileName { get; }
         string DisplayName { get; set; }
-        string PathName { get; }
-        OlAttachmentType Type { get; }
         void SaveAsFile(string Path);
     }
 
     public interface UserProperties : IEnumerable
     {
-        int Count { get; }
-        UserProperty this[object Index] { get; }
         UserProperty Find(string Name, object Custom);
         UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields, object DisplayFormat);
     }
     public interface UserProperty
     {
-        string Name { get; }
-        OlUserPropertyType Type { get; }
         object Value { get; set; }
     }
     public interface PropertyAccessor

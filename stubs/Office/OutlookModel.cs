@@ -2,7 +2,7 @@
 // session with the default folders, mail and contact items, main windows (explorers) and item
 // windows (inspectors). The objects raise the events Outlook raises: NewExplorer/NewInspector when a
 // window opens, Activate/Close/SelectionChange/FolderSwitch/PageChange on windows, and on items
-// Open, Close, PropertyChange (To/CC/BCC/Subject/... changes), BeforeCheckNames, Send and Forward.
+// Open, PropertyChange (To/CC/BCC/Subject/... changes), BeforeCheckNames and Send.
 // To/CC/BCC and Recipients are kept in step as in Outlook; "Name [TYPE:address]" resolves to a
 // TYPE entry, "a@b" to an SMTP entry, a contact's full name to its e-mail address.
 using System;
@@ -26,7 +26,6 @@ namespace OfficeStandIn
         private readonly List<object> m_zOrder = new List<object>();
         private readonly List<OutlookItem> m_items = new List<OutlookItem>();
         private readonly List<string> m_journal = new List<string>();
-        private ApplicationEvents_11_QuitEventHandler m_evQuit;
 
         public OutlookApplication()
         {
@@ -36,7 +35,6 @@ namespace OfficeStandIn
 
         public string Version { get; set; }
         public NameSpace Session { get { return m_session; } }
-        public NameSpace GetNamespace(string Type) { return m_session; }
         public Explorers Explorers { get { return m_explorers; } }
         public Inspectors Inspectors { get { return m_inspectors; } }
         public Explorer ActiveExplorer() { return m_zOrder.OfType<Explorer>().FirstOrDefault(); }
@@ -57,21 +55,11 @@ namespace OfficeStandIn
             return item;
         }
 
-        public event ApplicationEvents_11_StartupEventHandler Startup;
-        public event ApplicationEvents_11_MAPILogonCompleteEventHandler MAPILogonComplete;
-        event ApplicationEvents_11_QuitEventHandler ApplicationEvents_11_Event.Quit { add { m_evQuit += value; } remove { m_evQuit -= value; } }
-        public event ApplicationEvents_11_ItemSendEventHandler ItemSend;
-        public event ApplicationEvents_11_ViewContextMenuDisplayEventHandler ViewContextMenuDisplay;
-        public event ApplicationEvents_11_ShortcutContextMenuDisplayEventHandler ShortcutContextMenuDisplay;
-        public event ApplicationEvents_11_FolderContextMenuDisplayEventHandler FolderContextMenuDisplay;
-        public event ApplicationEvents_11_StoreContextMenuDisplayEventHandler StoreContextMenuDisplay;
-
-        /// <summary>Closes every window, then raises Quit.</summary>
+        /// <summary>Closes every window.</summary>
         public void Quit()
         {
             foreach (Inspector i in m_inspectors.ToList()) i.Close(OlInspectorClose.olDiscard);
             foreach (Explorer e in m_explorers.ToList()) e.Close();
-            if (m_evQuit != null) m_evQuit();
         }
 
         // ---- Outlook's side: what Outlook itself and its user do ----
@@ -100,12 +88,6 @@ namespace OfficeStandIn
         public void Note(string line)
         {
             lock (m_journal) { m_journal.Add(line); }
-        }
-
-        public void RaiseStartup()
-        {
-            if (Startup != null) Startup();
-            if (MAPILogonComplete != null) MAPILogonComplete();
         }
 
         /// <summary>Puts a received mail into the Inbox; a voice message carries the class
@@ -195,13 +177,12 @@ namespace OfficeStandIn
             Note("window closed: " + ((window is OutlookExplorer) ? "main window" : "item window on #" + ((OutlookInspector)window).Item.Number));
         }
 
-        /// <summary>Sending as Outlook does it: the item's Send event and ItemSend (both can cancel),
+        /// <summary>Sending as Outlook does it: the item's Send event (can cancel),
         /// then the recipients must resolve; the mail moves to Sent Items and its window closes.</summary>
         internal void Send(OutlookMailItem mail)
         {
             bool cancel = false;
             mail.RaiseSend(ref cancel);
-            if (!cancel && ItemSend != null) ItemSend(mail, ref cancel);
             if (cancel)
             {
                 Note("send cancelled: #" + mail.Number);
@@ -301,8 +282,6 @@ namespace OfficeStandIn
         private List<KeyValuePair<string, string>> m_lstTerms;
         private int m_iFindPos;
 
-        public object this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
-
         public object Find(string Filter)
         {
             m_lstTerms = new List<KeyValuePair<string, string>>();
@@ -338,14 +317,12 @@ namespace OfficeStandIn
 
     public class OutlookExplorers : List<Explorer>, Explorers
     {
-        public Explorer this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
         public event ExplorersEvents_NewExplorerEventHandler NewExplorer;
         internal void RaiseNewExplorer(Explorer e) { if (NewExplorer != null) NewExplorer(e); }
     }
 
     public class OutlookInspectors : List<Inspector>, Inspectors
     {
-        public Inspector this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
         public event InspectorsEvents_NewInspectorEventHandler NewInspector;
         internal void RaiseNewInspector(Inspector i) { if (NewInspector != null) NewInspector(i); }
     }
@@ -365,10 +342,8 @@ namespace OfficeStandIn
             m_folder = folder;
         }
 
-        public Application Application { get { return m_app; } }
         public Selection Selection { get { return m_selection; } }
         public CommandBars CommandBars { get { return m_bars; } }
-        public string Caption { get { return m_folder.Name + " - Microsoft Outlook"; } }
 
         /// <summary>Switching the folder raises FolderSwitch; the selection is emptied (SelectionChange).</summary>
         public MAPIFolder CurrentFolder
@@ -426,10 +401,8 @@ namespace OfficeStandIn
         }
 
         public OutlookItem Item { get; private set; }
-        public Application Application { get { return m_app; } }
         public object CurrentItem { get { return Item; } }
         public CommandBars CommandBars { get { return m_bars; } }
-        public string Caption { get { return Item.Caption; } }
 
         public void Activate()
         {
@@ -437,12 +410,8 @@ namespace OfficeStandIn
             RaiseActivate();
         }
 
-        /// <summary>The item's Close event comes first and can keep the window open.</summary>
         public void Close(OlInspectorClose SaveMode)
         {
-            bool cancel = false;
-            Item.RaiseClose(ref cancel);
-            if (cancel) return;
             if (SaveMode == OlInspectorClose.olSave) Item.Save();
             if (m_evClose != null) m_evClose();
             Item.Inspector = null;
@@ -460,7 +429,6 @@ namespace OfficeStandIn
     public abstract class OutlookItem : ItemEvents_10_Event
     {
         private static int s_iNextNumber;
-        private ItemEvents_10_CloseEventHandler m_evClose;
         private ItemEvents_10_SendEventHandler m_evSend;
         protected readonly OutlookApplication m_app;
         private string m_sMessageClass;
@@ -477,10 +445,7 @@ namespace OfficeStandIn
         public OutlookFolder Folder { get; internal set; }
         public OutlookInspector Inspector { get; internal set; }
         public Application Application { get { return m_app; } }
-        public string EntryID { get { return Folder == null ? "" : "00000000" + Number.ToString("X8"); } }
-        public Inspector GetInspector { get { return Inspector; } }
         public string MessageClass { get { return m_sMessageClass; } set { Set(ref m_sMessageClass, value, "MessageClass"); } }
-        internal abstract string Caption { get; }
         internal abstract OlDefaultFolders SaveFolder { get; }
 
         public void Display(object Modal) { m_app.Display(this); }
@@ -490,20 +455,12 @@ namespace OfficeStandIn
             if (Folder == null) m_app.GetFolder(SaveFolder).Add(this);
         }
 
-        public void Close(OlInspectorClose SaveMode)
-        {
-            if (Inspector != null) Inspector.Close(SaveMode);
-        }
-
         public event ItemEvents_10_OpenEventHandler Open;
-        event ItemEvents_10_CloseEventHandler ItemEvents_10_Event.Close { add { m_evClose += value; } remove { m_evClose -= value; } }
         event ItemEvents_10_SendEventHandler ItemEvents_10_Event.Send { add { m_evSend += value; } remove { m_evSend -= value; } }
         public event ItemEvents_10_BeforeCheckNamesEventHandler BeforeCheckNames;
         public event ItemEvents_10_PropertyChangeEventHandler PropertyChange;
-        public event ItemEvents_10_ForwardEventHandler Forward;
 
         internal void RaiseOpen(ref bool cancel) { if (Open != null) Open(ref cancel); }
-        internal void RaiseClose(ref bool cancel) { if (m_evClose != null) m_evClose(ref cancel); }
         internal void RaiseSend(ref bool cancel) { if (m_evSend != null) m_evSend(ref cancel); }
 
         /// <summary>The user pressing Check Names: BeforeCheckNames (can cancel), then the names resolve.</summary>
@@ -568,7 +525,6 @@ namespace OfficeStandIn
         public bool Sent { get; private set; }
         public bool Submitted { get; private set; }
         public DateTime SentOn { get; private set; }
-        internal override string Caption { get { return (m_sSubject.Length > 0 ? m_sSubject : "Untitled") + " - Message"; } }
         internal override OlDefaultFolders SaveFolder { get { return OlDefaultFolders.olFolderDrafts; } }
 
         public void Send() { m_app.Send(this); }
@@ -625,7 +581,6 @@ namespace OfficeStandIn
         public string LastFirstAndSuffix { get { return LastNameAndFirstName; } }
         public string FullNameAndCompany { get { return string.IsNullOrEmpty(CompanyName) ? FullName : FullName + "\r\n" + CompanyName; } }
         public string LastFirstSpaceOnlyCompany { get { return string.IsNullOrEmpty(CompanyName) ? LastFirstSpaceOnly : LastFirstSpaceOnly + "\r\n" + CompanyName; } }
-        internal override string Caption { get { return FullName + " - Contact"; } }
         internal override OlDefaultFolders SaveFolder { get { return OlDefaultFolders.olFolderContacts; } }
 
         public override string Describe()
@@ -659,13 +614,6 @@ namespace OfficeStandIn
             List.Add(r);
             m_mail.RaisePropertyChange("To");
             return r;
-        }
-
-        public void Remove(int Index)
-        {
-            OutlookRecipient r = List[Index - 1];
-            List.RemoveAt(Index - 1);
-            m_mail.RaisePropertyChange(((OlMailRecipientType)r.Type).ToString().Substring(2));
         }
 
         public bool ResolveAll()
@@ -751,15 +699,12 @@ namespace OfficeStandIn
         public string Name { get; set; }
         public string Address { get; set; }
         public string Type { get; set; }
-        public ExchangeUser GetExchangeUser() { return null; }
     }
 
     public class OutlookAttachments : List<OutlookAttachment>, Attachments
     {
         private readonly OutlookApplication m_app;
         internal OutlookAttachments(OutlookApplication app) { m_app = app; }
-
-        public Attachment this[object Index] { get { return base[Convert.ToInt32(Index) - 1]; } }
 
         /// <summary>Attaches a copy of the file (Source is its path).</summary>
         public Attachment Add(object Source, object Type, object Position, object DisplayName)
@@ -792,8 +737,6 @@ namespace OfficeStandIn
 
         public string FileName { get; private set; }
         public string DisplayName { get; set; }
-        public string PathName { get { return ""; } }
-        public OlAttachmentType Type { get { return OlAttachmentType.olByValue; } }
         public byte[] Content { get; private set; }
 
         public void SaveAsFile(string Path)
@@ -811,8 +754,6 @@ namespace OfficeStandIn
 
     public class OutlookUserProperties : List<OutlookUserProperty>, UserProperties
     {
-        public UserProperty this[object Index] { get { return Index is string ? Find((string)Index, true) : base[Convert.ToInt32(Index) - 1]; } }
-
         public UserProperty Find(string Name, object Custom)
         {
             return this.FirstOrDefault(p => string.Equals(p.Name, Name, StringComparison.OrdinalIgnoreCase));

@@ -17,8 +17,7 @@ namespace Microsoft.VisualStudio.Tools.Applications.Runtime
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class StartupObjectAttribute : Attribute
     {
-        public StartupObjectAttribute(int index) { Index = index; }
-        public int Index { get; private set; }
+        public StartupObjectAttribute(int index) { }
     }
 
     public interface IRuntimeServiceProvider
@@ -77,19 +76,9 @@ namespace Microsoft.Office.Tools
     /// <summary>The VSTO 2005 add-in base.</summary>
     public class AddIn
     {
-        private readonly IHostItemProvider m_hostItemProvider;
-        private readonly IRuntimeServiceProvider m_runtimeServiceProvider;
-
         public AddIn(IHostItemProvider hostItemProvider, IRuntimeServiceProvider runtimeServiceProvider, string primaryCookie, object container, string identifier)
         {
-            m_hostItemProvider = hostItemProvider;
-            m_runtimeServiceProvider = runtimeServiceProvider;
-            PrimaryCookie = primaryCookie;
-            Identifier = identifier;
         }
-
-        public string PrimaryCookie { get; private set; }
-        public string Identifier { get; private set; }
 
         public event EventHandler Startup;
         public event EventHandler Shutdown;
@@ -128,12 +117,7 @@ namespace Microsoft.Office.Tools.Outlook
         protected OutlookAddInBase(Factory factory, IServiceProvider serviceProvider, string primaryCookie, string identifier)
         {
             m_serviceProvider = serviceProvider;
-            PrimaryCookie = primaryCookie;
-            Identifier = identifier;
         }
-
-        public string PrimaryCookie { get; private set; }
-        public string Identifier { get; private set; }
 
         public event EventHandler Startup;
         public event EventHandler Shutdown;
@@ -199,16 +183,14 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public sealed class RibbonPosition
     {
-        internal RibbonPosition(string placement, string officeId) { Placement = placement; OfficeId = officeId; }
-        public string Placement { get; private set; }
-        public string OfficeId { get; private set; }
+        internal RibbonPosition() { }
     }
 
     public sealed class RibbonPositionStatics
     {
         internal RibbonPositionStatics() { }
-        public RibbonPosition AfterOfficeId(string officeId) { return new RibbonPosition("After", officeId); }
-        public RibbonPosition BeforeOfficeId(string officeId) { return new RibbonPosition("Before", officeId); }
+        public RibbonPosition AfterOfficeId(string officeId) { return new RibbonPosition(); }
+        public RibbonPosition BeforeOfficeId(string officeId) { return new RibbonPosition(); }
     }
 
     public sealed class RibbonControlId
@@ -231,11 +213,8 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public abstract class RibbonControl : RibbonComponent
     {
-        private bool m_bEnabled = true;
-        public bool Enabled { get { return m_bEnabled; } set { m_bEnabled = value; } }
         public System.Drawing.Image Image { get; set; }
         public bool ShowImage { get; set; }
-        public bool ShowLabel { get; set; }
     }
 
     public class RibbonButton : RibbonControl
@@ -275,7 +254,6 @@ namespace Microsoft.Office.Tools.Ribbon
         private readonly RibbonControlId m_controlId = new RibbonControlId();
         public RibbonControlId ControlId { get { return m_controlId; } }
         public IList<RibbonGroup> Groups { get { return m_groups; } }
-        public RibbonPosition Position { get; set; }
     }
 
     /// <summary>Creates the designer's controls; it also knows the ribbons the runtime has opened

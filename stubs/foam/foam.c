@@ -1,6 +1,6 @@
 /*
  * Stand-in for the vendor's native FOAM library (libfoam64.so), which cannot be had here.
- * It holds every entry point foam_cswrapper imports: data units with named, typed, indexed
+ * It holds the entry points foam_cswrapper calls: data units with named, typed, indexed
  * members and sub units, their text form (FoamWriteBuffer writes it, FoamReadBuffer parses it
  * and also DumpBuf's output), and FILE members read from and written to local files.
  * Type numbers are those of foam_cswrapper's FOAM_DATA_TYPE. Set/Select/Remove return non-zero
@@ -156,9 +156,6 @@ void FoamFreeDataUnit(Unit *u)
 
 void *FoamDupDataUnit(Unit *u) { void *r; LOCK; r = u ? copy_unit(u, NULL) : NULL; UNLOCK; return r; }
 
-void *FoamRead(void *stream) { return NULL; }
-int FoamWrite(void *stream, void *u) { return 0; }
-
 int FoamRemove(const char *name, int idx, Unit *u)
 {
     Member **pm, *m;
@@ -213,7 +210,6 @@ void *FoamInsertAsSubUnit(const char *name, int idx, Unit *dest, Unit *add)
 #define SELECT_NUM(Name, ctype, ok, expr) \
 static int sel##Name(ctype *d, const char *n, int i, void **u) \
 { int t = 0, r = 0; Val *v; LOCK; if ((v = sel(n, i, u, &t)) && (ok)) { *d = (ctype)(expr); r = 1; } UNLOCK; return r; } \
-int FoamSelect##Name(ctype *d, const char *n, int i, void **u) { return sel##Name(d, n, i, u); } \
 int FoamArraySelect##Name(ctype *d, const char *n, int i, void **u) { return sel##Name(d, n, i, u); }
 
 SELECT_NUM(Bool, int32_t, IS_INT(t), v->i != 0)
@@ -240,7 +236,6 @@ static void *selSubUnit(const char *n, int i, void **u)
     UNLOCK;
     return r;
 }
-void *FoamSelectSubUnit(const char *n, int i, void **u) { return selSubUnit(n, i, u); }
 void *FoamArraySelectSubUnit(const char *n, int i, void **u) { return selSubUnit(n, i, u); }
 
 /* Writes the bytes of a FILE or BINARY element to the local file path. */
@@ -257,7 +252,6 @@ static int selFile(const char *path, const char *n, int i, void **u)
     UNLOCK;
     return r;
 }
-int FoamSelectFileByName(const char *path, const char *n, int i, void **u) { return selFile(path, n, i, u); }
 int FoamArraySelectFileByName(const char *path, const char *n, int i, void **u) { return selFile(path, n, i, u); }
 
 /* ---------------------------------------------------------------- walks */

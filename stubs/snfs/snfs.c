@@ -1,6 +1,6 @@
 /*
  * Stand-in for the server vendor's native SNFS client library (libsnfs64.so), which cannot be had here.
- * It holds the 27 entry points that 005_snfscswrapper imports and does their work on local folders:
+ * It holds the entry points that 005_snfscswrapper calls and does their work on local folders:
  * the folder named by the environment variable SNFS_ROOT plays the SNFS server's storage, and each
  * export is a subfolder of it. A mount "[host:port]/EXPORT[/sub]" maps an alias onto
  * $SNFS_ROOT/EXPORT[/sub]; a local mount "PATH" (no '[', the wrapper's Mount(path)) maps it onto the
@@ -143,11 +143,6 @@ int32_t snfs_mount_timeout(const char *pathspec, const char *alias, uint32_t to_
     return busy ? fail(EBUSY) : m ? 0 : fail(ENOMEM);
 }
 
-int32_t snfs_mount(const char *pathspec, const char *alias)
-{
-    return snfs_mount_timeout(pathspec, alias, 0);
-}
-
 int32_t snfs_umount(const char *alias)
 {
     struct mount **pp, *m = NULL;
@@ -187,11 +182,6 @@ void *snfs_fopen_timeout(const char *pathspec, const char *mode, uint32_t to_mse
         return NULL;
     }
     return fp;
-}
-
-void *snfs_fopen(const char *pathspec, const char *mode)
-{
-    return snfs_fopen_timeout(pathspec, mode, 0);
 }
 
 int32_t snfs_fclose(void *fp)
@@ -256,11 +246,6 @@ int32_t snfs_stat_timeout(const char *pathspec, struct snfs_stat *st, uint32_t t
     return 0;
 }
 
-int32_t snfs_stat(const char *pathspec, struct snfs_stat *st)
-{
-    return snfs_stat_timeout(pathspec, st, 0);
-}
-
 void *snfs_opendir_timeout(const char *pathspec, uint32_t to_msec)
 {
     char path[PATH_MAX];
@@ -269,11 +254,6 @@ void *snfs_opendir_timeout(const char *pathspec, uint32_t to_msec)
     if (resolve(pathspec, path, 0) != 0) return NULL;
     if (!(d = opendir(path))) fail(errno);
     return d;
-}
-
-void *snfs_opendir(const char *pathspec)
-{
-    return snfs_opendir_timeout(pathspec, 0);
 }
 
 int32_t snfs_closedir(void *dir)
@@ -310,22 +290,12 @@ int32_t snfs_remove_timeout(const char *pathspec, uint32_t to_msec)
     return remove(path) == 0 ? 0 : fail(errno);
 }
 
-int32_t snfs_remove(const char *pathspec)
-{
-    return snfs_remove_timeout(pathspec, 0);
-}
-
 int32_t snfs_rename_timeout(const char *src, const char *dst, uint32_t to_msec)
 {
     char from[PATH_MAX], to[PATH_MAX];
 
     if (resolve(src, from, 0) != 0 || resolve(dst, to, 0) != 0) return -1;
     return rename(from, to) == 0 ? 0 : fail(errno);
-}
-
-int32_t snfs_rename(const char *src, const char *dst)
-{
-    return snfs_rename_timeout(src, dst, 0);
 }
 
 /* Source and destination may each be an alias path or a plain local path. */
@@ -353,11 +323,6 @@ int32_t snfs_copy_timeout(const char *src, const char *dst, uint32_t to_msec)
     fclose(in);
     if (fclose(out) != 0 && !e) e = errno;
     return e ? fail(e) : 0;
-}
-
-int32_t snfs_copy(const char *src, const char *dst)
-{
-    return snfs_copy_timeout(src, dst, 0);
 }
 
 /* No log function can be set through the wrapper, so there is none to remove. */
