@@ -1,7 +1,7 @@
 // Stand-in for Outlook itself (the program behind Microsoft.Office.Interop.Outlook): an in-memory
 // session with the default folders, mail and contact items, main windows (explorers) and item
 // windows (inspectors). The objects raise the events Outlook raises: NewExplorer/NewInspector when a
-// window opens, Activate/Close/SelectionChange/FolderSwitch/PageChange on windows, and on items
+// window opens, Activate/Close/SelectionChange/FolderSwitch on windows, and on items
 // Open, PropertyChange (To/CC/BCC/Subject/... changes), BeforeCheckNames and Send.
 // To/CC/BCC and Recipients are kept in step as in Outlook; "Name [TYPE:address]" resolves to a
 // TYPE entry, "a@b" to an SMTP entry, a contact's full name to its e-mail address.
