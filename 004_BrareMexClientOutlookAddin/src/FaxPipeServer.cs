@@ -172,14 +172,18 @@ namespace BrareMex.Client.OutlookAddin
                 catch (ThreadAbortException ex)
                 {
                     // The runtime rethrows a ThreadAbortException at the end of this catch, so the
-                    // abort from Dispose still ends the thread after this log line.
+                    // abort from Dispose still ends the thread after this log line and the finally.
                     OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("FaxPipeServer Thread: EXCEPTION {0}", ex.Message));
                 }
-                if (s_pipeserver != null)
+                finally
                 {
-                    if (s_pipeserver.IsConnected)
-                        s_pipeserver.Disconnect();
-                    s_pipeserver.Close();
+                    // Also runs on the break after "close" and on the abort from Dispose.
+                    if (s_pipeserver != null)
+                    {
+                        if (s_pipeserver.IsConnected)
+                            s_pipeserver.Disconnect();
+                        s_pipeserver.Close();
+                    }
                 }
             }
         }

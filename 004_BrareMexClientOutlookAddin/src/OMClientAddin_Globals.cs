@@ -341,7 +341,7 @@ namespace BrareMex.Client.OutlookAddin
                             if (szString.StartsWith("@@MAILADDRESS@@"))
                             {
                                 strAddress.Add(szString.Substring("@@MAILADDRESS@@".Length));
-                                if ((strings[i + 1].StartsWith("@@MAILNAME@@")))
+                                if (i + 1 < strings.Length && (strings[i + 1].StartsWith("@@MAILNAME@@")))
                                 {
                                     strAddressName.Add(strings[i + 1].Substring("@@MAILNAME@@".Length));
                                     i++;
@@ -525,7 +525,7 @@ namespace BrareMex.Client.OutlookAddin
                                 {
                                     if (strAddress[iAddressCount].StartsWith("FAX:"))
                                     {
-                                        if (!string.IsNullOrEmpty(g_Settings.AddrExtFaxPrefix) || !string.IsNullOrEmpty(g_Settings.AddrExtFaxPostfix) && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
+                                        if ((!string.IsNullOrEmpty(g_Settings.AddrExtFaxPrefix) || !string.IsNullOrEmpty(g_Settings.AddrExtFaxPostfix)) && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
                                         {
                                             
 											strCurrentMAPIAddress = string.Format("{0}{1}{2}", g_Settings.AddrExtFaxPrefix, strCurrentMAPIAddress, g_Settings.AddrExtFaxPostfix);
@@ -537,7 +537,7 @@ namespace BrareMex.Client.OutlookAddin
                                     }
                                     else if (strAddress[iAddressCount].StartsWith("SMS:"))
                                     {
-                                        if (!string.IsNullOrEmpty(g_Settings.AddrExtSmsPrefix) || !string.IsNullOrEmpty(g_Settings.AddrExtSmsPostfix) && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
+                                        if ((!string.IsNullOrEmpty(g_Settings.AddrExtSmsPrefix) || !string.IsNullOrEmpty(g_Settings.AddrExtSmsPostfix)) && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
                                         {
                                             strCurrentMAPIAddress = string.Format("{0}{1}{2}", g_Settings.AddrExtSmsPrefix, strCurrentMAPIAddress, g_Settings.AddrExtSmsPostfix); 
                                             sbRecipients.AppendFormat("{0}", strCurrentMAPIAddress);
@@ -666,13 +666,13 @@ namespace BrareMex.Client.OutlookAddin
                                     }
                                     catch (IOException ioex)
                                     {
-                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name), " because: " + ioex.Message);
+                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name) + " because: " + ioex.Message);
                                         // generate "unique name" and try again
                                         fin2Attach = fin2Attach.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, System.Guid.NewGuid().ToString("N").Substring(4, 8) + fin2Attach.Extension), true);
                                     }
                                     catch (UnauthorizedAccessException uaex)
                                     {
-                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name), " because: " + uaex.Message);
+                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name) + " because: " + uaex.Message);
                                         // generate "unique name" and try again
                                         fin2Attach = fin2Attach.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, System.Guid.NewGuid().ToString("N").Substring(4, 8) + fin2Attach.Extension), true);
                                     }
@@ -687,13 +687,13 @@ namespace BrareMex.Client.OutlookAddin
                                     }
                                     catch (System.IO.IOException ioex)
                                     {
-                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach2.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name), " because: " + ioex.Message);
+                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach2.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name) + " because: " + ioex.Message);
                                         // generate "unique name" and try again
                                         fin2Attach = fin2Attach2.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, System.Guid.NewGuid().ToString("N").Substring(18, 8) + fin2Attach.Extension), true);
                                     }
                                     catch (System.UnauthorizedAccessException uaex)
                                     {
-                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach2.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name), " because: " + uaex.Message);
+                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach2.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name) + " because: " + uaex.Message);
                                         // generate "unique name" and try again
                                         fin2Attach = fin2Attach2.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, System.Guid.NewGuid().ToString("N").Substring(18, 8) + fin2Attach.Extension), true);
                                     }

@@ -232,7 +232,7 @@ namespace BrareMex.Client.OutlookAddin
                     || sBuf.EndsWith("\\") || sBuf.EndsWith("/")
                     || sBuf.EndsWith("(") || sBuf.EndsWith("[") || sBuf.EndsWith("<") || sBuf.EndsWith("{"))
                 {
-                    sBuf = sBuf.Substring(0, sBuf.Length - 1);
+                    sBuf = sBuf.Substring(0, sBuf.Length - 1).TrimEnd();
                 }
 
                 // Needs at least one digit or A-D, so a buffer of only '#' or '*' is not stored.

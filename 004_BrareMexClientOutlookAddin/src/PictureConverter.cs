@@ -18,8 +18,9 @@ namespace BrareMex.Client.OutlookAddin
         }
         public static stdole.IPictureDisp IconToPictureDisp(System.Drawing.Icon icon)
         {
-            // Icons go through a bitmap first.
-            return ImageToPictureDisp(icon.ToBitmap());
+            // Icons go through a bitmap first; the picture keeps its own copy of it.
+            using (Bitmap bmp = icon.ToBitmap())
+                return ImageToPictureDisp(bmp);
         }
         public static System.Drawing.Image PictureDispToImage(stdole.IPictureDisp picture)
         {

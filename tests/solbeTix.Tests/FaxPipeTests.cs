@@ -62,6 +62,17 @@ public class FaxPipeTests : IClassFixture<FaxPipeFixture>
     }
 
     [Fact]
+    public void RequestEndingInAnAddressWithoutNameIsSent()
+    {
+        string a = FaxFile(m_f, "d.pdf");
+        Assert.Equal("ThreadOK", Request("1;" + a + ";@@SUBJECT@@Ohne Namen;@@MAILADDRESS@@FAX:M0711 456"));
+
+        OutlookMailItem mail = Mail(m_f, "Ohne Namen", m => m.Folder != null);
+        Assert.Equal("Sent Items", mail.Folder.Name);
+        Assert.Contains("[FAX:0711 456]", mail.Describe());
+    }
+
+    [Fact]
     public void EmptyRequestIsAnsweredNotOk()
     {
         Assert.Equal("NOT OK", Request(""));

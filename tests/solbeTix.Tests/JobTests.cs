@@ -101,6 +101,42 @@ public class JobTests : AddIn
     }
 
     [Fact]
+    public void MailSelectedWhileAutoFindIsOnFillsTheMenus()
+    {
+        Set(@"Software\Priroza\fomclient\outlook\addin", "NoAutoFindEmailExplorer", "0");
+        Start();
+        OutlookExplorer explorer = Ui.Run(() =>
+        {
+            OutlookContactItem hans = (OutlookContactItem)Outlook.CreateItem(OlItemType.olContactItem);
+            hans.FullName = "Hans Muster";
+            hans.Email1Address = "hans@example.org";
+            hans.BusinessFaxNumber = "0711 123456";
+            hans.Save();
+            OutlookExplorer e = Outlook.OpenExplorer(null);
+            e.Select(Outlook.ReceiveMail("Hans Muster", "hans@example.org", "Offer", "", false));
+            return e;
+        });
+        Ui.Until(() => Runner.Press(explorer, "Mail_mnuFaxClient").Any(i => i.Contains("0711 123456")));
+        Stop();
+    }
+
+    [Fact]
+    public void FindNumbersPressedAgainWhileTheSearchRuns()
+    {
+        Start();
+        OutlookMailItem mail = Ui.Run(() => Outlook.ReceiveMail("Hans Muster", "hans@example.org", "Offer", "Fax 0711 123456", false));
+        Ui.Run(() =>
+        {
+            mail.Display(false);
+            Runner.Press(mail.Inspector, "mnuFaxClient");
+            Runner.Press(mail.Inspector, "btnFindNumbers");
+            // The first search has not reported back yet, as it does so on this thread.
+            Runner.Press(mail.Inspector, "btnFindNumbers");
+        });
+        Stop();
+    }
+
+    [Fact]
     public void PlayVoiceSavesTheMessage()
     {
         Set(@"Software\Priroza\fomclient", "fmsname", "127.0.0.1");

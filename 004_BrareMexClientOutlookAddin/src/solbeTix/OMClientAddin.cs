@@ -78,7 +78,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 explorer.InvalidateControl += WrappedExplorerWindow_InvalidateControl;
                 g_lstOutlExplorers.Add(explorer);
             }
-            catch (System.Exception) { }
+            catch (System.Exception ex)
+            {
+                OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Exception, "NewExplorer:\n" + ex.Message + "\n" + ex.Source);
+            }
         }
 
         private void Inspectors_NewInspector(Inspector arg_inspector)
@@ -101,14 +104,18 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     }
                 }
             }
-            catch (System.Exception) { }
+            catch (System.Exception ex)
+            {
+                OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Exception, "NewInspector:\n" + ex.Message + "\n" + ex.Source);
+            }
         }
 
         internal static void WrappedInspectorWindow_InvalidateControl(Object sender, OutlookInspectorUI.InvalidateEventArgs e)
         {
             // Inspector changes refresh the whole ribbon, while explorer changes refresh only the
-            // named control.
-            g_Ribbon.Invalidate();
+            // named control. The ribbon may not be loaded yet.
+            if (g_Ribbon != null)
+                g_Ribbon.Invalidate();
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 				{
 					return;
 				}
-				else if (Explorer.Selection[1] is Outlook.ContactItem)
+				else if (Explorer.Selection[1] is Outlook.ContactItem || (Explorer.Selection[1] is Outlook.MailItem && !OMClientAddin_Globals.g_Settings.NoAutoFindEmailExplorer))
 				{
 					FindNumbers();
 				}

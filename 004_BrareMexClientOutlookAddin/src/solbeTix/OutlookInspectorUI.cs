@@ -481,8 +481,9 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
         #region Methods
 
         /// <summary>
-        /// Clears the old fax and SMS entries and restarts the number search for the current item.
-        /// The menus are refreshed first, so stale entries disappear before new ones arrive.
+        /// Clears the old fax and SMS entries and restarts the number search for the current item,
+        /// unless the previous search is still running. The menus are refreshed first, so stale
+        /// entries disappear before new ones arrive.
         /// </summary>
         internal void FindNumbers()
         {
@@ -493,12 +494,13 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
             // Stop the async operation.
             if (m_objCurrentItem != null)
             {
-                // CancelAsync only asks for a stop. RunWorkerAsync right after it can still meet a
-                // worker that is running.
+                // CancelAsync only asks for a stop. While the worker is still running, no new
+                // search starts.
                 m_bwFindNumbers.CancelAsync();
                 RaiseInvalidateControl("mnuFaxClient");
                 RaiseInvalidateControl("mnuSmsClient");
-                m_bwFindNumbers.RunWorkerAsync(m_objCurrentItem);
+                if (!m_bwFindNumbers.IsBusy)
+                    m_bwFindNumbers.RunWorkerAsync(m_objCurrentItem);
             }
         }
 
@@ -596,9 +598,9 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                                     bIsSms = true;
                                     break;
                             }
-                            // An address ending in the SMS postfix marks the recipient as SMS even
-                            // when the entry type is not "SMS".
-                            if (AddrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) == true)
+                            // An address ending in the SMS postfix, when one is set, marks the
+                            // recipient as SMS even when the entry type is not "SMS".
+                            if (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) && AddrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) == true)
                             {
                                 bIsSms = true;
                             }
@@ -751,9 +753,8 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
         {
             try
             {
-                // Re-entry guard. The flag is reset only at the end of the try block, so an
-                // exception thrown after it is set leaves it true, and later calls then return
-                // here.
+                // Re-entry guard. The flag is reset at the end of the try block, or in the catch
+                // when an exception ends the pass.
                 if (!m_bIsMail || m_bCheckingNamesAllready)
                     return;
 
@@ -841,11 +842,11 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                                         }
                                         break;
                                 }
-                                // Resolved entries whose address ends in the fax or SMS postfix
-                                // count as fax. This flag later allows the recipient fields to be
-                                // rewritten.
-                                if ((AddrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix) == true)
-                                 || (AddrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) == true))
+                                // Resolved entries whose address ends in the fax or SMS postfix,
+                                // where one is set, count as fax. This flag later allows the
+                                // recipient fields to be rewritten.
+                                if ((!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix) && AddrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix) == true)
+                                 || (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) && AddrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) == true))
                                 {
                                     bIsFax = true;
                                 }
@@ -1160,8 +1161,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 m_bIsFaxMessage = bIsFax;
                 m_bCheckingNamesAllready = false;
             }
-            catch
+            catch (Exception eEx)
             {
+                m_bCheckingNamesAllready = false;
+                OMClientAddin_Globals.g_log.Log(Level.Exception, "OutlookInspector Mail_BeforeCheckNames\n" + eEx.Message + "\n" + eEx.Source);
             }
         }
         string m_sPrevNewTo = null;

@@ -175,27 +175,26 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 				// On a 64-bit OS with 32-bit Outlook, the HKLM entries Outlook reads live under
 				// Wow6432Node. Writing to the native view would go unseen.
 				if ((Settings.Is64Bit) && (!IsOutlook64)) {
+					RegistryKey rkSoftware = rkWorkingLocalMachine;
 					rkWorkingLocalMachine = rkWorkingLocalMachine.OpenSubKey("Wow6432Node", true);
+					rkSoftware.Close();
 				}
 
 				// remove the old addin registration
 				RegistryKey regkey2 = rkWorkingLocalMachine.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
-				// Each step in this block depends on the one before it. If a step throws, for
-				// example because the key or value is already gone, the remaining deletions in the
-				// block are skipped and only the message is logged.
-				regkey2.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+				// A key or value that is already gone is passed over, so the remaining deletions
+				// in the block still run.
+				regkey2.DeleteSubKeyTree("BrareMexCTI.OutlookAddin", false);
 
 				// Exchange extensions: many people use an old buggy version of the formcontrol.dll
 				// that crashes Outlook. If Outlook refuses to start, things are too complicated to fix
 				// for the general public.
 				RegistryKey exchext = rkWorkingLocalMachine.CreateSubKey(@"Microsoft\Exchange\Client\Extensions");
 				exchext.SetValue("Outlook Setup Extension", "4.0;Outxxx.dll;7;000000000000000;0000000000;OutXXX");
-				// DeleteValue throws ArgumentException when the value does not exist. That ends
-				// this block at the first missing name.
-				exchext.DeleteValue("BrareMex™ Voice Client");
-				exchext.DeleteValue("BrareMex™ Faxoptionen");
-				exchext.DeleteValue("prirozaFAX Extensions");
-				exchext.DeleteValue("AdressErweiterung");
+				exchext.DeleteValue("BrareMex™ Voice Client", false);
+				exchext.DeleteValue("BrareMex™ Faxoptionen", false);
+				exchext.DeleteValue("prirozaFAX Extensions", false);
+				exchext.DeleteValue("AdressErweiterung", false);
 				Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): removed old extension keys");
 			} catch (Exception ex) {
 				Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): " + ex.Message);
@@ -452,11 +451,15 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 			try {
 				regKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
 				if ((Settings.Is64Bit) && (!IsOutlook64)) {
+					RegistryKey rkSoftware = regKey;
 					regKey = regKey.OpenSubKey("Wow6432Node", true);
+					rkSoftware.Close();
 				}
 
 				// First, open the User Settings section
+				RegistryKey rkParent = regKey;
 				regKey = regKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+				rkParent.Close();
 
 				// By using a standard ifelse tree we can see what the top parent key is doing and either
 				// create one (if it doesn't exit) or store this into a registry counter to keep where
@@ -503,6 +506,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 					// are not escaped here, unlike the Uri form used for VSTOInstaller.
 					keyInstruction.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
 					keyInstruction.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
+					keyInstruction.Close();
 
 					// and finally the keyInstruction.
 					keyInstructionString = @"CREATE\" + GetApplicationPath("outlookaddindonotdisable");
@@ -517,7 +521,9 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
 						rkHky = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
 						if ((Settings.Is64Bit) && (!IsOutlook64)) {
+							RegistryKey rkSoftware = rkHky;
 							rkHky = rkHky.OpenSubKey("Wow6432Node", true);
+							rkSoftware.Close();
 						}
 						RegistryKey rkworking =	rkHky.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
 						RegistryKey addInKey = rkworking.CreateSubKey(addInName);
@@ -579,11 +585,15 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 			try {
 				regKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
 				if ((Settings.Is64Bit) && (!IsOutlook64)) {
+					RegistryKey rkSoftware = regKey;
 					regKey = regKey.OpenSubKey("Wow6432Node", true);
+					rkSoftware.Close();
 				}
 
 				// First time, open the User Settings section
+				RegistryKey rkParent = regKey;
 				regKey = regKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+				rkParent.Close();
 
 				// By using a standard ifelse tree we can see what the top parent key is doing and either
 				// create one (if it doesn't exit) or store this into a registry counter to keep where
@@ -626,7 +636,9 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
 				rkHky = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
 				if ((Settings.Is64Bit) && (!IsOutlook64)) {
+					RegistryKey rkSoftware = rkHky;
 					rkHky = rkHky.OpenSubKey("Wow6432Node", true);
+					rkSoftware.Close();
 				}
 				RegistryKey rkworking = rkHky.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
 				// DeleteSubKey throws if the key is absent or still has subkeys. Either case is
