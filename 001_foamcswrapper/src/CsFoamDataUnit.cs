@@ -23,7 +23,7 @@ namespace foam_cswrapper
  /// The bitness is worked out once on first use. A process cannot change pointer size while
  /// running, so the cached value stays valid.
  /// </summary>
- static bool bIs64Initialized = false;
+ static volatile bool bIs64Initialized = false;
         static bool bIs64Bit = false;
         private static bool Is64Bit
         {
@@ -31,7 +31,6 @@ namespace foam_cswrapper
             {
                 if (!bIs64Initialized)
                 {
-                    bIs64Initialized = true;
                     // A pointer size of 4 means a 32-bit process. Any size other than 4 or 8
                     // leaves the flag false, which selects the 32-bit library.
                     if (Marshal.SizeOf(typeof(IntPtr)) == 4)
@@ -42,6 +41,8 @@ namespace foam_cswrapper
                     {
                         bIs64Bit = true;
                     }
+                    // Set only after the bitness, so a thread that sees the flag also sees it.
+                    bIs64Initialized = true;
                 }
                 return bIs64Bit;
             }
@@ -1818,10 +1819,10 @@ namespace foam_cswrapper
             else
             {
                 // The select returns a pointer to ANSI text, and only its first character is used.
-                // A zero pointer gives a null string and so the default.
+                // A zero pointer gives a null string and so the default. Empty text is a stored NUL.
                 String sDest = Marshal.PtrToStringAnsi(nDest);
                 if (sDest != null)
-                    return sDest.ToCharArray()[0];
+                    return (sDest.Length > 0) ? sDest.ToCharArray()[0] : '\0';
                 else
                     return arg_cDefault;
             }

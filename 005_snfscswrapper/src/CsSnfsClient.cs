@@ -14,7 +14,7 @@ namespace snfs_cswrapper
 		/// <summary>
 		/// Both flags are shared by every instance. Is64Bit fills them lazily on first use.
 		/// </summary>
-		private static bool bIs64Initialized=false;
+		private static volatile bool bIs64Initialized=false;
 		private static bool bIs64Bit=false;
         
         /// <summary>
@@ -216,8 +216,8 @@ namespace snfs_cswrapper
 
 
 		/// <summary>
-		/// Takes an item size and an item count, and returns a count as UInt32. ReadFile passes one
-		/// item of 1024 and uses the result as a byte count.
+		/// Takes an item size and an item count, and returns a count as UInt32. ReadFile passes 1024
+		/// items of one byte, so the result is a byte count.
 		/// </summary>
 		[DllImport("snfs", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_fread")]
 		static private extern UInt32 snfs32_fread(IntPtr buffer, UInt32 readlen, UInt32 number, IntPtr filepointer);
@@ -474,15 +474,15 @@ namespace snfs_cswrapper
 			{
 				if(!bIs64Initialized)
 				{
-					// The flag is set before the size test. Later reads then return the cached
-					// bIs64Bit without checking Marshal.SizeOf again.
-					bIs64Initialized=true;
-		
 					if(System.Runtime.InteropServices.Marshal.SizeOf(typeof(IntPtr))==4){
 						bIs64Bit=false;
 					}else if(System.Runtime.InteropServices.Marshal.SizeOf(typeof(IntPtr))==8){
 						bIs64Bit=true;
 					}
+					// The flag is set after the size test, so a thread that sees it also sees
+					// bIs64Bit. Later reads then return the cached bIs64Bit without checking
+					// Marshal.SizeOf again.
+					bIs64Initialized=true;
 				}
 				return bIs64Bit;
 			}
@@ -1011,10 +1011,10 @@ namespace snfs_cswrapper
 
 			// The array is sized from a length measured through a separate open and close. The
 			// content is then read by a second open of the same path.
-			if (!this.FileLength(arg_sRelativeFilePath, out iFileLen)) return false;
+			if (!this.FileLength(arg_sRelativeFilePath, out iFileLen, timeout)) return false;
 
 			IntPtr iPath = this.MakePathPtr(arg_sRelativeFilePath);
-			IntPtr iMode = Marshal.StringToHGlobalAnsi("r");
+			IntPtr iMode = Marshal.StringToHGlobalAnsi("rb");
             IntPtr iHandle = snfs_fopen_timeout(iPath, iMode, timeout);
 			Marshal.FreeHGlobal(iPath);
 			Marshal.FreeHGlobal(iMode);
@@ -1027,10 +1027,10 @@ namespace snfs_cswrapper
             
             IntPtr iBuffer = Marshal.AllocHGlobal(1024);
 
-            // Reads up to 1024 bytes per call, one item of 1024. Each chunk is copied to the array
+            // Reads up to 1024 bytes per call, 1024 items of one byte. Each chunk is copied to the array
             // at iPosSrc. For example, a 2500-byte file arrives as 1024, 1024 and 452 bytes at
             // offsets 0, 1024 and 2048.
-            while ((iReadSnfs = snfs_fread(iBuffer, 1024, 1, iHandle)) > 0)
+            while ((iReadSnfs = snfs_fread(iBuffer, 1, 1024, iHandle)) > 0)
             {
                 if (((Int64)iReadSnfs + iPosSrc) >= iFileLen)
                 {
@@ -1044,6 +1044,8 @@ namespace snfs_cswrapper
                     }
                     else
                     {
+                        // A file that grew since its length was measured extends the array.
+                        Array.Resize(ref arg_bytFileContent, (Int32)(iPosSrc + iReadSnfs));
                         Marshal.Copy(iBuffer, arg_bytFileContent, (Int32)iPosSrc, (Int32)iReadSnfs);
                     }
                 }

@@ -196,10 +196,10 @@ char *snfs_fgets(char *buf, uint32_t size, void *fp)
     return r;
 }
 
-/* The wrapper takes the result as a byte count. */
+/* Like fread: the result counts whole items of size bytes, as snfs_fwrite's does. */
 uint32_t snfs_fread(void *buf, uint32_t size, uint32_t count, void *fp)
 {
-    size_t n = fread(buf, 1, (size_t)size * count, (FILE *)fp);
+    size_t n = fread(buf, size, count, (FILE *)fp);
     if (n == 0 && ferror((FILE *)fp)) fail(EIO);
     return (uint32_t)n;
 }

@@ -188,6 +188,12 @@ public class FoamTests
         Assert.True(c.isElementSet("Sparse", 3));
         Assert.True(c.isElementSet("Sub", 1));
         Assert.False(c.isElementSet("Sub", 0));
+
+        CsFoamDataUnit one = new CsFoamDataUnit(true);
+        int err = 0;
+        Assert.True(one.copyElementFrom(ref d, "Sparse[3]"));
+        Assert.Equal("d", one.getString("Sparse", null, ref err, 3));
+        Assert.False(one.isElementSet("Sparse", 0));
     }
 
     [Fact]
