@@ -3934,7 +3934,8 @@ namespace foam_cswrapper
                         }
                         else
                         {
-                            int iErrorStorage = 0;
+                            // A getter sets 0 when the source read fails; the sub unit case reads none.
+                            int iErrorStorage = 1;
                             CsFoamDataUnit oSubSource, oSubTarget;
                             // Types without a case here, such as UChar, StringCrypt, Bin, File and
                             // DataUnit, fall to the default branch and make the copy report
@@ -4009,6 +4010,8 @@ namespace foam_cswrapper
                                     bSuccess = false;
                                     break;
                             }
+                            if (iErrorStorage == 0)
+                                bSuccess = false;
                         }
                         if (sCorrectMemberName != arg_sMemberName)
                             sCorrectMemberName = null;
