@@ -56,7 +56,8 @@ namespace BrareMex.Client.OutlookAddin
             m_bwToMyPhoneVox.CancelAsync();
             
             // Start the BackgroundWorker.
-            m_bwPlayVox.RunWorkerAsync(item);
+            if (!m_bwPlayVox.IsBusy)
+                m_bwPlayVox.RunWorkerAsync(item);
         }
 
         internal void ToMyPhone(object item)
@@ -67,7 +68,8 @@ namespace BrareMex.Client.OutlookAddin
             m_bwToMyPhoneVox.CancelAsync();
 
             // Start the BackgroundWorker.
-            m_bwToMyPhoneVox.RunWorkerAsync(item);
+            if (!m_bwToMyPhoneVox.IsBusy)
+                m_bwToMyPhoneVox.RunWorkerAsync(item);
         }
 
 
@@ -585,6 +587,7 @@ namespace BrareMex.Client.OutlookAddin
                         if (string.IsNullOrEmpty(simagefilename)) simagefilename = oatt.FileName;
                         if (simagefilename.ToLower().Contains("voicemessage"))
                         {
+                            simagefilename = Path.GetFileName(simagefilename);
                             // save as temp file
                             // Important: Outlook does not support overwriting, so it throws an expection if the file already exists!
                             string sfullfilename = savepath;
@@ -630,6 +633,7 @@ namespace BrareMex.Client.OutlookAddin
                         if (!connfax.sendData(ref fdu_client))
                         {
                             OMClientAddin_Globals.g_log.Log(Level.Exception, String.Format("ToMyPhone: send data failed {0}", foam_cswrapper.CsFec.GetErrorString()));
+                            connfax.disconnectFromServer();
                             throw new VoxException(OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone"), String.Format("send data failed {0}", foam_cswrapper.CsFec.GetErrorString()), "Error", null);
                         }
                         OMClientAddin_Globals.g_log.Log(Level.Verbose, "ToMyPhone: sent data");

@@ -1,5 +1,7 @@
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BrareMex.Client.OutlookAddin.telriRio;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
@@ -117,6 +119,50 @@ public class JobTests : IClassFixture<TelriRio>
     }
 
     [Fact]
+    public void ToMyPhoneSavesTheAttachmentByItsFileNameAndAPressWhileBusyStartsNoSecondRun()
+    {
+        OutlookMailItem voice = Ui.Run(() => m_addIn.Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true));
+        ((OutlookAttachments)voice.Attachments)[0].DisplayName = "Anrufe/VoiceMessage.wav";
+        Ui.Run(() => voice.Display(false));
+
+        string[] calls = m_addIn.Calls();
+        Ui.Run(() => m_addIn.Runner.Press(voice.Inspector, "To My Phone"));
+        string job = Ui.Wait(() => m_addIn.Calls().Except(calls).ToArray(), f => f.Length > 0).Single();
+        Assert.Equal(OutlookApplication.Wave(1), File.ReadAllBytes(job.Replace(".fmj", "_VoiceMessage.wav")));
+
+        object vox = typeof(OMClientAddin).Assembly.GetType("BrareMex.Client.OutlookAddin.OMClientAddin_Globals").GetField("g_vox", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        BackgroundWorker[] workers = new[] { "m_bwToMyPhoneVox", "m_bwPlayVox" }.Select(w => (BackgroundWorker)vox.GetType().GetField(w, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(vox)).ToArray();
+        Ui.Until(() => !workers.Any(w => w.IsBusy));
+        // Each button pressed again before its run has ended.
+        Assert.Null(Record.Exception(() => Ui.Run(() =>
+        {
+            foreach (string button in new[] { "To My Phone", "To My Phone", "Play Message", "Play Message" })
+                m_addIn.Runner.Press(voice.Inspector, button);
+        })));
+        Ui.Until(() => !workers.Any(w => w.IsBusy));
+    }
+
+    [Fact]
+    public void FindNumbersWhileTheSearchIsBusy()
+    {
+        OutlookContactItem contact = Ui.Run(() =>
+        {
+            OutlookContactItem c = (OutlookContactItem)m_addIn.Outlook.CreateItem(OlItemType.olContactItem);
+            c.FullName = "Eva Beispiel";
+            c.HomeFaxNumber = "030 123456";
+            c.Save();
+            return c;
+        });
+        // Opening the window starts the search; the user presses Find Numbers before it ends.
+        Assert.Null(Record.Exception(() => Ui.Run(() =>
+        {
+            contact.Display(false);
+            m_addIn.Runner.Press(contact.Inspector, "mnuFax");
+            m_addIn.Runner.Press(contact.Inspector, "find");
+        })));
+    }
+
+    [Fact]
     public void CheckNamesRewritesNumbersAndSendAsksBeforeAnOverlongSms()
     {
         OutlookMailItem mail = NewMail("Hans Muster: 0171 98765; Buero: 0711 123456; anna@example.org");
@@ -152,5 +198,46 @@ public class JobTests : IClassFixture<TelriRio>
         Ui.WithDialog(() => ((OfficeCommandBarButton)((CommandBarPopup)bar.Controls[1]).Controls[1]).Press(),
             d => { dialog = d.GetType().Name; Dialogs.Click(d, "Cancel"); });
         Assert.Equal("frmAddinSettings", dialog);
+    }
+}
+
+/// <summary>telriRio whose SMS addresses have a prefix and no postfix.</summary>
+public class SmsPrefixOnlyTests : AddIn
+{
+    public SmsPrefixOnlyTests() : base(typeof(OMClientAddin).Assembly)
+    {
+        Set(@"Software\Priroza\AddrExt", "SmsPostfix", "");
+        Ui.Run(() => Outlook.OpenExplorer(null));
+        Start();
+    }
+
+    private OutlookMailItem NewMail(string to, string body)
+    {
+        return Ui.Run(() =>
+        {
+            OutlookMailItem mail = (OutlookMailItem)Outlook.CreateItem(OlItemType.olMailItem);
+            mail.Display(false);
+            mail.To = to;
+            mail.Subject = "Termin";
+            mail.Body = body;
+            return mail;
+        });
+    }
+
+    [Fact]
+    public void CheckNamesLeavesAMailRecipientAndSendAsksNothingForAFax()
+    {
+        OutlookMailItem mail = NewMail("anna@example.org", "Bis morgen");
+        Assert.True(Ui.Run(() => mail.CheckNames()));
+        Recipient anna = mail.Recipients[1];
+        Assert.True(Ui.Run(() => mail.CheckNames()));
+        Assert.Same(anna, mail.Recipients[1]);
+
+        // Two SMS parts of text, to a fax.
+        OutlookMailItem fax = NewMail("Buero: 0711 123456", new string('x', 2 * 160));
+        Assert.True(Ui.Run(() => fax.CheckNames()));
+        Assert.Equal("FAX", fax.Recipients[1].AddressEntry.Type);
+        Ui.Run(() => fax.Send());
+        Assert.Equal("Sent Items", fax.Folder.Name);
     }
 }

@@ -158,9 +158,10 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 // Verbindung zu Outlook noch nicht initialisiert
+                OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Exception, "Inspectors_NewInspector:\n" + e.Message + "\n" + e.InnerException + "\n" + e.Source);
                 return;
             }
         }

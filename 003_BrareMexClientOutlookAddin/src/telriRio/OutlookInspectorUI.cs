@@ -608,8 +608,8 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 return;
             }
 
-            // CancelAsync only requests a stop. If the old search is still busy, RunWorkerAsync
-            // below throws InvalidOperationException.
+            // CancelAsync only requests a stop. If the old search is still busy, no new search
+            // starts below.
             m_bwFindNumbers.CancelAsync();
 
             // now the menu should be invalid, but we don't know if in this moment ribbon is filled
@@ -617,7 +617,8 @@ namespace BrareMex.Client.OutlookAddin.telriRio
             RaiseInvalidateControl("mnuFaxClient");
             RaiseInvalidateControl("mnuSmsClient");
 
-            m_bwFindNumbers.RunWorkerAsync(m_objCurrentItem);
+            if (!m_bwFindNumbers.IsBusy)
+                m_bwFindNumbers.RunWorkerAsync(m_objCurrentItem);
         }
 
         /// <summary>
@@ -730,13 +731,14 @@ namespace BrareMex.Client.OutlookAddin.telriRio
         /// </summary>
         internal void Find_Click(object sender, RibbonControlEventArgs e)
         {
-            // CancelAsync does not wait for the worker. If it is still busy when RunWorkerAsync is
-            // called, that call throws.
+            // CancelAsync does not wait for the worker. While it is still busy, no new search
+            // starts.
             if (m_bwFindNumbers.IsBusy)
             {
                 m_bwFindNumbers.CancelAsync();
             }
-            m_bwFindNumbers.RunWorkerAsync(m_objCurrentItem);
+            if (!m_bwFindNumbers.IsBusy)
+                m_bwFindNumbers.RunWorkerAsync(m_objCurrentItem);
 
         }
 
@@ -818,7 +820,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                                     bSms = true;
                                     break;
                             }
-                            if (adrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix))
+                            if (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) && adrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix))
                             {
                                 // not resolved address ends with our SMS postfix
                                 bSms = true;
@@ -1032,7 +1034,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                             }
                             // A resolved address already ending in the fax or SMS postfix counts
                             // as fax traffic, even when its entry type is SMTP or EX.
-                            if (adrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix) || adrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix))
+                            if ((!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix) && adrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix)) || (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) && adrEntry.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix)))
                             {
                                 // not resolved address ends with our Faxpostfix or Sms-Postfix
                                 bFax = true;
@@ -1350,10 +1352,12 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 catch (COMException comEx)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Exception, "OutlookInspector Mail_BeforeCheckNames: COM:\n" + comEx.Message + "\n" + comEx.InnerException + "\n" + comEx.Source);
+                    AddNonPhoneNumber(ref sNewTo, ref sNewCC, ref sNewBCC, rcp.Type, rcp.Name, rcp.Name);
                 }
                 catch (Exception ex)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Exception, "OutlookInspector Mail_BeforeCheckNames:\n" + ex.Message + "\n" + ex.Source);
+                    AddNonPhoneNumber(ref sNewTo, ref sNewCC, ref sNewBCC, rcp.Type, rcp.Name, rcp.Name);
                 }
             }
 
