@@ -34,7 +34,8 @@ namespace BrareMex.Client.OutlookAddin
             m_bwToMyPhoneVox.CancelAsync();
             m_bwPlayVox.CancelAsync();
             m_bwToMyPhoneVox.CancelAsync();
-            m_bwPlayVox.RunWorkerAsync(item);
+            if (!m_bwPlayVox.IsBusy)
+                m_bwPlayVox.RunWorkerAsync(item);
             return;
         }
         internal void ToMyPhone(Object item)
@@ -45,7 +46,8 @@ namespace BrareMex.Client.OutlookAddin
             m_bwToMyPhoneVox.CancelAsync();
             m_bwToMyPhoneVox.CancelAsync();
             m_bwPlayVox.CancelAsync();
-            m_bwToMyPhoneVox.RunWorkerAsync(item);
+            if (!m_bwToMyPhoneVox.IsBusy)
+                m_bwToMyPhoneVox.RunWorkerAsync(item);
             return;
         }
         #endregion
@@ -151,6 +153,20 @@ namespace BrareMex.Client.OutlookAddin
                 throw new ArgumentException("Invalid attachment name", "arg_sDispName");
             return sFull;
         }
+        private static bool IsAudioFile(string arg_sFileName)
+        {
+            string sExt = Path.GetExtension(arg_sFileName);
+            if (string.IsNullOrEmpty(sExt))
+                return false;
+            if ((string.Compare(sExt, ".mp3", true) == 0) || (string.Compare(sExt, ".wav", true) == 0))
+                return true;
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(sExt))
+            {
+                if (key == null)
+                    return false;
+                return string.Compare(key.GetValue("PerceivedType") as string, "audio", true) == 0;
+            }
+        }
         internal static bool IsVoiceMessage(Object arg_item)
         {
             if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.FmsrvServer))
@@ -240,6 +256,11 @@ namespace BrareMex.Client.OutlookAddin
                             if (sDispName.ToLower().Contains("voicemessage"))
                             {
                                 sTmpFileName = TempVoxFileName(sTmpDir, sDT, sDispName);
+                                if (!IsAudioFile(sTmpFileName))
+                                {
+                                    OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Warning, string.Format("PlayMessage: Attachment '{0}' is no audio file", sDispName));
+                                    continue;
+                                }
                                 OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Debug, string.Format("PlayMessage: save Attachment '{0}' as '{1}'", sDispName, sTmpFileName));
                                 if (File.Exists(sTmpFileName))
                                     File.Delete(sTmpFileName);
@@ -470,6 +491,7 @@ namespace BrareMex.Client.OutlookAddin
                 {
                   if (conn.sendData(ref dataToSent) == false)
                   {
+                    conn.disconnectFromServer();
                     OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Exception, string.Format("ToMyPhone: send data failed {0}", FoamWrapper.CsFec.GetErrorString()));
                     throw new VoxException(OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone"),
                                            string.Format("send data failed {0}", FoamWrapper.CsFec.GetErrorString()),
@@ -479,6 +501,7 @@ namespace BrareMex.Client.OutlookAddin
                   OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Verbose, "ToMyPhone: sent data");
                   if (conn.receiveDataTimeout(ref dataReceived, 20) == false)
                   {
+                    conn.disconnectFromServer();
                     OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Warning, string.Format("ToMyPhone: receive data failed {0}", FoamWrapper.CsFec.GetErrorString()));
                     throw new VoxException(OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone"),
                                            string.Format("receive data failed {0}", FoamWrapper.CsFec.GetErrorString()),

@@ -137,6 +137,38 @@ public class ToolbarTests
     }
 
     [Fact]
+    public void PlayOpensTheAudioAttachmentOnly()
+    {
+        m_addIn.Outlook.TakeJournal();
+        Ui.Run(() =>
+        {
+            // A voice message that also carries the call's text before the recording.
+            OutlookMailItem mail = m_addIn.Outlook.ReceiveMail("Voicebox 8201", "vox@example.org", "Voice message", "", false);
+            mail.MessageClass = "IPM.NOTE.FFVOICE";
+            ((OutlookAttachments)mail.Attachments).Add("VoiceMessage.txt", new byte[] { 65 });
+            ((OutlookAttachments)mail.Attachments).Add("VoiceMessage.wav", OutlookApplication.Wave(1));
+            Press(mail, false, "Play");
+        });
+        VoxDone();
+        IList<string> journal = m_addIn.Outlook.TakeJournal();
+        Assert.Contains(journal, line => line.StartsWith("saved file: ") && line.EndsWith("VoiceMessage.wav (16044 bytes)"));
+        Assert.DoesNotContain(journal, line => line.Contains("VoiceMessage.txt"));
+    }
+
+    [Theory, InlineData("Play"), InlineData("To my Phone")]
+    public void APressWhileTheVoiceWorkerRunsIsRefused(string key)
+    {
+        Ui.Run(() =>
+        {
+            OutlookMailItem mail = Voice();
+            Press(mail, false, key);
+            Press(mail, false, key);
+        });
+        VoxDone();
+        m_addIn.Outlook.TakeJournal();
+    }
+
+    [Fact]
     public void FaxOptionsAreStoredOnTheMail()
     {
         Ui.Run(() =>
