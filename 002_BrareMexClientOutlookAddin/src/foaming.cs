@@ -279,6 +279,8 @@ namespace BrareMex.Client.OutlookAddin
       // Analyze the recevied data unit. First check the result and print the error string in case of failure
       if (dataUnit.getULong(FMS_MSG_RESULT, 1, ref ret_val) != 0)
       {
+        ctrlConn.disconnectFromServer();
+
         if (OMClientAddin_Globals.g_log != null)
           OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("CreateFoamInitStrings - Error {0}", dataUnit.getString(FMS_MSG_ERRTEXT, "Error", ref ret_val)));
         return false;
@@ -666,6 +668,8 @@ namespace BrareMex.Client.OutlookAddin
           }
           else if (OMClientAddin_Globals.g_log != null)
             OMClientAddin_Globals.g_log.Log(Level.Exception, "GetUserInfo: can't send UserId request");
+
+          oanInfoConn.disconnectFromServer();
         }
         else if (OMClientAddin_Globals.g_log != null)
           OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("GetUserInfo:  can't connect to Infoserver {0}", InfoConn));
@@ -707,6 +711,8 @@ namespace BrareMex.Client.OutlookAddin
                 if (OMClientAddin_Globals.g_log != null)
                   OMClientAddin_Globals.g_log.Log(Level.Debug, "GetUserInfo: receive GetMsxUserInfo");
 
+                oanVoiceConn.disconnectFromServer();
+
                 // Success needs ProcessFoamJob present and equal to 0. A missing field defaults to
                 // -1 and also leaves ret_val at 0.
                 rpcResult = gotUserInfo.getLong("ProcessFoamJob", -1, ref ret_val);
@@ -739,6 +745,8 @@ namespace BrareMex.Client.OutlookAddin
             }
             else if (OMClientAddin_Globals.g_log != null)
               OMClientAddin_Globals.g_log.Log(Level.Exception, "GetUserInfo: can't send SetUserInfo request");
+
+            oanVoiceConn.disconnectFromServer();
           }
           else if (OMClientAddin_Globals.g_log != null)
             OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("GetUserInfo:  can't connect to VoiceServer {0}", VoiceConn));
@@ -888,6 +896,8 @@ namespace BrareMex.Client.OutlookAddin
               if (OMClientAddin_Globals.g_log != null)
                 OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("SetUserInfo: receive SetMSXUserProps '{0}'", gotUserInfo.DumpBuf()));
 
+              oanVoiceConn.disconnectFromServer();
+
               // Same success rule as in GetUserInfo: the field must be present and 0.
               rpcResult = gotUserInfo.getLong("ProcessFoamJob", -1, ref ret_val);
 
@@ -904,6 +914,8 @@ namespace BrareMex.Client.OutlookAddin
           }
           else if (OMClientAddin_Globals.g_log != null)
             OMClientAddin_Globals.g_log.Log(Level.Exception, "SetUserInfo: can't send SetMSXUserProps request");
+
+          oanVoiceConn.disconnectFromServer();
         }
         else if (OMClientAddin_Globals.g_log != null)
           OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("SetUserInfo:  can't connect to VoiceServer {0}", VoiceConn));
@@ -953,6 +965,8 @@ namespace BrareMex.Client.OutlookAddin
       // Fetch FOAM Configuration File
       if (GetConfigurationFile(ref cfgConn, ref fileData, "voiceclient"))
       {
+        cfgConn.disconnectFromServer();
+
         IntPtr pos;
         string element;
         FOAM_DATA_TYPE ret_type;
@@ -1001,6 +1015,8 @@ namespace BrareMex.Client.OutlookAddin
       }
       else
       {
+        cfgConn.disconnectFromServer();
+
         if (OMClientAddin_Globals.g_log != null)
           OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("GetFmsrvCfgSets: Can't get Configuration File voiceclient.cfg {0}\n", CsFec.GetErrorString()));
         return null;
