@@ -410,8 +410,8 @@ namespace BrareMex.Client.OutlookAddin.welleno
                                 // recipient decides the result and the loop ends there.
                                 if (bSmsForce == true)
                                 {
-                                    string subject = m_oMail.Subject;
-                                    string body = m_oMail.Body;
+                                    string subject = m_oMail.Subject ?? "";
+                                    string body = m_oMail.Body ?? "";
                                     long lngCount = 0;
                                     // A non-empty subject adds two characters on top of its own
                                     // length, so a subject costs its length plus 2 in the count.
@@ -449,8 +449,11 @@ namespace BrareMex.Client.OutlookAddin.welleno
                         }
                     }
                 }
-                catch
+                catch (Exception exc)
                 {
+                    OMClientAddin_Globals.g_log.Log(Level.Exception,
+                        "OutlookInspector Mail_CheckSend:\n"
+                        + exc.Message + "\n" + exc.Source);
                 }
 
             }
@@ -844,12 +847,14 @@ namespace BrareMex.Client.OutlookAddin.welleno
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Exception, "OutlookInspector Mail_BeforeCheckNames: COM:\n"
                             + excCom.Message + "\n" + excCom.InnerException + "\n" + excCom.Source);
+                    AddNonPhoneNumber(ref sNewTo, ref sNewCC, ref sNewBCC, rcp.Type, rcp.Name, rcp.Name);
                 }
                 catch (Exception exc)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Exception,
                         "OutlookInspector Mail_BeforeCheckNames:\n"
                         + exc.Message + "\n" + exc.Source);
+                    AddNonPhoneNumber(ref sNewTo, ref sNewCC, ref sNewBCC, rcp.Type, rcp.Name, rcp.Name);
                 }
 
             }
