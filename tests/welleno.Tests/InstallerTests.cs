@@ -42,7 +42,7 @@ public class InstallerTests
         Assert.ThrowsAny<Exception>(() => installer.Rollback(new Hashtable()));
         Assert.Null(Registry.GetValue(root + @"Microsoft\Office\Outlook\Addins\welleno", "LoadBehavior", null));
         Assert.Null(Registry.GetValue(root + @"Classes\welleno\CLSID", "", null));
-        // An uninstall of what is not installed: the installer stops at the first missing key, quietly.
+        // An uninstall of what is not installed: the installer skips each missing key, quietly.
         installer.Uninstall(new Hashtable());
     }
 }

@@ -292,8 +292,8 @@ namespace BrareMex.Client.OutlookAddin.welleno
       }
 
       /// <summary>
-      /// Deletes the ProgID, the CLSID and the Outlook Addins entry. ArgumentException, raised when
-      /// a tree is absent, ends the removal at that point.
+      /// Deletes the ProgID, the CLSID and the Outlook Addins entry. A tree that is already absent
+      /// is skipped, so the removal goes on with the next one.
       /// </summary>
       private void UnregisterOutlookAddin(bool arg_bAllUsers)
       {
@@ -315,14 +315,14 @@ namespace BrareMex.Client.OutlookAddin.welleno
 
             // Remove Basic Informations
             RegistryKey microsoftKey = subKey.CreateSubKey("Classes");
-            microsoftKey.DeleteSubKeyTree(AddinName);
+            microsoftKey.DeleteSubKeyTree(AddinName, false);
 
             RegistryKey clsidKey = microsoftKey.CreateSubKey("CLSID");
-            clsidKey.DeleteSubKeyTree(CLSID);
+            clsidKey.DeleteSubKeyTree(CLSID, false);
 
             // Remove Add-in Location in Outlook-Addin Registry
             RegistryKey microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
-            microsoftOfficeKey.DeleteSubKeyTree(AddinName);
+            microsoftOfficeKey.DeleteSubKeyTree(AddinName, false);
          }
          catch (ArgumentException )
          {
