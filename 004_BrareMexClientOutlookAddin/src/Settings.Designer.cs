@@ -1017,9 +1017,10 @@ namespace BrareMex.Client.OutlookAddin {
                         else
                             return defaultvalue;
                     }
-                    return o;
+                    if (o != null)
+                        return o;
                 }
-                else if (key == null || o == null)
+                if (key == null || o == null)
                     key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmKeyClientOutlAddin);                
                 if (key != null)
                 {
@@ -1356,8 +1357,10 @@ namespace BrareMex.Client.OutlookAddin {
                     key.SetValue("SmsPrefix", AddrExtSmsPrefix, Microsoft.Win32.RegistryValueKind.String);
                 }
             }
-            catch
+            catch (Exception exp)
             {
+                if (OMClientAddin_Globals.g_log != null)
+                    OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Exception, "Save settings:\n" + exp.Message + "\n" + exp.InnerException + "\n" + exp.StackTrace + "\n" + exp.Source);
             }
         }
 

@@ -239,6 +239,7 @@ namespace BrareMex.Client.OutlookAddin
             }
             if (oRegList.getULong(FMS_MSG_RESULT, 1, ref iResult) != 0)
             {
+                oCtrlConn.disconnectFromServer();
                 if (OMClientAddin_Globals.g_log != null)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("CreateFoamInitStrings - Error {0}", oRegList.getString(FMS_MSG_ERRTEXT, "Error", ref iResult)));
@@ -625,6 +626,7 @@ namespace BrareMex.Client.OutlookAddin
                                 "GetUserInfo: can't send UserId request");
                         }
                     }
+                    oInfoConn.disconnectFromServer();
                 }
                 else
                 {
@@ -666,6 +668,7 @@ namespace BrareMex.Client.OutlookAddin
                             {
                                 int iResult = 0;
                                 int iRRes = 0;
+                                oVoiceConn.disconnectFromServer();
                                 if (OMClientAddin_Globals.g_log != null)
                                 {
                                     OMClientAddin_Globals.g_log.Log(Level.Debug,
@@ -720,6 +723,7 @@ namespace BrareMex.Client.OutlookAddin
                                     "GetUserInfo: can't send SetUserInfo request");
                             }
                         }
+                        oVoiceConn.disconnectFromServer();
                     }
                     else
                     {
@@ -876,6 +880,7 @@ namespace BrareMex.Client.OutlookAddin
                         {
                             int iResult = 0;
                             int iRRes = 0;
+                            oVoiceConn.disconnectFromServer();
                             if (OMClientAddin_Globals.g_log != null)
                             {
                                 OMClientAddin_Globals.g_log.Log(Level.Debug,
@@ -911,6 +916,7 @@ namespace BrareMex.Client.OutlookAddin
                                 "SetUserInfo: can't send SetMSXUserProps request");
                         }
                     }
+                    oVoiceConn.disconnectFromServer();
                 }
                 else
                 {
@@ -966,6 +972,7 @@ namespace BrareMex.Client.OutlookAddin
             CsFoamDataUnit oFileInfo = new CsFoamDataUnit();
             if (GetConfigurationFile(ref oCfgConn, ref oFileInfo, "voiceclient"))
             {
+                oCfgConn.disconnectFromServer();
                 IntPtr ptHandle = new IntPtr();
                 string sElem = null;
                 Dictionary<string, Dictionary<string, string>> dicCfgSets = new Dictionary<string, Dictionary<string, string>>();
@@ -1013,6 +1020,7 @@ namespace BrareMex.Client.OutlookAddin
             }
             else
             {
+                oCfgConn.disconnectFromServer();
                 if (OMClientAddin_Globals.g_log != null)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Exception,
@@ -1439,6 +1447,7 @@ namespace BrareMex.Client.OutlookAddin
                                  }
                                  // True only after a successful reply, even when both lists come
                                  // back empty or null.
+                                 oInfoConn.disconnectFromServer();
                                  return true;
                               }
                          }
@@ -1460,6 +1469,7 @@ namespace BrareMex.Client.OutlookAddin
                          }
                      }
                  }
+                 oInfoConn.disconnectFromServer();
              }
              else
              {

@@ -493,8 +493,8 @@ namespace BrareMex.Client.OutlookAddin
 					i = cboFmsrvCfgSet.FindString(OMClientAddin_Globals.g_Settings.FmsrvCfgSet);
 				}
 				// The list was cleared above, so a non-negative index is a change and fires
-				// cboFmsrvCfgSet_SelectedIndexChanged.
-				cboFmsrvCfgSet.SelectedIndex = i;
+				// cboFmsrvCfgSet_SelectedIndexChanged. An empty list gets no selection.
+				cboFmsrvCfgSet.SelectedIndex = (cboFmsrvCfgSet.Items.Count > 0) ? i : -1;
 				if (i >= 0 && cboFmsrvCfgSet.SelectedItem != null)
 				{
 					Dictionary<string, string> infoComp = null;
@@ -599,6 +599,8 @@ namespace BrareMex.Client.OutlookAddin
 				{
 					MessageBox.Show(this, OMClientAddin_Resources.ResourceManager.GetString("Settings.NoVoiceProjects.Msg"), OMClientAddin_Resources.ResourceManager.GetString("Settings.NoVoiceProjects.Cpt"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
+				// The project selection above set the flag; a refresh alone pushes nothing.
+				m_bVoxChanged = false;
 				return;
 			}
 
@@ -691,11 +693,21 @@ namespace BrareMex.Client.OutlookAddin
 			txtVoxAllowed2.Text = (OMClientAddin_Globals.g_Settings.VoxAllowed.Count > 1) ? OMClientAddin_Globals.g_Settings.VoxAllowed[1] : "";
 			txtVoxAllowed3.Text = (OMClientAddin_Globals.g_Settings.VoxAllowed.Count > 2) ? OMClientAddin_Globals.g_Settings.VoxAllowed[2] : "";
 			int iIndex = 0;
-			// FindString matches by prefix and returns -1 when nothing matches, which leaves the
-			// combo without a selection.
+			// A stored value selects the entry whose display name maps to it in Tag; with no such
+			// entry, -1 leaves the combo without a selection.
 			if (!string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxLanguage))
 			{
-				iIndex = cboVoxLang.FindString(OMClientAddin_Globals.g_Settings.VoxLanguage);
+				iIndex = -1;
+				if (cboVoxLang.Tag != null)
+				{
+					foreach (KeyValuePair<string, string> kvp in (cboVoxLang.Tag as Dictionary<string, string>))
+					{
+						if (kvp.Value == OMClientAddin_Globals.g_Settings.VoxLanguage)
+						{
+							iIndex = cboVoxLang.FindStringExact(kvp.Key);
+						}
+					}
+				}
 			}
 			else
 			{
@@ -704,7 +716,17 @@ namespace BrareMex.Client.OutlookAddin
 			cboVoxLang.SelectedIndex = iIndex;
 			if (!string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxProject))
 			{
-				iIndex = cboVoxProject.FindString(OMClientAddin_Globals.g_Settings.VoxProject);
+				iIndex = -1;
+				if (cboVoxProject.Tag != null)
+				{
+					foreach (KeyValuePair<string, string> kvp in (cboVoxProject.Tag as Dictionary<string, string>))
+					{
+						if (kvp.Value == OMClientAddin_Globals.g_Settings.VoxProject)
+						{
+							iIndex = cboVoxProject.FindStringExact(kvp.Key);
+						}
+					}
+				}
 			}
 			else
 			{

@@ -72,6 +72,24 @@ public class RuleTests : AddIn
     }
 
     [Fact]
+    public void SettingMissingInTheUserKeyIsReadFromTheMachineKey()
+    {
+        Set(@"Software\Priroza\fomclient\outlook\addin", "FmsrvServer", "127.0.0.1");
+        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Priroza\fomclient\outlook\addin"))
+            key.SetValue("VoiceVisible", "0");
+        Start();
+        string ribbon = Ui.Run(() =>
+        {
+            OutlookMailItem voice = Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
+            voice.Display(false);
+            return string.Join("\n", Runner.Describe(voice.Inspector));
+        });
+        Stop();
+
+        Assert.Contains("button id=btnPlayVoice tag=btnPlayVoice label=\"Play\" visible=False", ribbon);
+    }
+
+    [Fact]
     public void SettingsLoadWithoutUserKeysEndsAndReadsTheMachineKey()
     {
         // The profile has no add-in or AddrExt key of the user.
