@@ -111,9 +111,10 @@ namespace BrareMex.Client.OutlookAddin
                             }
                             return defaultvalue;
                         }
-                        // Reached with o null when the user key exists without this value; the
-                        // indexer then substitutes the default.
-                        return o;
+                        // With o null the user key exists without this value, and the machine
+                        // key is asked next.
+                        if (o != null)
+                            return o;
                     }
                     if ((basekey==null) || (o==null))
                     basekey = Registry.LocalMachine.OpenSubKey(sHklmKeyClientOutlAddin);

@@ -1362,6 +1362,8 @@ namespace BrareMex.Client.OutlookAddin
             {
               int ret_val = 0;
 
+              infoConn.disconnectFromServer();
+
               if (OMClientAddin_Globals.g_log != null)
                 OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("GetMsxCoverPages: receive GetCoverPages '{0}'", gotCoverPages.DumpBuf()));
 
@@ -1410,6 +1412,8 @@ namespace BrareMex.Client.OutlookAddin
           else if (OMClientAddin_Globals.g_log != null)
             OMClientAddin_Globals.g_log.Log(Level.Exception, "GetMsxCoverPages: can't send GetCoverPages request");
         }
+
+        infoConn.disconnectFromServer();
       }
       else if (OMClientAddin_Globals.g_log != null)
         OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("GetMsxCoverPages:  can't connect to Infoserver {0}", InfoConn));

@@ -14,13 +14,15 @@ using Xunit;
 public class WellenoCollection : ICollectionFixture<Welleno> { }
 
 /// <summary>welleno, started once for all tests (its Globals.OMFlexAddin can be set once in a
-/// process) in a profile without add-in settings of the user, against the server stand-in, with
-/// Outlook's main window already open. Disposing it quits Outlook and checks the shut-down.</summary>
+/// process) in a profile whose add-in key of the user holds no settings, against the server
+/// stand-in, with Outlook's main window already open. Disposing it quits Outlook and checks the
+/// shut-down.</summary>
 public sealed class Welleno : AddIn
 {
     public Welleno() : base(typeof(OMFlexAddin).Assembly)
     {
         Serve();
+        Registry.CurrentUser.CreateSubKey(@"Software\Priroza\fomclient\outlook\addin").Close();
         // Settings of the machine for 32-bit Office; the item window toolbar was left docked on the left.
         using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Wow6432Node\Priroza\fomclient\outlook\addin"))
         {
