@@ -678,6 +678,26 @@ namespace BrareMex.Client.OutlookAddin
 			FillVoxSettings();
 		}
 
+		/// <summary>
+		/// Index of the entry whose display name maps to the stored value in the combo's Tag, or
+		/// -1 when there is none.
+		/// </summary>
+		private static int FindStoredValue(ComboBox arg_cbo, string arg_sValue)
+		{
+			int iIndex = -1;
+			if (arg_cbo.Tag != null)
+			{
+				foreach (KeyValuePair<string, string> kvp in (arg_cbo.Tag as Dictionary<string, string>))
+				{
+					if (kvp.Value == arg_sValue)
+					{
+						iIndex = arg_cbo.FindStringExact(kvp.Key);
+					}
+				}
+			}
+			return iIndex;
+		}
+
 		private void FillVoxSettings()
 		{
 			txtVoxNumber.Text = OMClientAddin_Globals.g_Settings.VoxNumber;
@@ -697,17 +717,7 @@ namespace BrareMex.Client.OutlookAddin
 			// entry, -1 leaves the combo without a selection.
 			if (!string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxLanguage))
 			{
-				iIndex = -1;
-				if (cboVoxLang.Tag != null)
-				{
-					foreach (KeyValuePair<string, string> kvp in (cboVoxLang.Tag as Dictionary<string, string>))
-					{
-						if (kvp.Value == OMClientAddin_Globals.g_Settings.VoxLanguage)
-						{
-							iIndex = cboVoxLang.FindStringExact(kvp.Key);
-						}
-					}
-				}
+				iIndex = FindStoredValue(cboVoxLang, OMClientAddin_Globals.g_Settings.VoxLanguage);
 			}
 			else
 			{
@@ -716,17 +726,7 @@ namespace BrareMex.Client.OutlookAddin
 			cboVoxLang.SelectedIndex = iIndex;
 			if (!string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxProject))
 			{
-				iIndex = -1;
-				if (cboVoxProject.Tag != null)
-				{
-					foreach (KeyValuePair<string, string> kvp in (cboVoxProject.Tag as Dictionary<string, string>))
-					{
-						if (kvp.Value == OMClientAddin_Globals.g_Settings.VoxProject)
-						{
-							iIndex = cboVoxProject.FindStringExact(kvp.Key);
-						}
-					}
-				}
+				iIndex = FindStoredValue(cboVoxProject, OMClientAddin_Globals.g_Settings.VoxProject);
 			}
 			else
 			{
