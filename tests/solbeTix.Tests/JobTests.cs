@@ -69,11 +69,10 @@ public class JobTests : AddIn
         Assert.Equal("True", mail.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FCoverpageOff"));
     }
 
-    [Fact]
-    public void FoundNumbersOpenANewFaxAndSms()
+    /// <summary>Saves the contact Hans Muster and opens the main window with a mail from him selected.</summary>
+    private OutlookExplorer MailFromHansSelected()
     {
-        Start();
-        OutlookExplorer explorer = Ui.Run(() =>
+        return Ui.Run(() =>
         {
             OutlookContactItem hans = (OutlookContactItem)Outlook.CreateItem(OlItemType.olContactItem);
             hans.FullName = "Hans Muster";
@@ -85,6 +84,13 @@ public class JobTests : AddIn
             e.Select(Outlook.ReceiveMail("Hans Muster", "hans@example.org", "Offer", "", false));
             return e;
         });
+    }
+
+    [Fact]
+    public void FoundNumbersOpenANewFaxAndSms()
+    {
+        Start();
+        OutlookExplorer explorer = MailFromHansSelected();
         Assert.Contains("label=\"Find Numbers\"", Ui.Run(() => Runner.Press(explorer, "Mail_mnuFaxClient"))[0]);
         Ui.Run(() => Runner.Press(explorer, "btnFindNumbers"));
         Ui.Until(() => Runner.Press(explorer, "Mail_mnuFaxClient").Count > 2);
@@ -105,17 +111,7 @@ public class JobTests : AddIn
     {
         Set(@"Software\Priroza\fomclient\outlook\addin", "NoAutoFindEmailExplorer", "0");
         Start();
-        OutlookExplorer explorer = Ui.Run(() =>
-        {
-            OutlookContactItem hans = (OutlookContactItem)Outlook.CreateItem(OlItemType.olContactItem);
-            hans.FullName = "Hans Muster";
-            hans.Email1Address = "hans@example.org";
-            hans.BusinessFaxNumber = "0711 123456";
-            hans.Save();
-            OutlookExplorer e = Outlook.OpenExplorer(null);
-            e.Select(Outlook.ReceiveMail("Hans Muster", "hans@example.org", "Offer", "", false));
-            return e;
-        });
+        OutlookExplorer explorer = MailFromHansSelected();
         Ui.Until(() => Runner.Press(explorer, "Mail_mnuFaxClient").Any(i => i.Contains("0711 123456")));
         Stop();
     }

@@ -21,6 +21,20 @@ public class RuleTests : AddIn
         });
     }
 
+    /// <summary>Starts the add-in, opens a received voice message and describes its window.</summary>
+    private string VoiceWindow()
+    {
+        Start();
+        string ribbon = Ui.Run(() =>
+        {
+            OutlookMailItem voice = Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
+            voice.Display(false);
+            return string.Join("\n", Runner.Describe(voice.Inspector));
+        });
+        Stop();
+        return ribbon;
+    }
+
     [Fact]
     public void CheckNamesKeepsAddressFormsAndFields()
     {
@@ -58,14 +72,7 @@ public class RuleTests : AddIn
     {
         Set(@"Software\Priroza\fomclient", "fmsname", "");
         Set(@"Software\Priroza\fomclient\outlook\addin", "FmsrvServer", "");
-        Start();
-        string ribbon = Ui.Run(() =>
-        {
-            OutlookMailItem voice = Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
-            voice.Display(false);
-            return string.Join("\n", Runner.Describe(voice.Inspector));
-        });
-        Stop();
+        string ribbon = VoiceWindow();
 
         Assert.Contains("button id=btnPlayVoice tag=btnPlayVoice label=\"Play\" visible=False", ribbon);
         Assert.Contains("button id=btnToMyPhone tag=btnToMyPhone label=\"To my Phone\" visible=False", ribbon);
@@ -77,14 +84,7 @@ public class RuleTests : AddIn
         Set(@"Software\Priroza\fomclient\outlook\addin", "FmsrvServer", "127.0.0.1");
         using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Priroza\fomclient\outlook\addin"))
             key.SetValue("VoiceVisible", "0");
-        Start();
-        string ribbon = Ui.Run(() =>
-        {
-            OutlookMailItem voice = Outlook.ReceiveMail("Anna", "anna@example.org", "Voice message", "", true);
-            voice.Display(false);
-            return string.Join("\n", Runner.Describe(voice.Inspector));
-        });
-        Stop();
+        string ribbon = VoiceWindow();
 
         Assert.Contains("button id=btnPlayVoice tag=btnPlayVoice label=\"Play\" visible=False", ribbon);
     }
