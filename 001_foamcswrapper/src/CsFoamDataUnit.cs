@@ -1254,11 +1254,11 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeBool:
                             // The value is the Int32 read back, so it prints as a number rather
                             // than as True or False.
-                            if (FoamArraySelectBool(ref iBoolSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectBool(ref iBoolSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iBoolSel.ToString().ToUpper());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeChar:
-                            if (FoamArraySelectChar(ref ppCharDest, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectChar(ref ppCharDest, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                             {
                                 // sType is reused to hold the value. The type label has already
                                 // been written, so overwriting it does no harm.
@@ -1267,53 +1267,53 @@ namespace foam_cswrapper
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUChar:
-                            if (FoamArraySelectUChar(ref iByteSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectUChar(ref iByteSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                             {
                                 sType = iByteSel.ToString();
                                 Console.Write("{0} ", sType);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeShort:
-                            if (FoamArraySelectShort(ref iShortSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectShort(ref iShortSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iShortSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUShort:
-                            if (FoamArraySelectUShort(ref iUShortSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectUShort(ref iUShortSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iUShortSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLong:
-                            if (FoamArraySelectLong(ref iLongSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectLong(ref iLongSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iLongSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULong:
-                            if (FoamArraySelectULong(ref iULongSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectULong(ref iULongSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iULongSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLongLong:
-                            if (FoamArraySelectLongLong(ref iLongLongSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectLongLong(ref iLongLongSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iLongLongSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULongLong:
-                            if (FoamArraySelectULongLong(ref iULongLongSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectULongLong(ref iULongLongSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iULongLongSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            if (FoamArraySelectFloat(ref iFloatSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectFloat(ref iFloatSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iFloatSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeDouble:
-                            if (FoamArraySelectDouble(ref iDoubleSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectDouble(ref iDoubleSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 Console.Write("{0} ", iDoubleSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
-                            if (FoamArraySelectString(ref ppCharDest, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectString(ref ppCharDest, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                             {
                                 sType = Marshal.PtrToStringAnsi(ppCharDest);
                                 Console.Write("\"{0}\" ", sType);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeStringCrypt:
-                            if (FoamArraySelectStringCrypt(ref ppCharDest, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectStringCrypt(ref ppCharDest, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                             {
                                 sType = Marshal.PtrToStringAnsi(ppCharDest);
                                 Console.Write("\"{0}\" ", sType);
@@ -1331,7 +1331,7 @@ namespace foam_cswrapper
                             Console.Write("( ");
                             // Every select call in this file passes the unit followed by
                             // NULLDataUnit, so the handle list always ends in a zero handle.
-                            pDestDataUnit = FoamArraySelectSubUnit(pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit);
+                            pDestDataUnit = FoamArraySelectSubUnit(pMemberName, iIndex, arg_hData, NULLDataUnit);
                             if (isData(pDestDataUnit))
                                 EnumDataUnit(pDestDataUnit, arg_iIndent + 1);
                             for (i = 0; i < arg_iIndent * 4 + 4; ++i)
@@ -1440,64 +1440,64 @@ namespace foam_cswrapper
                     switch (arg_Type)
                     {
                         case FOAM_DATA_TYPE.FoamTypeBool:
-                            if (FoamArraySelectBool(ref iBoolSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectBool(ref iBoolSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iBoolSel.ToString().ToUpper());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeChar:
-                            if (FoamArraySelectChar(ref ppCharDest, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectChar(ref ppCharDest, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                             {
                                 sType = Marshal.PtrToStringAnsi(ppCharDest);
                                 sbDat.AppendFormat("{0} ", sType);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUChar:
-                            if (FoamArraySelectUChar(ref iByteSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectUChar(ref iByteSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                             {
                                 sType = iByteSel.ToString();
                                 sbDat.AppendFormat("{0} ", sType);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeShort:
-                            if (FoamArraySelectShort(ref iShortSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectShort(ref iShortSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iShortSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUShort:
-                            if (FoamArraySelectUShort(ref iUShortSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectUShort(ref iUShortSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iUShortSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLong:
-                            if (FoamArraySelectLong(ref iLongSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectLong(ref iLongSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iLongSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULong:
-                            if (FoamArraySelectULong(ref iULongSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectULong(ref iULongSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iULongSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLongLong:
-                            if (FoamArraySelectLongLong(ref iLongLongSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectLongLong(ref iLongLongSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iLongLongSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULongLong:
-                            if (FoamArraySelectULongLong(ref iULongLongSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectULongLong(ref iULongLongSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iULongLongSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            if (FoamArraySelectFloat(ref iFloatSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectFloat(ref iFloatSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iFloatSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeDouble:
-                            if (FoamArraySelectDouble(ref iDoubleSel, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectDouble(ref iDoubleSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                                 sbDat.AppendFormat("{0} ", iDoubleSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
-                            if (FoamArraySelectString(ref ppCharDest, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectString(ref ppCharDest, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                             {
                                 sType = Marshal.PtrToStringAnsi(ppCharDest);
                                 sbDat.AppendFormat("\"{0}\" ", sType);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeStringCrypt:
-                            if (FoamArraySelectStringCrypt(ref ppCharDest, pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit) > 0)
+                            if (FoamArraySelectStringCrypt(ref ppCharDest, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
                             {
                                 sType = Marshal.PtrToStringAnsi(ppCharDest);
                                 sbDat.AppendFormat("\"{0}\" ", sType);
@@ -1512,7 +1512,7 @@ namespace foam_cswrapper
                                 sbDat.Append(" ");
                             sbDat.Append("(");
                             sbDat.AppendLine();
-                            pDestDataUnit = FoamArraySelectSubUnit(pMemberName, iIndex, arg_hData, (IntPtr)NULLDataUnit);
+                            pDestDataUnit = FoamArraySelectSubUnit(pMemberName, iIndex, arg_hData, NULLDataUnit);
                             if (isData(pDestDataUnit))
                             {
                                 // Nested units are written into a fresh string and then appended.
@@ -1660,7 +1660,7 @@ namespace foam_cswrapper
                     // here. The handle is only replaced after that. If no sub unit exists, the
                     // target is left empty and the method returns false. A null target throws
                     // inside the try, which the catch handles.
-                    arg_roTargetDataUnit.setDataUnit(FoamArraySelectSubUnit(pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit));
+                    arg_roTargetDataUnit.setDataUnit(FoamArraySelectSubUnit(pMemberName, arg_iIndex, m_hData, NULLDataUnit));
                     Marshal.FreeHGlobal(pMemberName);
                     if (arg_roTargetDataUnit.isData())
                     {
@@ -1708,7 +1708,7 @@ namespace foam_cswrapper
                     pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
                     // The raw handle is returned. To wrap it, leave AutoDelete off, as the ref
                     // overload does, because the sub unit stays inside this unit.
-                    pStorage = FoamArraySelectSubUnit(pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                    pStorage = FoamArraySelectSubUnit(pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(pMemberName);
                     return pStorage;
                 }
@@ -1755,7 +1755,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectBool(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectBool(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -1805,7 +1805,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectChar(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectChar(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -1859,7 +1859,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectUChar(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectUChar(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -1905,7 +1905,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectShort(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectShort(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -1951,7 +1951,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectUShort(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectUShort(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -1997,7 +1997,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectLong(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectLong(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -2043,7 +2043,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectULong(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectULong(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -2089,7 +2089,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectLongLong(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectLongLong(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -2135,7 +2135,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectULongLong(ref nDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectULongLong(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -2181,7 +2181,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectFloat(ref fDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectFloat(ref fDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -2227,7 +2227,7 @@ namespace foam_cswrapper
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectDouble(ref dDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectDouble(ref dDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -2275,7 +2275,7 @@ namespace foam_cswrapper
             try
             {
                 pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectString(ref pDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectString(ref pDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -2321,7 +2321,7 @@ namespace foam_cswrapper
                 // the read early. Example: values at 0, 1 and 3 give two strings. When the loop
                 // ends, arg_piErrStore always holds the 0 from the failing call, even if strings
                 // were read. Callers must judge success by the result, not by the error store.
-                while ((arg_piErrStore = FoamArraySelectString(ref pcDest, pMemberName, iCounter, m_hData, (IntPtr)NULLDataUnit)) != 0)
+                while ((arg_piErrStore = FoamArraySelectString(ref pcDest, pMemberName, iCounter, m_hData, NULLDataUnit)) != 0)
                 {
                     String sTemp = Marshal.PtrToStringAnsi(pcDest);
                     olDest.Add(sTemp);
@@ -2375,7 +2375,7 @@ namespace foam_cswrapper
                 {
                     IntPtr pcDest = IntPtr.Zero;
                     IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                    arg_piErrStore = FoamArraySelectString(ref pcDest, pMemberName, i, m_hData, (IntPtr)NULLDataUnit);
+                    arg_piErrStore = FoamArraySelectString(ref pcDest, pMemberName, i, m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(pMemberName);
                     if (arg_piErrStore == 0)
                         return arg_sDefault;
@@ -2431,7 +2431,7 @@ namespace foam_cswrapper
             try
             {
                 pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectStringCrypt(ref pDest, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit);
+                arg_piErrStore = FoamArraySelectStringCrypt(ref pDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -2565,7 +2565,7 @@ namespace foam_cswrapper
                 pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
                 // A nonzero return counts as success. arg_piErrStore is never written by this
                 // method, and without data it returns false.
-                bValue = (FoamArraySelectFileByName(pFileName, pMemberName, arg_iIndex, m_hData, (IntPtr)NULLDataUnit) != 0);
+                bValue = (FoamArraySelectFileByName(pFileName, pMemberName, arg_iIndex, m_hData, NULLDataUnit) != 0);
                 Marshal.FreeHGlobal(pFileName);
                 Marshal.FreeHGlobal(pMemberName);
             }
@@ -3763,7 +3763,7 @@ namespace foam_cswrapper
                 {
                     // A null array returns false. An empty array is passed on with length 0.
                     if (bindata == null) return false;
-                    Int32 iLength = (Int32)bindata.Length;
+                    Int32 iLength = bindata.Length;
                     IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
                     bool bValue = (0 != FoamSetBin(bindata, iLength, pMemberName, arg_iIndex, m_hData));
                     Marshal.FreeHGlobal(pMemberName);
@@ -3804,7 +3804,7 @@ namespace foam_cswrapper
                 try
                 {
                     if (bindata == null) return false;
-                    Int32 iLength = (Int32)bindata.Length;
+                    Int32 iLength = bindata.Length;
                     IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
                     bool bValue = (0 != FoamSetBinCrypt(bindata, iLength, pMemberName, arg_iIndex, m_hData));
                     Marshal.FreeHGlobal(pMemberName);
@@ -3949,10 +3949,10 @@ namespace foam_cswrapper
                                     setChar(sCorrectMemberName, arg_roSource.getChar(sCorrectMemberName, ' ', ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeShort:
-                                    setShort(sCorrectMemberName, arg_roSource.getShort(sCorrectMemberName, (Int16)0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
+                                    setShort(sCorrectMemberName, arg_roSource.getShort(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeUShort:
-                                    setUShort(sCorrectMemberName, arg_roSource.getUShort(sCorrectMemberName, (UInt16)0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
+                                    setUShort(sCorrectMemberName, arg_roSource.getUShort(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
                                     break;
                                 case FOAM_DATA_TYPE.FoamTypeLong:
                                     setLong(sCorrectMemberName, arg_roSource.getLong(sCorrectMemberName, 0, ref iErrorStorage, iCurrentIndex), iCurrentIndex);
