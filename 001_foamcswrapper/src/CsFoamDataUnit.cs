@@ -2270,7 +2270,6 @@ namespace foam_cswrapper
                 return arg_sDefault;
             IntPtr pDest = IntPtr.Zero;
             IntPtr pMemberName;
-            String sDest;
 
             try
             {
@@ -2290,8 +2289,7 @@ namespace foam_cswrapper
             {
                 // A zero pointer gives a null string, so a read that succeeded can still return
                 // null.
-                sDest = Marshal.PtrToStringAnsi(pDest);
-                return sDest;
+                return Marshal.PtrToStringAnsi(pDest);
             }
         }
 
@@ -2323,8 +2321,7 @@ namespace foam_cswrapper
                 // were read. Callers must judge success by the result, not by the error store.
                 while ((arg_piErrStore = FoamArraySelectString(ref pcDest, pMemberName, iCounter, m_hData, NULLDataUnit)) != 0)
                 {
-                    String sTemp = Marshal.PtrToStringAnsi(pcDest);
-                    olDest.Add(sTemp);
+                    olDest.Add(Marshal.PtrToStringAnsi(pcDest));
                     ++iCounter;
                     // The output pointer is cleared before each select, so a failing call cannot
                     // leave the previous string's pointer in place.
@@ -2381,8 +2378,7 @@ namespace foam_cswrapper
                         return arg_sDefault;
                     else
                     {
-                        String sTemp = Marshal.PtrToStringAnsi(pcDest);
-                        sDest[i] = sTemp;
+                        sDest[i] = Marshal.PtrToStringAnsi(pcDest);
                     }
                 }
             }
@@ -2426,7 +2422,6 @@ namespace foam_cswrapper
                 return arg_sDefault;
             IntPtr pDest = IntPtr.Zero;
             IntPtr pMemberName;
-            String sDest;
 
             try
             {
@@ -2446,8 +2441,7 @@ namespace foam_cswrapper
             {
                 // The text comes back through the same ANSI pointer path as getString. A zero
                 // pointer yields null.
-                sDest = Marshal.PtrToStringAnsi(pDest);
-                return sDest;
+                return Marshal.PtrToStringAnsi(pDest);
             }
         }
 
@@ -2678,8 +2672,7 @@ namespace foam_cswrapper
                 {
                     // The member name is not passed on, because the cursor from getFirstIndex
                     // alone selects the member.
-                    int iNextIndex = FoamGetNextIndex(ref arg_pNext);
-                    return iNextIndex;
+                    return FoamGetNextIndex(ref arg_pNext);
                 }
                 catch (Exception oExc)
                 {
@@ -2870,8 +2863,7 @@ namespace foam_cswrapper
             resetObject();
             try
             {
-                IntPtr hData = FoamCreateDataUnit();
-                m_hData = hData;
+                m_hData = FoamCreateDataUnit();
             }
             catch (Exception oExc)
             {
