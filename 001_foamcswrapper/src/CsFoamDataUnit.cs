@@ -2333,7 +2333,6 @@ namespace foam_cswrapper
                 // an empty array.
                 if (iCounter > 0)
                 {
-                    sDest = new String[olDest.Count];
                     sDest = (String[])olDest.ToArray(typeof(String));
                 }
                 else
@@ -2474,7 +2473,6 @@ namespace foam_cswrapper
                     ++iCounter;
                 }
 
-                sDest = new String[olDest.Count];
                 sDest = (String[])olDest.ToArray(typeof(String));
             }
             catch (Exception oExc)
