@@ -1191,8 +1191,8 @@ namespace foam_cswrapper
             UInt32 iULongSel = 0;
             Int64 iLongLongSel = 0;
             UInt64 iULongLongSel = 0;
-            double iDoubleSel = 0;
-            float iFloatSel = 0;
+            double dDoubleSel = 0;
+            float fFloatSel = 0;
             byte iByteSel = 0;
             IntPtr ppCharDest = IntPtr.Zero;
 
@@ -1298,12 +1298,12 @@ namespace foam_cswrapper
                                 Console.Write("{0} ", iULongLongSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            if (FoamArraySelectFloat(ref iFloatSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
-                                Console.Write("{0} ", iFloatSel);
+                            if (FoamArraySelectFloat(ref fFloatSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
+                                Console.Write("{0} ", fFloatSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeDouble:
-                            if (FoamArraySelectDouble(ref iDoubleSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
-                                Console.Write("{0} ", iDoubleSel.ToString());
+                            if (FoamArraySelectDouble(ref dDoubleSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
+                                Console.Write("{0} ", dDoubleSel.ToString());
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
                             if (FoamArraySelectString(ref ppCharDest, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
@@ -1378,8 +1378,8 @@ namespace foam_cswrapper
             UInt32 iULongSel = 0;
             Int64 iLongLongSel = 0;
             UInt64 iULongLongSel = 0;
-            double iDoubleSel = 0;
-            float iFloatSel = 0;
+            double dDoubleSel = 0;
+            float fFloatSel = 0;
             byte iByteSel = 0;
             IntPtr ppCharDest = IntPtr.Zero;
 
@@ -1482,12 +1482,12 @@ namespace foam_cswrapper
                                 sbDat.AppendFormat("{0} ", iULongLongSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            if (FoamArraySelectFloat(ref iFloatSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
-                                sbDat.AppendFormat("{0} ", iFloatSel);
+                            if (FoamArraySelectFloat(ref fFloatSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
+                                sbDat.AppendFormat("{0} ", fFloatSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeDouble:
-                            if (FoamArraySelectDouble(ref iDoubleSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
-                                sbDat.AppendFormat("{0} ", iDoubleSel);
+                            if (FoamArraySelectDouble(ref dDoubleSel, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
+                                sbDat.AppendFormat("{0} ", dDoubleSel);
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
                             if (FoamArraySelectString(ref ppCharDest, pMemberName, iIndex, arg_hData, NULLDataUnit) > 0)
@@ -1701,16 +1701,16 @@ namespace foam_cswrapper
         /// <returns>handle to the new data unit</returns>
         public IntPtr getSubUnit(String arg_sName, int arg_iIndex)
         {
-            IntPtr pMemberName, pStorage;
+            IntPtr pMemberName, hSubUnit;
             if (isData())
                 try
                 {
                     pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
                     // The raw handle is returned. To wrap it, leave AutoDelete off, as the ref
                     // overload does, because the sub unit stays inside this unit.
-                    pStorage = FoamArraySelectSubUnit(pMemberName, arg_iIndex, m_hData, NULLDataUnit);
+                    hSubUnit = FoamArraySelectSubUnit(pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(pMemberName);
-                    return pStorage;
+                    return hSubUnit;
                 }
                 catch (Exception oExc)
                 {
@@ -1800,12 +1800,12 @@ namespace foam_cswrapper
         {
             if (!isData())
                 return arg_cDefault;
-            IntPtr nDest = IntPtr.Zero;
+            IntPtr pDest = IntPtr.Zero;
 
             try
             {
                 IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                arg_piErrStore = FoamArraySelectChar(ref nDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
+                arg_piErrStore = FoamArraySelectChar(ref pDest, pMemberName, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(pMemberName);
             }
             catch (Exception oExc)
@@ -1820,7 +1820,7 @@ namespace foam_cswrapper
             {
                 // The select returns a pointer to ANSI text, and only its first character is used.
                 // A zero pointer gives a null string and so the default. Empty text is a stored NUL.
-                String sDest = Marshal.PtrToStringAnsi(nDest);
+                String sDest = Marshal.PtrToStringAnsi(pDest);
                 if (sDest != null)
                     return (sDest.Length > 0) ? sDest.ToCharArray()[0] : '\0';
                 else
@@ -2725,7 +2725,7 @@ namespace foam_cswrapper
             if (arg_sFuzzyMemberName.Length > 0)
             {
                 int iArrayStart;
-                String sFixedType = arg_sFuzzyMemberName;
+                String sCorrectMemberName = arg_sFuzzyMemberName;
                 // Only a name ending in ']' is split. "val" passes through unchanged with the
                 // index as given.
                 if (arg_sFuzzyMemberName.LastIndexOf(']') == arg_sFuzzyMemberName.Length - 1)
@@ -2739,7 +2739,7 @@ namespace foam_cswrapper
                             // The part before the last '[' gets a NUL appended. Native code
                             // reading the ANSI copy stops at that NUL. Example: "val[3]" becomes
                             // "val" plus NUL, with the index passed in left as it is.
-                            sFixedType = arg_sFuzzyMemberName.Substring(0, iArrayStart) + '\0';
+                            sCorrectMemberName = arg_sFuzzyMemberName.Substring(0, iArrayStart) + '\0';
                             // With index -1, the stored index is the number in the brackets.
                             // For "val[3]" that is 3.
                             if (arg_iFuzzyIndex == -1)
@@ -2753,7 +2753,7 @@ namespace foam_cswrapper
                 }
                 // Every non-null result writes the index back, even when the name had no brackets.
                 arg_riCorrectIndexStorage = arg_iFuzzyIndex;
-                return sFixedType;
+                return sCorrectMemberName;
             }
             return null;
         }
@@ -3002,9 +3002,9 @@ namespace foam_cswrapper
                 {
                     IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
                     // The new sub unit lives inside this unit, and the raw handle is returned.
-                    IntPtr pStorage = FoamCreateSubUnit(pMemberName, arg_iIndex, m_hData);
+                    IntPtr hSubUnit = FoamCreateSubUnit(pMemberName, arg_iIndex, m_hData);
                     Marshal.FreeHGlobal(pMemberName);
-                    return pStorage;
+                    return hSubUnit;
                 }
                 catch (Exception oExc)
                 {
@@ -3981,9 +3981,9 @@ namespace foam_cswrapper
                                         {
                                             IntPtr oEnum = NULLEnumHandle;
                                             String sElementMemberName = null;
-                                            for (FOAM_DATA_TYPE ndType = oSubSource.getFirstElement(ref sElementMemberName, ref oEnum);
-                                                ndType != FOAM_DATA_TYPE.FoamTypeInvalid;
-                                                ndType = oSubSource.getNextElement(ref sElementMemberName, ref oEnum))
+                                            for (FOAM_DATA_TYPE nElementType = oSubSource.getFirstElement(ref sElementMemberName, ref oEnum);
+                                                nElementType != FOAM_DATA_TYPE.FoamTypeInvalid;
+                                                nElementType = oSubSource.getNextElement(ref sElementMemberName, ref oEnum))
                                             {
                                                 // The merge stops at the first element that fails to
                                                 // copy, and bSuccess keeps the false result.
