@@ -2599,10 +2599,10 @@ namespace foam_cswrapper
         /// <summary>
         /// Get the next element name from within the c++ foam::DataUnit with the first returned parameter - the var type is the function return
         /// </summary>
-        /// <param name="arg_ppMemberName">the next member name</param>
+        /// <param name="arg_sMemberName">the next member name</param>
         /// <param name="arg_pNext">special parameter, enables multiple calls</param>
         /// <returns>foam::DataUnit variable type</returns>
-        public FOAM_DATA_TYPE getNextElement(ref String arg_ppMemberName, ref IntPtr arg_pNext)
+        public FOAM_DATA_TYPE getNextElement(ref String arg_sMemberName, ref IntPtr arg_pNext)
         {
             if (isData())
             {
@@ -2612,7 +2612,7 @@ namespace foam_cswrapper
                     // Continues from the cursor that getFirstElement returned. The name is null
                     // when the native side hands back a zero pointer.
                     FOAM_DATA_TYPE nType = FoamGetNextElement(ref pMemberName, ref arg_pNext);
-                    arg_ppMemberName = Marshal.PtrToStringAnsi(pMemberName);
+                    arg_sMemberName = Marshal.PtrToStringAnsi(pMemberName);
                     return nType;
                 }
                 catch (Exception oExc)
@@ -3731,31 +3731,31 @@ namespace foam_cswrapper
         /// Sets a binary value pair - i.e. the name is linked to the pre-defined value
         /// </summary>
         /// <param name="arg_sName">name to use for linkage</param>
-        /// <param name="bindata">value to use for linkage</param>
-        public Boolean setBin(String arg_sName, byte[] bindata)
+        /// <param name="arg_abData">value to use for linkage</param>
+        public Boolean setBin(String arg_sName, byte[] arg_abData)
         {
-            return setBin(arg_sName, bindata, 0);
+            return setBin(arg_sName, arg_abData, 0);
         }
 
         /// <summary>
         /// Sets a binary value pair - i.e. the name is linked to the pre-defined value
         /// </summary>
         /// <param name="arg_sName">name to use for linkage</param>
-        /// <param name="bindata">value to use for linkage</param>
+        /// <param name="arg_abData">value to use for linkage</param>
         /// <param name="arg_iIndex">field index</param>
         /// <returns>
         /// true or false upon error
         /// </returns>
-        public Boolean setBin(String arg_sName, byte[] bindata, int arg_iIndex)
+        public Boolean setBin(String arg_sName, byte[] arg_abData, int arg_iIndex)
         {
             if (isData())
                 try
                 {
                     // A null array returns false. An empty array is passed on with length 0.
-                    if (bindata == null) return false;
-                    Int32 iLength = bindata.Length;
+                    if (arg_abData == null) return false;
+                    Int32 iLength = arg_abData.Length;
                     IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                    bool bValue = (0 != FoamSetBin(bindata, iLength, pMemberName, arg_iIndex, m_hData));
+                    bool bValue = (0 != FoamSetBin(arg_abData, iLength, pMemberName, arg_iIndex, m_hData));
                     Marshal.FreeHGlobal(pMemberName);
                     return bValue;
                 }
@@ -3773,30 +3773,30 @@ namespace foam_cswrapper
         /// Sets a hashed binary value pair - i.e. the name is linked to the pre-defined value
         /// </summary>
         /// <param name="arg_sName">name to use for linkage</param>
-        /// <param name="bindata">value to use for linkage</param>
-        public Boolean setBinCrypt(String arg_sName, byte[] bindata)
+        /// <param name="arg_abData">value to use for linkage</param>
+        public Boolean setBinCrypt(String arg_sName, byte[] arg_abData)
         {
-            return setBinCrypt(arg_sName, bindata, 0);
+            return setBinCrypt(arg_sName, arg_abData, 0);
         }
 
         /// <summary>
         /// Sets a hashed binary value pair - i.e. the name is linked to the pre-defined value
         /// </summary>
         /// <param name="arg_sName">name to use for linkage</param>
-        /// <param name="bindata">value to use for linkage</param>
+        /// <param name="arg_abData">value to use for linkage</param>
         /// <param name="arg_iIndex">field index</param>
         /// <returns>
         /// true or false upon error
         /// </returns>
-        public Boolean setBinCrypt(String arg_sName, byte[] bindata, int arg_iIndex)
+        public Boolean setBinCrypt(String arg_sName, byte[] arg_abData, int arg_iIndex)
         {
             if (isData())
                 try
                 {
-                    if (bindata == null) return false;
-                    Int32 iLength = bindata.Length;
+                    if (arg_abData == null) return false;
+                    Int32 iLength = arg_abData.Length;
                     IntPtr pMemberName = Marshal.StringToHGlobalAnsi(arg_sName);
-                    bool bValue = (0 != FoamSetBinCrypt(bindata, iLength, pMemberName, arg_iIndex, m_hData));
+                    bool bValue = (0 != FoamSetBinCrypt(arg_abData, iLength, pMemberName, arg_iIndex, m_hData));
                     Marshal.FreeHGlobal(pMemberName);
                     return bValue;
                 }
