@@ -220,16 +220,16 @@ namespace snfs_cswrapper
 		/// items of one byte, so the result is a byte count.
 		/// </summary>
 		[DllImport("snfs", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_fread")]
-		static private extern UInt32 snfs32_fread(IntPtr buffer, UInt32 readlen, UInt32 number, IntPtr filepointer);
+		static private extern UInt32 snfs32_fread(IntPtr buffer, UInt32 size, UInt32 count, IntPtr filepointer);
 		
 		[DllImport("snfs64", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_fread")]
-		static private extern UInt32 snfs64_fread(IntPtr buffer, UInt32 readlen, UInt32 number, IntPtr filepointer);
+		static private extern UInt32 snfs64_fread(IntPtr buffer, UInt32 size, UInt32 count, IntPtr filepointer);
 		
-		static internal UInt32 snfs_fread(IntPtr buffer, UInt32 readlen, UInt32 number, IntPtr filepointer){
+		static internal UInt32 snfs_fread(IntPtr buffer, UInt32 size, UInt32 count, IntPtr filepointer){
 			if(Is64Bit){
-				return snfs64_fread(buffer, readlen, number, filepointer);
+				return snfs64_fread(buffer, size, count, filepointer);
 			}else{
-				return snfs32_fread(buffer, readlen, number, filepointer);
+				return snfs32_fread(buffer, size, count, filepointer);
 			}
 		}
 
@@ -283,46 +283,46 @@ namespace snfs_cswrapper
 
 
 		[DllImport("snfs", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_fwrite")]
-		static private extern UInt32 snfs32_fwrite(IntPtr buffer, UInt32 writelen, UInt32 number, IntPtr filepointer);
+		static private extern UInt32 snfs32_fwrite(IntPtr buffer, UInt32 size, UInt32 count, IntPtr filepointer);
 		
 		[DllImport("snfs64", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_fwrite")]
-		static private extern UInt32 snfs64_fwrite(IntPtr buffer, UInt32 writelen, UInt32 number, IntPtr filepointer);
+		static private extern UInt32 snfs64_fwrite(IntPtr buffer, UInt32 size, UInt32 count, IntPtr filepointer);
 		
-		static internal UInt32 snfs_fwrite(IntPtr buffer, UInt32 writelen, UInt32 number, IntPtr filepointer){
+		static internal UInt32 snfs_fwrite(IntPtr buffer, UInt32 size, UInt32 count, IntPtr filepointer){
 			if(Is64Bit){
-				return snfs64_fwrite(buffer, writelen, number, filepointer);
+				return snfs64_fwrite(buffer, size, count, filepointer);
 			}else{
-				return snfs32_fwrite(buffer, writelen, number, filepointer);
+				return snfs32_fwrite(buffer, size, count, filepointer);
 			}
 		}
 
 
 		[DllImport("snfs", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_stat")]
-		static private extern Int32 snfs32_stat(IntPtr pthspec, ref str_snfs_stat status);
+		static private extern Int32 snfs32_stat(IntPtr pathspec, ref str_snfs_stat status);
 		
 		[DllImport("snfs64", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_stat")]
-		static private extern Int32 snfs64_stat(IntPtr pthspec, ref str_snfs_stat status);
+		static private extern Int32 snfs64_stat(IntPtr pathspec, ref str_snfs_stat status);
 		
-		static internal Int32 snfs_stat(IntPtr pthspec, ref str_snfs_stat status){
+		static internal Int32 snfs_stat(IntPtr pathspec, ref str_snfs_stat status){
 			if(Is64Bit){
-				return snfs64_stat(pthspec, ref status);
+				return snfs64_stat(pathspec, ref status);
 			}else{
-				return snfs32_stat(pthspec, ref status);
+				return snfs32_stat(pathspec, ref status);
 			}
 		}
 
 
 		[DllImport("snfs", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_stat_timeout")]
-		static private extern Int32 snfs32_stat_timeout(IntPtr pthspec, ref str_snfs_stat status, UInt32 to_msec);
+		static private extern Int32 snfs32_stat_timeout(IntPtr pathspec, ref str_snfs_stat status, UInt32 to_msec);
 		
 		[DllImport("snfs64", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_stat_timeout")]
-		static private extern Int32 snfs64_stat_timeout(IntPtr pthspec, ref str_snfs_stat status, UInt32 to_msec);
+		static private extern Int32 snfs64_stat_timeout(IntPtr pathspec, ref str_snfs_stat status, UInt32 to_msec);
 		
-		static internal Int32 snfs_stat_timeout(IntPtr pthspec, ref str_snfs_stat status, UInt32 to_msec){
+		static internal Int32 snfs_stat_timeout(IntPtr pathspec, ref str_snfs_stat status, UInt32 to_msec){
 			if(Is64Bit){
-				return snfs64_stat_timeout(pthspec, ref status, to_msec);
+				return snfs64_stat_timeout(pathspec, ref status, to_msec);
 			}else{
-				return snfs32_stat_timeout(pthspec, ref status, to_msec);
+				return snfs32_stat_timeout(pathspec, ref status, to_msec);
 			}
 		}
 
@@ -372,20 +372,20 @@ namespace snfs_cswrapper
 		}
 		
 		/// <summary>
-		/// iBuffer is written back by the native call. GetDirectoryContent treats a value of zero
+		/// result is written back by the native call. GetDirectoryContent treats a value of zero
 		/// or below as the end of the listing.
 		/// </summary>
 		[DllImport("snfs", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_readdir")]
-		static private extern Int32 snfs32_readdir(IntPtr directorypointer, IntPtr buffer, ref IntPtr iBuffer);
+		static private extern Int32 snfs32_readdir(IntPtr directorypointer, IntPtr buffer, ref IntPtr result);
 		
 		[DllImport("snfs64", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, EntryPoint = "snfs_readdir")]
-		static private extern Int32 snfs64_readdir(IntPtr directorypointer, IntPtr buffer, ref IntPtr iBuffer);
+		static private extern Int32 snfs64_readdir(IntPtr directorypointer, IntPtr buffer, ref IntPtr result);
 		
-		static internal Int32 snfs_readdir(IntPtr directorypointer, IntPtr buffer, ref IntPtr iBuffer){
+		static internal Int32 snfs_readdir(IntPtr directorypointer, IntPtr buffer, ref IntPtr result){
 			if(Is64Bit){
-				return snfs64_readdir(directorypointer, buffer, ref iBuffer);
+				return snfs64_readdir(directorypointer, buffer, ref result);
 			}else{
-				return snfs32_readdir(directorypointer, buffer, ref iBuffer);
+				return snfs32_readdir(directorypointer, buffer, ref result);
 			}
 		}
 
