@@ -1315,20 +1315,20 @@ namespace snfs_cswrapper
 			System.Collections.ArrayList alDirs = new System.Collections.ArrayList();
 			System.Collections.ArrayList alFiles = new System.Collections.ArrayList();
 
-            IntPtr iBuffer = IntPtr.Zero;
-            // Entries are read until the library returns nonzero or leaves iBuffer at zero or
+            IntPtr iResult = IntPtr.Zero;
+            // Entries are read until the library returns nonzero or leaves iResult at zero or
             // below. The entry name itself is taken from iFile, a 1024-byte block that the native
             // call fills on each pass.
-            while (snfs_readdir(iDir, iFile, ref iBuffer) == 0 && iBuffer.ToInt64() > 0)
+            while (snfs_readdir(iDir, iFile, ref iResult) == 0 && iResult.ToInt64() > 0)
 			{
 				string sFile = Marshal.PtrToStringAnsi(iFile);
-				string sMerge = sPath + "/" + sFile;
+				string sEntryPath = sPath + "/" + sFile;
 
-				IntPtr iStat = Marshal.StringToHGlobalAnsi(sMerge);
+				IntPtr iEntryPath = Marshal.StringToHGlobalAnsi(sEntryPath);
                 // Each entry is stat'ed by its full alias path. The same st value is reused for
                 // every entry. An entry whose stat fails is left out of both lists rather than
                 // failing the whole listing.
-                if (0 == snfs_stat_timeout(iStat, ref st, timeout))
+                if (0 == snfs_stat_timeout(iEntryPath, ref st, timeout))
 				{
 					// Only st_mode 1 (file) and 2 (directory) are kept. Any other mode value is
 					// skipped without notice.
@@ -1342,7 +1342,7 @@ namespace snfs_cswrapper
 							break;
 					}
 				}
-				Marshal.FreeHGlobal(iStat);
+				Marshal.FreeHGlobal(iEntryPath);
 			}
 
 			Marshal.FreeHGlobal(iFile);
