@@ -818,17 +818,16 @@ namespace snfs_cswrapper
 		/// <returns></returns>
 		public bool CopyFilePA(string arg_sSource, string arg_sDestination, UInt32 timeout)
 		{
-			// Despite the local names, the native call copies from arg_sSource as given, with no
+			// The native call copies from arg_sSource as given, with no
 			// alias prefix. The destination is arg_sDestination resolved under this mount's alias.
-			IntPtr pSrc = this.MakePathPtr(arg_sDestination);
-			IntPtr pDst = Marshal.StringToHGlobalAnsi(arg_sSource);
+			IntPtr pDst = this.MakePathPtr(arg_sDestination);
+			IntPtr pSrc = Marshal.StringToHGlobalAnsi(arg_sSource);
 
-			// The argument order is deliberate: pDst holds the source path and pSrc the
-			// destination path.
-			Int32 iResult = snfs_copy_timeout(pDst, pSrc, timeout);
+			// pSrc holds the source path and pDst the destination path.
+			Int32 iResult = snfs_copy_timeout(pSrc, pDst, timeout);
 
-			Marshal.FreeHGlobal(pSrc);
 			Marshal.FreeHGlobal(pDst);
+			Marshal.FreeHGlobal(pSrc);
 
 			return (iResult == 0);
 		}
