@@ -40,9 +40,9 @@ namespace snfs_cswrapper
             /// The values 0, 1 and 2 match the origin argument of snfs_fseek. FileLength relies on
             /// End being 2.
             /// </summary>
-            Begin=(int)0,
-            Current=(int)1,
-            End=(int)2
+            Begin=0,
+            Current=1,
+            End=2
         };
 
 
@@ -1031,7 +1031,7 @@ namespace snfs_cswrapper
             // offsets 0, 1024 and 2048.
             while ((iReadSnfs = snfs_fread(iBuffer, 1, 1024, iHandle)) > 0)
             {
-                if (((Int64)iReadSnfs + iPosSrc) >= iFileLen)
+                if ((iReadSnfs + iPosSrc) >= iFileLen)
                 {
                     // When FileLength reported 0 but the read still returned data, the empty array
                     // is replaced with one sized to this chunk.
