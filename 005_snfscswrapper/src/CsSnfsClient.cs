@@ -972,8 +972,7 @@ namespace snfs_cswrapper
 			// remains. Each returned chunk is appended without any added separator.
 			while ((iReturn = snfs_fgets(iBuffer, 1024, iHandle)) != IntPtr.Zero)
 			{
-				string s = Marshal.PtrToStringAnsi(iReturn);
-				sb.Append(s);
+				sb.Append(Marshal.PtrToStringAnsi(iReturn));
 			}
 			// An empty file still returns true with an empty string. Only a failed open returns
 			// false, leaving the content null.
@@ -1380,8 +1379,7 @@ namespace snfs_cswrapper
 			IntPtr iReturn = snfs_strerror(this.GetError());
 			// If the library returns a null pointer, Marshal.PtrToStringAnsi returns null, and so
 			// does this method.
-			string s=Marshal.PtrToStringAnsi(iReturn);
-			return s;
+			return Marshal.PtrToStringAnsi(iReturn);
 		}
 
 		/// <summary>
