@@ -1096,7 +1096,7 @@ namespace snfs_cswrapper
 
 			// Origin 2 is SeekOrigin.End. After seeking 0 bytes from the end, ftello returns the
 			// file size. For example, a 5000-byte file gives arg_lLength = 5000.
-			if (snfs_fseek(iHandle, 0, 2) == 0)
+			if (snfs_fseek(iHandle, 0, (Int32)SeekOrigin.End) == 0)
 			{
 				// On a failed seek the length stays 0 and the method returns false. The handle is
 				// closed on both paths.
