@@ -1,6 +1,6 @@
 /*
  * Stand-in for the server vendor's native SNFS client library (libsnfs64.so), which cannot be had here.
- * It holds the entry points that 005_snfscswrapper calls and does their work on local folders:
+ * It holds the entry points that snfs_cswrapper calls and does their work on local folders:
  * the folder named by the environment variable SNFS_ROOT plays the SNFS server's storage, and each
  * export is a subfolder of it. A mount "[host:port]/EXPORT[/sub]" maps an alias onto
  * $SNFS_ROOT/EXPORT[/sub]; a local mount "PATH" (no '[', the wrapper's Mount(path)) maps it onto the
