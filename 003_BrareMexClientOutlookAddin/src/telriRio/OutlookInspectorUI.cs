@@ -1487,23 +1487,23 @@ namespace BrareMex.Client.OutlookAddin.telriRio
             }
 
             // nasty outlook!
-            Microsoft.Office.Interop.Outlook.UserProperty propREF0 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF1 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF2 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF3 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF4 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF5 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF6 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF7 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF8 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF9 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF10 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF11 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF12 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF13 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF14 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF15 = null;
-            Microsoft.Office.Interop.Outlook.UserProperty propREF16 = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oCoverpageName = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oCoverpageOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oECMOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oElectronicSignatureOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oFaxPolling = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oFileTransfer = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oFullFeedback = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oG3C = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oLetterAttach = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oLetterAttachOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oLetterCoverpage = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oLetterCoverpageOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oIgnoreBodyText = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oPrinterCopyOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oResolution = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oSendTime = null;
+            Microsoft.Office.Interop.Outlook.UserProperty oSignatureOff = null;
 
             // get values
             try
@@ -1511,83 +1511,83 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 // Each option is read with a custom-property lookup. Values only fill the dialog,
                 // and a missing property keeps the dialog's current value. The dialog instance is
                 // reused, so values from a previous mail can remain.
-                propREF0 = m_oMail.UserProperties.Find("FCoverpageName", (object)true);
-                if (propREF0 != null)
+                oCoverpageName = m_oMail.UserProperties.Find("FCoverpageName", (object)true);
+                if (oCoverpageName != null)
                 {
-                    m_dlgFaxOptions.cboCover.Text = propREF0.Value.ToString();
+                    m_dlgFaxOptions.cboCover.Text = oCoverpageName.Value.ToString();
                 }
 
-                propREF1 = m_oMail.UserProperties.Find("FCoverpageOff", (object)true);
-                if (propREF1 != null)
+                oCoverpageOff = m_oMail.UserProperties.Find("FCoverpageOff", (object)true);
+                if (oCoverpageOff != null)
                 {
-                    m_dlgFaxOptions.chkNoCover.Checked = Convert.ToBoolean(propREF1.Value);
+                    m_dlgFaxOptions.chkNoCover.Checked = Convert.ToBoolean(oCoverpageOff.Value);
                 }
-                propREF2 = m_oMail.UserProperties.Find("FECMOff", (object)true);
-                if (propREF2 != null)
+                oECMOff = m_oMail.UserProperties.Find("FECMOff", (object)true);
+                if (oECMOff != null)
                 {
-                    m_dlgFaxOptions.chkNoECM.Checked = Convert.ToBoolean(propREF2.Value);
+                    m_dlgFaxOptions.chkNoECM.Checked = Convert.ToBoolean(oECMOff.Value);
                 }
-                propREF3 = m_oMail.UserProperties.Find("FElectronicSignatureOff", (object)true);
-                if (propREF3 != null)
+                oElectronicSignatureOff = m_oMail.UserProperties.Find("FElectronicSignatureOff", (object)true);
+                if (oElectronicSignatureOff != null)
                 {
-                    m_dlgFaxOptions.chkNoDigiSeal.Checked = Convert.ToBoolean(propREF3.Value);
+                    m_dlgFaxOptions.chkNoDigiSeal.Checked = Convert.ToBoolean(oElectronicSignatureOff.Value);
                 }
-                propREF4 = m_oMail.UserProperties.Find("FFaxPolling", (object)true);
-                if (propREF4 != null)
+                oFaxPolling = m_oMail.UserProperties.Find("FFaxPolling", (object)true);
+                if (oFaxPolling != null)
                 {
-                    m_dlgFaxOptions.chkFaxPoll.Checked = Convert.ToBoolean(propREF4.Value);
+                    m_dlgFaxOptions.chkFaxPoll.Checked = Convert.ToBoolean(oFaxPolling.Value);
                 }
-                propREF5 = m_oMail.UserProperties.Find("FFileTransfer", (object)true);
-                if (propREF5 != null)
+                oFileTransfer = m_oMail.UserProperties.Find("FFileTransfer", (object)true);
+                if (oFileTransfer != null)
                 {
-                    m_dlgFaxOptions.chkFileTransfer.Checked = Convert.ToBoolean(propREF5.Value);
+                    m_dlgFaxOptions.chkFileTransfer.Checked = Convert.ToBoolean(oFileTransfer.Value);
                 }
-                propREF6 = m_oMail.UserProperties.Find("FFullFeedback", (object)true);
-                if (propREF6 != null)
+                oFullFeedback = m_oMail.UserProperties.Find("FFullFeedback", (object)true);
+                if (oFullFeedback != null)
                 {
-                    m_dlgFaxOptions.chkFeedback.Checked = Convert.ToBoolean(propREF6.Value);
+                    m_dlgFaxOptions.chkFeedback.Checked = Convert.ToBoolean(oFullFeedback.Value);
                 }
-                propREF7 = m_oMail.UserProperties.Find("FG3C", (object)true);
-                if (propREF7 != null)
+                oG3C = m_oMail.UserProperties.Find("FG3C", (object)true);
+                if (oG3C != null)
                 {
-                    m_dlgFaxOptions.chk64kbs.Checked = Convert.ToBoolean(propREF7.Value);
+                    m_dlgFaxOptions.chk64kbs.Checked = Convert.ToBoolean(oG3C.Value);
                 }
-                propREF8 = m_oMail.UserProperties.Find("FLetterAttach", (object)true);
-                if (propREF8 != null)
+                oLetterAttach = m_oMail.UserProperties.Find("FLetterAttach", (object)true);
+                if (oLetterAttach != null)
                 {
-                    m_dlgFaxOptions.cboLetterAtt.Text = propREF8.Value.ToString();
+                    m_dlgFaxOptions.cboLetterAtt.Text = oLetterAttach.Value.ToString();
                 }
-                propREF9 = m_oMail.UserProperties.Find("FLetterAttachOff", (object)true);
-                if (propREF9 != null)
+                oLetterAttachOff = m_oMail.UserProperties.Find("FLetterAttachOff", (object)true);
+                if (oLetterAttachOff != null)
                 {
-                    m_dlgFaxOptions.chkNoLetterAtt.Checked = Convert.ToBoolean(propREF9.Value);
+                    m_dlgFaxOptions.chkNoLetterAtt.Checked = Convert.ToBoolean(oLetterAttachOff.Value);
                 }
-                propREF10 = m_oMail.UserProperties.Find("FLetterCoverpage", (object)true);
-                if (propREF10 != null)
+                oLetterCoverpage = m_oMail.UserProperties.Find("FLetterCoverpage", (object)true);
+                if (oLetterCoverpage != null)
                 {
-                    m_dlgFaxOptions.cboLetterBody.Text = propREF10.Value.ToString();
+                    m_dlgFaxOptions.cboLetterBody.Text = oLetterCoverpage.Value.ToString();
                 }
-                propREF11 = m_oMail.UserProperties.Find("FLetterCoverpageOff", (object)true);
-                if (propREF11 != null)
+                oLetterCoverpageOff = m_oMail.UserProperties.Find("FLetterCoverpageOff", (object)true);
+                if (oLetterCoverpageOff != null)
                 {
-                    m_dlgFaxOptions.chkNoLetterBody.Checked = Convert.ToBoolean(propREF11.Value);
+                    m_dlgFaxOptions.chkNoLetterBody.Checked = Convert.ToBoolean(oLetterCoverpageOff.Value);
                 }
-                propREF12 = m_oMail.UserProperties.Find("FIgnoreBodyText", (object)true);
-                if (propREF12 != null)
+                oIgnoreBodyText = m_oMail.UserProperties.Find("FIgnoreBodyText", (object)true);
+                if (oIgnoreBodyText != null)
                 {
-                    m_dlgFaxOptions.chkNoBody.Checked = Convert.ToBoolean(propREF12.Value);
+                    m_dlgFaxOptions.chkNoBody.Checked = Convert.ToBoolean(oIgnoreBodyText.Value);
                 }
-                propREF13 = m_oMail.UserProperties.Find("FPrinterCopyOff", (object)true);
-                if (propREF13 != null)
+                oPrinterCopyOff = m_oMail.UserProperties.Find("FPrinterCopyOff", (object)true);
+                if (oPrinterCopyOff != null)
                 {
-                    m_dlgFaxOptions.chkNoPrintout.Checked = Convert.ToBoolean(propREF13.Value);
+                    m_dlgFaxOptions.chkNoPrintout.Checked = Convert.ToBoolean(oPrinterCopyOff.Value);
                 }
-                propREF14 = m_oMail.UserProperties.Find("FResolution", (object)true);
-                if (propREF14 != null)
+                oResolution = m_oMail.UserProperties.Find("FResolution", (object)true);
+                if (oResolution != null)
                 {
                     // FResolution true means fine resolution. Any other stored value selects the
                     // default resolution.
-                    if (Convert.ToBoolean(propREF14.Value))
+                    if (Convert.ToBoolean(oResolution.Value))
                     {
                         m_dlgFaxOptions.optResFine.Checked = true;
                     }
@@ -1596,19 +1596,19 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                         m_dlgFaxOptions.optResDefault.Checked = true;
                     }
                 }
-                propREF15 = m_oMail.UserProperties.Find("FSendTime", (object)true);
-                if (propREF15 != null)
+                oSendTime = m_oMail.UserProperties.Find("FSendTime", (object)true);
+                if (oSendTime != null)
                 {
                     m_dlgFaxOptions.optSendTimeLater.Checked = true;
                     // The send time is stored as text in the "HH:mm dd.MM.yyyy" layout, hour
                     // first, then day, month and four-digit year. Any other text throws, and the
                     // remaining fields are then not read.
-                    m_dlgFaxOptions.dtSendTimeLater.Value = DateTime.ParseExact(Convert.ToString(propREF15.Value), "HH:mm dd.MM.yyyy", new System.Globalization.DateTimeFormatInfo());
+                    m_dlgFaxOptions.dtSendTimeLater.Value = DateTime.ParseExact(Convert.ToString(oSendTime.Value), "HH:mm dd.MM.yyyy", new System.Globalization.DateTimeFormatInfo());
                 }
-                propREF16 = m_oMail.UserProperties.Find("FSignatureOff", (object)true);
-                if (propREF16 != null)
+                oSignatureOff = m_oMail.UserProperties.Find("FSignatureOff", (object)true);
+                if (oSignatureOff != null)
                 {
-                    m_dlgFaxOptions.chkNoSignature.Checked = Convert.ToBoolean(propREF16.Value);
+                    m_dlgFaxOptions.chkNoSignature.Checked = Convert.ToBoolean(oSignatureOff.Value);
                 }
             }
             catch (COMException comEx)
@@ -1628,230 +1628,230 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                     // Each option is kept twice: as an Outlook user property, and as a named MAPI
                     // string property read by the server. A user property is created only when the
                     // value differs from the default. The MAPI property is always written.
-                    if (propREF0 != null)
+                    if (oCoverpageName != null)
                     {
-                        propREF0.Value = m_dlgFaxOptions.cboCover.Text;
+                        oCoverpageName.Value = m_dlgFaxOptions.cboCover.Text;
                     }
                     else
                     {
                         if (!String.IsNullOrEmpty(m_dlgFaxOptions.cboCover.Text))
                         {
-                            propREF0 = m_oMail.UserProperties.Add("FCoverpageName", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
-                            propREF0.Value = m_dlgFaxOptions.cboCover.Text;
+                            oCoverpageName = m_oMail.UserProperties.Add("FCoverpageName", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
+                            oCoverpageName.Value = m_dlgFaxOptions.cboCover.Text;
                         }
                     }
                     // Texts go into the MAPI property as they are. Check boxes are written as
                     // "True" or "False".
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FCoverpageName", m_dlgFaxOptions.cboCover.Text);
 
-                    if (propREF1 != null)
+                    if (oCoverpageOff != null)
                     {
-                        propREF1.Value = m_dlgFaxOptions.chkNoCover.Checked;
+                        oCoverpageOff.Value = m_dlgFaxOptions.chkNoCover.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkNoCover.Checked)
                         {
-                            propREF1 = m_oMail.UserProperties.Add("FCoverpageOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF1.Value = m_dlgFaxOptions.chkNoCover.Checked;
+                            oCoverpageOff = m_oMail.UserProperties.Add("FCoverpageOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oCoverpageOff.Value = m_dlgFaxOptions.chkNoCover.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FCoverpageOff", m_dlgFaxOptions.chkNoCover.Checked.ToString());
 
-                    if (propREF2 != null)
+                    if (oECMOff != null)
                     {
-                        propREF2.Value = m_dlgFaxOptions.chkNoECM.Checked;
+                        oECMOff.Value = m_dlgFaxOptions.chkNoECM.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkNoECM.Checked)
                         {
-                            propREF2 = m_oMail.UserProperties.Add("FECMOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF2.Value = m_dlgFaxOptions.chkNoECM.Checked;
+                            oECMOff = m_oMail.UserProperties.Add("FECMOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oECMOff.Value = m_dlgFaxOptions.chkNoECM.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FECMOff", m_dlgFaxOptions.chkNoECM.Checked.ToString());
 
-                    if (propREF3 != null)
+                    if (oElectronicSignatureOff != null)
                     {
-                        propREF3.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
+                        oElectronicSignatureOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkNoDigiSeal.Checked)
                         {
-                            propREF3 = m_oMail.UserProperties.Add("FElectronicSignatureOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF3.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
+                            oElectronicSignatureOff = m_oMail.UserProperties.Add("FElectronicSignatureOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oElectronicSignatureOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FElectronicSignatureOff", m_dlgFaxOptions.chkNoDigiSeal.Checked.ToString());
 
-                    if (propREF4 != null)
+                    if (oFaxPolling != null)
                     {
-                        propREF4.Value = m_dlgFaxOptions.chkFaxPoll.Checked;
+                        oFaxPolling.Value = m_dlgFaxOptions.chkFaxPoll.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkFaxPoll.Checked)
                         {
-                            propREF4 = m_oMail.UserProperties.Add("FFaxPolling", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF4.Value = m_dlgFaxOptions.chkFaxPoll.Checked;
+                            oFaxPolling = m_oMail.UserProperties.Add("FFaxPolling", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oFaxPolling.Value = m_dlgFaxOptions.chkFaxPoll.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FFaxPolling", m_dlgFaxOptions.chkFaxPoll.Checked.ToString());
 
-                    if (propREF5 != null)
+                    if (oFileTransfer != null)
                     {
-                        propREF5.Value = m_dlgFaxOptions.chkFileTransfer.Checked;
+                        oFileTransfer.Value = m_dlgFaxOptions.chkFileTransfer.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkFileTransfer.Checked)
                         {
-                            propREF5 = m_oMail.UserProperties.Add("FFileTransfer", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF5.Value = m_dlgFaxOptions.chkFileTransfer.Checked;
+                            oFileTransfer = m_oMail.UserProperties.Add("FFileTransfer", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oFileTransfer.Value = m_dlgFaxOptions.chkFileTransfer.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FFileTransfer", m_dlgFaxOptions.chkFileTransfer.Checked.ToString());
 
-                    if (propREF6 != null)
+                    if (oFullFeedback != null)
                     {
-                        propREF6.Value = m_dlgFaxOptions.chkFeedback.Checked;
+                        oFullFeedback.Value = m_dlgFaxOptions.chkFeedback.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkFeedback.Checked)
                         {
-                            propREF6 = m_oMail.UserProperties.Add("FFullFeedback", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF6.Value = m_dlgFaxOptions.chkFeedback.Checked;
+                            oFullFeedback = m_oMail.UserProperties.Add("FFullFeedback", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oFullFeedback.Value = m_dlgFaxOptions.chkFeedback.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FFullFeedback", m_dlgFaxOptions.chkFeedback.Checked.ToString());
 
-                    if (propREF7 != null)
+                    if (oG3C != null)
                     {
-                        propREF7.Value = m_dlgFaxOptions.chk64kbs.Checked;
+                        oG3C.Value = m_dlgFaxOptions.chk64kbs.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chk64kbs.Checked)
                         {
-                            propREF7 = m_oMail.UserProperties.Add("FG3C", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF7.Value = m_dlgFaxOptions.chk64kbs.Checked;
+                            oG3C = m_oMail.UserProperties.Add("FG3C", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oG3C.Value = m_dlgFaxOptions.chk64kbs.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FG3C", m_dlgFaxOptions.chk64kbs.Checked.ToString());
 
-                    if (propREF8 != null)
+                    if (oLetterAttach != null)
                     {
-                        propREF8.Value = m_dlgFaxOptions.cboLetterAtt.Text;
+                        oLetterAttach.Value = m_dlgFaxOptions.cboLetterAtt.Text;
                     }
                     else
                     {
                         if (!String.IsNullOrEmpty(m_dlgFaxOptions.cboLetterAtt.Text))
                         {
-                            propREF8 = m_oMail.UserProperties.Add("FLetterAttach", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
-                            propREF8.Value = m_dlgFaxOptions.cboLetterAtt.Text;
+                            oLetterAttach = m_oMail.UserProperties.Add("FLetterAttach", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
+                            oLetterAttach.Value = m_dlgFaxOptions.cboLetterAtt.Text;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FLetterAttach", m_dlgFaxOptions.cboLetterAtt.Text);
 
-                    if (propREF9 != null)
+                    if (oLetterAttachOff != null)
                     {
-                        propREF9.Value = m_dlgFaxOptions.chkNoLetterAtt.Checked;
+                        oLetterAttachOff.Value = m_dlgFaxOptions.chkNoLetterAtt.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkNoLetterAtt.Checked)
                         {
-                            propREF9 = m_oMail.UserProperties.Add("FLetterAttachOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF9.Value = m_dlgFaxOptions.chkNoLetterAtt.Checked;
+                            oLetterAttachOff = m_oMail.UserProperties.Add("FLetterAttachOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oLetterAttachOff.Value = m_dlgFaxOptions.chkNoLetterAtt.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FLetterAttachOff", m_dlgFaxOptions.chkNoLetterAtt.Checked.ToString());
 
-                    if (propREF10 != null)
+                    if (oLetterCoverpage != null)
                     {
-                        propREF10.Value = m_dlgFaxOptions.cboLetterBody.Text;
+                        oLetterCoverpage.Value = m_dlgFaxOptions.cboLetterBody.Text;
                     }
                     else
                     {
                         if (!String.IsNullOrEmpty(m_dlgFaxOptions.cboLetterBody.Text))
                         {
-                            propREF10 = m_oMail.UserProperties.Add("FLetterCoverpage", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
-                            propREF10.Value = m_dlgFaxOptions.cboLetterBody.Text;
+                            oLetterCoverpage = m_oMail.UserProperties.Add("FLetterCoverpage", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
+                            oLetterCoverpage.Value = m_dlgFaxOptions.cboLetterBody.Text;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FLetterCoverpage", m_dlgFaxOptions.cboLetterBody.Text);
 
-                    if (propREF11 != null)
+                    if (oLetterCoverpageOff != null)
                     {
-                        propREF11.Value = m_dlgFaxOptions.chkNoLetterBody.Checked;
+                        oLetterCoverpageOff.Value = m_dlgFaxOptions.chkNoLetterBody.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkNoLetterBody.Checked)
                         {
-                            propREF11 = m_oMail.UserProperties.Add("FLetterCoverpageOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF11.Value = m_dlgFaxOptions.chkNoLetterBody.Checked;
+                            oLetterCoverpageOff = m_oMail.UserProperties.Add("FLetterCoverpageOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oLetterCoverpageOff.Value = m_dlgFaxOptions.chkNoLetterBody.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FLetterCoverpageOff", m_dlgFaxOptions.chkNoLetterBody.Checked.ToString());
 
-                    if (propREF12 != null)
+                    if (oIgnoreBodyText != null)
                     {
-                        propREF12.Value = m_dlgFaxOptions.chkNoBody.Checked;
+                        oIgnoreBodyText.Value = m_dlgFaxOptions.chkNoBody.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkNoBody.Checked)
                         {
-                            propREF12 = m_oMail.UserProperties.Add("FIgnoreBodyText", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF12.Value = m_dlgFaxOptions.chkNoBody.Checked;
+                            oIgnoreBodyText = m_oMail.UserProperties.Add("FIgnoreBodyText", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oIgnoreBodyText.Value = m_dlgFaxOptions.chkNoBody.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FIgnoreBodyText", m_dlgFaxOptions.chkNoBody.Checked.ToString());
 
-                    if (propREF13 != null)
+                    if (oPrinterCopyOff != null)
                     {
-                        propREF13.Value = m_dlgFaxOptions.chkNoPrintout.Checked;
+                        oPrinterCopyOff.Value = m_dlgFaxOptions.chkNoPrintout.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkNoPrintout.Checked)
                         {
-                            propREF13 = m_oMail.UserProperties.Add("FPrinterCopyOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF13.Value = m_dlgFaxOptions.chkNoPrintout.Checked;
+                            oPrinterCopyOff = m_oMail.UserProperties.Add("FPrinterCopyOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oPrinterCopyOff.Value = m_dlgFaxOptions.chkNoPrintout.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FPrinterCopyOff", m_dlgFaxOptions.chkNoPrintout.Checked.ToString());
 
-                    if (propREF14 != null)
+                    if (oResolution != null)
                     {
-                        propREF14.Value = m_dlgFaxOptions.optResFine.Checked;
+                        oResolution.Value = m_dlgFaxOptions.optResFine.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.optResFine.Checked)
                         {
-                            propREF14 = m_oMail.UserProperties.Add("FResolution", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF14.Value = m_dlgFaxOptions.optResFine.Checked;
+                            oResolution = m_oMail.UserProperties.Add("FResolution", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oResolution.Value = m_dlgFaxOptions.optResFine.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FResolution", m_dlgFaxOptions.optResFine.Checked.ToString());
 
                     // An existing FSendTime is never removed. With "send later" off it is
                     // overwritten with dtDefaultOutlookTime in the same text layout.
-                    if (propREF15 != null)
+                    if (oSendTime != null)
                     {
                         if (m_dlgFaxOptions.optSendTimeLater.Checked)
                         {
-                            propREF15.Value = m_dlgFaxOptions.dtSendTimeLater.Value.ToString("HH:mm dd.MM.yyyy");
+                            oSendTime.Value = m_dlgFaxOptions.dtSendTimeLater.Value.ToString("HH:mm dd.MM.yyyy");
                             m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", m_dlgFaxOptions.dtSendTimeLater.Value.ToString("HH:mm dd.MM.yyyy"));
                         }
                         else
                         {
-                            propREF15.Value = dtDefaultOutlookTime.ToString("HH:mm dd.MM.yyyy");
+                            oSendTime.Value = dtDefaultOutlookTime.ToString("HH:mm dd.MM.yyyy");
                             m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", dtDefaultOutlookTime.ToString("HH:mm dd.MM.yyyy"));
                         }
                     }
@@ -1861,22 +1861,22 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                         // later" is chosen.
                         if (m_dlgFaxOptions.optSendTimeLater.Checked)
                         {
-                            propREF15 = m_oMail.UserProperties.Add("FSendTime", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
-                            propREF15.Value = m_dlgFaxOptions.dtSendTimeLater.Value.ToString("HH:mm dd.MM.yyyy");
+                            oSendTime = m_oMail.UserProperties.Add("FSendTime", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
+                            oSendTime.Value = m_dlgFaxOptions.dtSendTimeLater.Value.ToString("HH:mm dd.MM.yyyy");
                             m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", m_dlgFaxOptions.dtSendTimeLater.Value.ToString("HH:mm dd.MM.yyyy"));
                         }
                     }
 
-                    if (propREF16 != null)
+                    if (oSignatureOff != null)
                     {
-                        propREF16.Value = m_dlgFaxOptions.chkNoSignature.Checked;
+                        oSignatureOff.Value = m_dlgFaxOptions.chkNoSignature.Checked;
                     }
                     else
                     {
                         if (m_dlgFaxOptions.chkNoSignature.Checked)
                         {
-                            propREF16 = m_oMail.UserProperties.Add("FSignatureOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                            propREF16.Value = m_dlgFaxOptions.chkNoSignature.Checked;
+                            oSignatureOff = m_oMail.UserProperties.Add("FSignatureOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                            oSignatureOff.Value = m_dlgFaxOptions.chkNoSignature.Checked;
                         }
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSignatureOff", m_dlgFaxOptions.chkNoSignature.Checked.ToString());
