@@ -499,7 +499,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 {
                     // Only COM errors are caught here. Any other exception reaches
                     // RunWorkerCompleted through e.Error.
-                    OMClientAddin_Globals.FindNumbersInOutlookItem(worker, (object)item as object, OMClientAddin_Globals.g_Settings.NumbersMinLen, OMClientAddin_Globals.g_Settings.NumbersMaxLen);
+                    OMClientAddin_Globals.FindNumbersInOutlookItem(worker, item, OMClientAddin_Globals.g_Settings.NumbersMinLen, OMClientAddin_Globals.g_Settings.NumbersMaxLen);
                 }
                 catch (COMException comEx)
                 {
@@ -1511,78 +1511,78 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 // Each option is read with a custom-property lookup. Values only fill the dialog,
                 // and a missing property keeps the dialog's current value. The dialog instance is
                 // reused, so values from a previous mail can remain.
-                oCoverpageName = m_oMail.UserProperties.Find("FCoverpageName", (object)true);
+                oCoverpageName = m_oMail.UserProperties.Find("FCoverpageName", true);
                 if (oCoverpageName != null)
                 {
                     m_dlgFaxOptions.cboCover.Text = oCoverpageName.Value.ToString();
                 }
 
-                oCoverpageOff = m_oMail.UserProperties.Find("FCoverpageOff", (object)true);
+                oCoverpageOff = m_oMail.UserProperties.Find("FCoverpageOff", true);
                 if (oCoverpageOff != null)
                 {
                     m_dlgFaxOptions.chkNoCover.Checked = Convert.ToBoolean(oCoverpageOff.Value);
                 }
-                oECMOff = m_oMail.UserProperties.Find("FECMOff", (object)true);
+                oECMOff = m_oMail.UserProperties.Find("FECMOff", true);
                 if (oECMOff != null)
                 {
                     m_dlgFaxOptions.chkNoECM.Checked = Convert.ToBoolean(oECMOff.Value);
                 }
-                oElectronicSignatureOff = m_oMail.UserProperties.Find("FElectronicSignatureOff", (object)true);
+                oElectronicSignatureOff = m_oMail.UserProperties.Find("FElectronicSignatureOff", true);
                 if (oElectronicSignatureOff != null)
                 {
                     m_dlgFaxOptions.chkNoDigiSeal.Checked = Convert.ToBoolean(oElectronicSignatureOff.Value);
                 }
-                oFaxPolling = m_oMail.UserProperties.Find("FFaxPolling", (object)true);
+                oFaxPolling = m_oMail.UserProperties.Find("FFaxPolling", true);
                 if (oFaxPolling != null)
                 {
                     m_dlgFaxOptions.chkFaxPoll.Checked = Convert.ToBoolean(oFaxPolling.Value);
                 }
-                oFileTransfer = m_oMail.UserProperties.Find("FFileTransfer", (object)true);
+                oFileTransfer = m_oMail.UserProperties.Find("FFileTransfer", true);
                 if (oFileTransfer != null)
                 {
                     m_dlgFaxOptions.chkFileTransfer.Checked = Convert.ToBoolean(oFileTransfer.Value);
                 }
-                oFullFeedback = m_oMail.UserProperties.Find("FFullFeedback", (object)true);
+                oFullFeedback = m_oMail.UserProperties.Find("FFullFeedback", true);
                 if (oFullFeedback != null)
                 {
                     m_dlgFaxOptions.chkFeedback.Checked = Convert.ToBoolean(oFullFeedback.Value);
                 }
-                oG3C = m_oMail.UserProperties.Find("FG3C", (object)true);
+                oG3C = m_oMail.UserProperties.Find("FG3C", true);
                 if (oG3C != null)
                 {
                     m_dlgFaxOptions.chk64kbs.Checked = Convert.ToBoolean(oG3C.Value);
                 }
-                oLetterAttach = m_oMail.UserProperties.Find("FLetterAttach", (object)true);
+                oLetterAttach = m_oMail.UserProperties.Find("FLetterAttach", true);
                 if (oLetterAttach != null)
                 {
                     m_dlgFaxOptions.cboLetterAtt.Text = oLetterAttach.Value.ToString();
                 }
-                oLetterAttachOff = m_oMail.UserProperties.Find("FLetterAttachOff", (object)true);
+                oLetterAttachOff = m_oMail.UserProperties.Find("FLetterAttachOff", true);
                 if (oLetterAttachOff != null)
                 {
                     m_dlgFaxOptions.chkNoLetterAtt.Checked = Convert.ToBoolean(oLetterAttachOff.Value);
                 }
-                oLetterCoverpage = m_oMail.UserProperties.Find("FLetterCoverpage", (object)true);
+                oLetterCoverpage = m_oMail.UserProperties.Find("FLetterCoverpage", true);
                 if (oLetterCoverpage != null)
                 {
                     m_dlgFaxOptions.cboLetterBody.Text = oLetterCoverpage.Value.ToString();
                 }
-                oLetterCoverpageOff = m_oMail.UserProperties.Find("FLetterCoverpageOff", (object)true);
+                oLetterCoverpageOff = m_oMail.UserProperties.Find("FLetterCoverpageOff", true);
                 if (oLetterCoverpageOff != null)
                 {
                     m_dlgFaxOptions.chkNoLetterBody.Checked = Convert.ToBoolean(oLetterCoverpageOff.Value);
                 }
-                oIgnoreBodyText = m_oMail.UserProperties.Find("FIgnoreBodyText", (object)true);
+                oIgnoreBodyText = m_oMail.UserProperties.Find("FIgnoreBodyText", true);
                 if (oIgnoreBodyText != null)
                 {
                     m_dlgFaxOptions.chkNoBody.Checked = Convert.ToBoolean(oIgnoreBodyText.Value);
                 }
-                oPrinterCopyOff = m_oMail.UserProperties.Find("FPrinterCopyOff", (object)true);
+                oPrinterCopyOff = m_oMail.UserProperties.Find("FPrinterCopyOff", true);
                 if (oPrinterCopyOff != null)
                 {
                     m_dlgFaxOptions.chkNoPrintout.Checked = Convert.ToBoolean(oPrinterCopyOff.Value);
                 }
-                oResolution = m_oMail.UserProperties.Find("FResolution", (object)true);
+                oResolution = m_oMail.UserProperties.Find("FResolution", true);
                 if (oResolution != null)
                 {
                     // FResolution true means fine resolution. Any other stored value selects the
@@ -1596,7 +1596,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                         m_dlgFaxOptions.optResDefault.Checked = true;
                     }
                 }
-                oSendTime = m_oMail.UserProperties.Find("FSendTime", (object)true);
+                oSendTime = m_oMail.UserProperties.Find("FSendTime", true);
                 if (oSendTime != null)
                 {
                     m_dlgFaxOptions.optSendTimeLater.Checked = true;
@@ -1605,7 +1605,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                     // remaining fields are then not read.
                     m_dlgFaxOptions.dtSendTimeLater.Value = DateTime.ParseExact(Convert.ToString(oSendTime.Value), "HH:mm dd.MM.yyyy", new System.Globalization.DateTimeFormatInfo());
                 }
-                oSignatureOff = m_oMail.UserProperties.Find("FSignatureOff", (object)true);
+                oSignatureOff = m_oMail.UserProperties.Find("FSignatureOff", true);
                 if (oSignatureOff != null)
                 {
                     m_dlgFaxOptions.chkNoSignature.Checked = Convert.ToBoolean(oSignatureOff.Value);
