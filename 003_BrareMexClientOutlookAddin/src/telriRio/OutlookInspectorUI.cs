@@ -851,11 +851,11 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                     }
                     else if (rcpName.Contains(":") || rcpName.Contains("|"))
                     {
-                        String[] strarr = rcpName.Split(new char[] { ':', '|' }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strarr.Length > 1)
+                        String[] segs = rcpName.Split(new char[] { ':', '|' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (segs.Length > 1)
                         {
-                            rcpName = strarr[0];
-                            rcpAddress = strarr[1];
+                            rcpName = segs[0];
+                            rcpAddress = segs[1];
                         }
 
                     }
@@ -880,9 +880,9 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                                 {
                                     // Same SMS number-start rule as Mail_BeforeCheckNames, applied
                                     // after the number has been stripped to digits, "+" and "i".
-                                    foreach (String sTmp in OMClientAddin_Globals.g_Settings.AddrExtSmsStarts)
+                                    foreach (String sSmsStart in OMClientAddin_Globals.g_Settings.AddrExtSmsStarts)
                                     {
-                                        if (rcpAddress.StartsWith(sTmp))
+                                        if (rcpAddress.StartsWith(sSmsStart))
                                         {
                                             bSms = true;
                                             break;
@@ -1192,11 +1192,11 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                         // "Name:number" or "Name|number" is split at the first separator.
                         // "Bob|0301234" gives name "Bob" and address "0301234". Empty parts are
                         // dropped, so "|0301234" leaves only one part and nothing changes.
-                        String[] strarr = rcpName.Split(new char[] { ':', '|' }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strarr.Length > 1)
+                        String[] segs = rcpName.Split(new char[] { ':', '|' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (segs.Length > 1)
                         {
-                            rcpName = strarr[0];
-                            rcpAddress = strarr[1];
+                            rcpName = segs[0];
+                            rcpAddress = segs[1];
                         }
 
                     }
@@ -1228,9 +1228,9 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                                 // All other numbers are treated as fax.
                                 if (!bSms && !bHadPostfix)
                                 {
-                                    foreach (String sTmp in OMClientAddin_Globals.g_Settings.AddrExtSmsStarts)
+                                    foreach (String sSmsStart in OMClientAddin_Globals.g_Settings.AddrExtSmsStarts)
                                     {
-                                        if (rcpAddress.StartsWith(sTmp))
+                                        if (rcpAddress.StartsWith(sSmsStart))
                                         {
                                             bSms = true;
                                             break;
