@@ -1278,10 +1278,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 m_dlgFaxOptions = new frmFaxOptions();
             }
 
-            Outlook.UserProperty oCoverName = null;
-            Outlook.UserProperty oCoverOff = null;
+            Outlook.UserProperty oCoverpageName = null;
+            Outlook.UserProperty oCoverpageOff = null;
             Outlook.UserProperty oECMOff = null;
-            Outlook.UserProperty oSignatureOff = null;
+            Outlook.UserProperty oElectronicSignatureOff = null;
             Outlook.UserProperty oFaxPolling = null;
             Outlook.UserProperty oFileTransfer = null;
             Outlook.UserProperty oFullFeedback = null;
@@ -1294,20 +1294,20 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
             Outlook.UserProperty oPrinterCopyOff = null;
             Outlook.UserProperty oResolution = null;
             Outlook.UserProperty oSendTime = null;
-            Outlook.UserProperty oSignaturOff = null;
+            Outlook.UserProperty oSignatureOff = null;
 
             try
             {
-                oCoverName = m_oMail.UserProperties.Find("FCoverpageName", true);
-                if (oCoverName != null)
+                oCoverpageName = m_oMail.UserProperties.Find("FCoverpageName", true);
+                if (oCoverpageName != null)
                 {
-                    m_dlgFaxOptions.cboCover.Text = oCoverName.Value.ToString();
+                    m_dlgFaxOptions.cboCover.Text = oCoverpageName.Value.ToString();
                 }
 
-                oCoverOff = m_oMail.UserProperties.Find("FCoverpageOff", true);
-                if (oCoverOff != null)
+                oCoverpageOff = m_oMail.UserProperties.Find("FCoverpageOff", true);
+                if (oCoverpageOff != null)
                 {
-                    m_dlgFaxOptions.chkNoCover.Checked = Convert.ToBoolean(oCoverOff.Value);
+                    m_dlgFaxOptions.chkNoCover.Checked = Convert.ToBoolean(oCoverpageOff.Value);
                 }
 
                 oECMOff = m_oMail.UserProperties.Find("FECMOff", true);
@@ -1316,10 +1316,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     m_dlgFaxOptions.chkNoECM.Checked = Convert.ToBoolean(oECMOff.Value);
                 }
 
-                oSignatureOff = m_oMail.UserProperties.Find("FElectronicSignatureOff", true);
-                if (oSignatureOff != null)
+                oElectronicSignatureOff = m_oMail.UserProperties.Find("FElectronicSignatureOff", true);
+                if (oElectronicSignatureOff != null)
                 {
-                    m_dlgFaxOptions.chkNoDigiSeal.Checked = Convert.ToBoolean(oSignatureOff.Value);
+                    m_dlgFaxOptions.chkNoDigiSeal.Checked = Convert.ToBoolean(oElectronicSignatureOff.Value);
                 }
 
                 oFaxPolling = m_oMail.UserProperties.Find("FFaxPolling", true);
@@ -1405,10 +1405,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     m_dlgFaxOptions.dtSendTimeLater.Value = DateTime.ParseExact(oSendTime.Value.ToString(), "HH:mm dd.MM.yyyy", new System.Globalization.DateTimeFormatInfo());
                 }
 
-                oSignaturOff = m_oMail.UserProperties.Find("FSignatureOff", true);
-                if (oSignaturOff != null)
+                oSignatureOff = m_oMail.UserProperties.Find("FSignatureOff", true);
+                if (oSignatureOff != null)
                 {
-                    m_dlgFaxOptions.chkNoSignature.Checked = Convert.ToBoolean(oSignaturOff.Value);
+                    m_dlgFaxOptions.chkNoSignature.Checked = Convert.ToBoolean(oSignatureOff.Value);
                 }
             }
             catch (COMException eCOM)
@@ -1424,25 +1424,25 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
             {
                 try
                 {
-                    if (oCoverName != null)
+                    if (oCoverpageName != null)
                     {
-                        oCoverName.Value = m_dlgFaxOptions.cboCover.Text;
+                        oCoverpageName.Value = m_dlgFaxOptions.cboCover.Text;
                     }
                     else if (!String.IsNullOrEmpty(m_dlgFaxOptions.cboCover.Text))
                     {
-                        oCoverName = m_oMail.UserProperties.Add("FCoverpageName", Outlook.OlUserPropertyType.olText, false, missing);
-                        oCoverName.Value = m_dlgFaxOptions.cboCover.Text;
+                        oCoverpageName = m_oMail.UserProperties.Add("FCoverpageName", Outlook.OlUserPropertyType.olText, false, missing);
+                        oCoverpageName.Value = m_dlgFaxOptions.cboCover.Text;
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FCoverpageName", m_dlgFaxOptions.cboCover.Text);
 
-                    if (oCoverOff != null)
+                    if (oCoverpageOff != null)
                     {
-                        oCoverOff.Value = m_dlgFaxOptions.chkNoCover.Checked;
+                        oCoverpageOff.Value = m_dlgFaxOptions.chkNoCover.Checked;
                     }
                     else if (m_dlgFaxOptions.chkNoCover.Checked)
                     {
-                        oCoverOff = m_oMail.UserProperties.Add("FCoverpageOff", Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        oCoverOff.Value = m_dlgFaxOptions.chkNoCover.Checked;
+                        oCoverpageOff = m_oMail.UserProperties.Add("FCoverpageOff", Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        oCoverpageOff.Value = m_dlgFaxOptions.chkNoCover.Checked;
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FCoverpageOff", m_dlgFaxOptions.chkNoCover.Checked.ToString());
 
@@ -1457,14 +1457,14 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FECMOff", m_dlgFaxOptions.chkNoECM.Checked.ToString());
 
-                    if (oSignatureOff != null)
+                    if (oElectronicSignatureOff != null)
                     {
-                        oSignatureOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
+                        oElectronicSignatureOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
                     }
                     else if (m_dlgFaxOptions.chkNoDigiSeal.Checked)
                     {
-                        oSignatureOff = m_oMail.UserProperties.Add("FElectronicSignatureOff", Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        oSignatureOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
+                        oElectronicSignatureOff = m_oMail.UserProperties.Add("FElectronicSignatureOff", Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        oElectronicSignatureOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FElectronicSignatureOff", m_dlgFaxOptions.chkNoDigiSeal.Checked.ToString());
 
@@ -1612,14 +1612,14 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                         m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", m_dlgFaxOptions.dtSendTimeLater.Value.ToString("HH:mm dd.MM.yyyy"));
                     }
 
-                    if (oSignaturOff != null)
+                    if (oSignatureOff != null)
                     {
-                        oSignaturOff.Value = m_dlgFaxOptions.chkNoSignature.Checked;
+                        oSignatureOff.Value = m_dlgFaxOptions.chkNoSignature.Checked;
                     }
                     else if (m_dlgFaxOptions.chkNoSignature.Checked)
                     {
-                        oSignaturOff = m_oMail.UserProperties.Add("FSignatureOff", Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        oSignaturOff.Value = m_dlgFaxOptions.chkNoSignature.Checked;
+                        oSignatureOff = m_oMail.UserProperties.Add("FSignatureOff", Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        oSignatureOff.Value = m_dlgFaxOptions.chkNoSignature.Checked;
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSignatureOff", m_dlgFaxOptions.chkNoSignature.Checked.ToString());
 
