@@ -381,7 +381,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 return 1;
             }
             OMClientAddin_Globals.g_log.Log(Level.Verbose, "OutlookInspector InspectThis()");
-            long lCountButtons = 0;
+            long lRet = 0;
 
             // Abort the operation if the user has canceled.
             if (worker.CancellationPending)
@@ -402,7 +402,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     OMClientAddin_Globals.g_log.Log(Level.Exception, "OutlookInspector InspectThis COM\n" + eCOM.Message + "\n" + eCOM.InnerException + "\n" + eCOM.Source);
                 }
             }
-            return lCountButtons;
+            return lRet;
         }
 
         #endregion Events
@@ -945,11 +945,11 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                         }
 
                         bool bIsSms = false;
-                        bool bIsEmail = false;
+                        bool bHadPostfix = false;
 
                         // The prefix checks run in a fixed order: fax prefix, SMS prefix, fax
                         // postfix, SMS postfix, then a ":" or "|" separator. The first match wins.
-                        // A fax postfix sets bIsEmail, which keeps the SMS start detection below
+                        // A fax postfix sets bHadPostfix, which keeps the SMS start detection below
                         // from turning the number into SMS.
                         if (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtFaxPrefix) &&
                              sName.ToLower().StartsWith(OMClientAddin_Globals.g_Settings.AddrExtFaxPrefix.ToLower()))
@@ -960,7 +960,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                             {
                                 sAddress = sName.Substring(0, sName.Length - OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix.Length);
                                 sName = sAddress;
-                                bIsEmail = true;
+                                bHadPostfix = true;
                             }
                         }
                         else if (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtSmsPrefix) &&
@@ -981,7 +981,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                         {
                             sAddress = sName.Substring(0, sName.Length - OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix.Length);
                             sName = sAddress;
-                            bIsEmail = true;
+                            bHadPostfix = true;
                         }
                         else if (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) &&
                                   sName.ToLower().EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix.ToLower()))
@@ -1024,7 +1024,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                                     sAddress = lstNumbers[0];
                                     sAddress = ReplaceNonNumeric(sAddress);
 
-                                    if (!bIsSms && !bIsEmail)
+                                    if (!bIsSms && !bHadPostfix)
                                     {
                                         foreach (string sSmsStart in OMClientAddin_Globals.g_Settings.AddrExtSmsStarts)
                                         {
