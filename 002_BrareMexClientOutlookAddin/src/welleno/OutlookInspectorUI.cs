@@ -1086,32 +1086,32 @@ namespace BrareMex.Client.OutlookAddin.welleno
             {
                 m_dlgFaxOptions = new frmFaxOptions();
             }
-            Microsoft.Office.Interop.Outlook.UserProperty upCoverpage = null;
+            Microsoft.Office.Interop.Outlook.UserProperty upCoverpageName = null;
             Microsoft.Office.Interop.Outlook.UserProperty upCoverpageOff = null;
             Microsoft.Office.Interop.Outlook.UserProperty upECMOff = null;
-            Microsoft.Office.Interop.Outlook.UserProperty upElectronicSigOff = null;
-            Microsoft.Office.Interop.Outlook.UserProperty upFaxPollingOff = null;
-            Microsoft.Office.Interop.Outlook.UserProperty upFileTransferOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty upElectronicSignatureOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty upFaxPolling = null;
+            Microsoft.Office.Interop.Outlook.UserProperty upFileTransfer = null;
             Microsoft.Office.Interop.Outlook.UserProperty upFullFeedback = null;
             Microsoft.Office.Interop.Outlook.UserProperty upG3C = null;
             Microsoft.Office.Interop.Outlook.UserProperty upLetterAttach = null;
             Microsoft.Office.Interop.Outlook.UserProperty upLetterAttachOff = null;
             Microsoft.Office.Interop.Outlook.UserProperty upLetterCoverpage = null;
             Microsoft.Office.Interop.Outlook.UserProperty upLetterCoverpageOff = null;
-            Microsoft.Office.Interop.Outlook.UserProperty updIgnoreBodyText = null;
-            Microsoft.Office.Interop.Outlook.UserProperty upPrintCopyOff = null;
+            Microsoft.Office.Interop.Outlook.UserProperty upIgnoreBodyText = null;
+            Microsoft.Office.Interop.Outlook.UserProperty upPrinterCopyOff = null;
             Microsoft.Office.Interop.Outlook.UserProperty upResolution = null;
             Microsoft.Office.Interop.Outlook.UserProperty upSendTime = null;
-            Microsoft.Office.Interop.Outlook.UserProperty upSignature = null;
+            Microsoft.Office.Interop.Outlook.UserProperty upSignatureOff = null;
             
 
             // Get Attributes from mail
             try
             {
 
-                upCoverpage = m_oMail.UserProperties.Find("FCoverpageName", true);
-                if (upCoverpage != null)
-                    m_dlgFaxOptions.cboCover.Text = upCoverpage.Value.ToString();
+                upCoverpageName = m_oMail.UserProperties.Find("FCoverpageName", true);
+                if (upCoverpageName != null)
+                    m_dlgFaxOptions.cboCover.Text = upCoverpageName.Value.ToString();
 
                 upCoverpageOff = m_oMail.UserProperties.Find("FCoverpageOff", true);
                 if (upCoverpageOff != null)
@@ -1121,17 +1121,17 @@ namespace BrareMex.Client.OutlookAddin.welleno
                 if (upECMOff != null)
                     m_dlgFaxOptions.chkNoECM.Checked = Convert.ToBoolean(upECMOff.Value);
 
-                upElectronicSigOff = m_oMail.UserProperties.Find("FElectronicSignatureOff", true);
-                if (upElectronicSigOff != null)
-                    m_dlgFaxOptions.chkNoDigiSeal.Checked = Convert.ToBoolean(upElectronicSigOff.Value);
+                upElectronicSignatureOff = m_oMail.UserProperties.Find("FElectronicSignatureOff", true);
+                if (upElectronicSignatureOff != null)
+                    m_dlgFaxOptions.chkNoDigiSeal.Checked = Convert.ToBoolean(upElectronicSignatureOff.Value);
 
-                upFaxPollingOff = m_oMail.UserProperties.Find("FFaxPolling", true);
-                if (upFaxPollingOff != null)
-                    m_dlgFaxOptions.chkFaxPoll.Checked = Convert.ToBoolean(upFaxPollingOff.Value);
+                upFaxPolling = m_oMail.UserProperties.Find("FFaxPolling", true);
+                if (upFaxPolling != null)
+                    m_dlgFaxOptions.chkFaxPoll.Checked = Convert.ToBoolean(upFaxPolling.Value);
 
-                upFileTransferOff = m_oMail.UserProperties.Find("FFileTransfer", true);
-                if (upFileTransferOff != null)
-                    m_dlgFaxOptions.chkFileTransfer.Checked = Convert.ToBoolean(upFileTransferOff.Value);
+                upFileTransfer = m_oMail.UserProperties.Find("FFileTransfer", true);
+                if (upFileTransfer != null)
+                    m_dlgFaxOptions.chkFileTransfer.Checked = Convert.ToBoolean(upFileTransfer.Value);
 
                 upFullFeedback = m_oMail.UserProperties.Find("FFullFeedback", true);
                 if (upFullFeedback != null)
@@ -1157,13 +1157,13 @@ namespace BrareMex.Client.OutlookAddin.welleno
                 if (upLetterCoverpageOff != null)
                     m_dlgFaxOptions.chkNoLetterBody.Checked = Convert.ToBoolean(upLetterCoverpageOff.Value);
 
-                updIgnoreBodyText = m_oMail.UserProperties.Find("FIgnoreBodyText", true);
-                if (updIgnoreBodyText != null)
-                    m_dlgFaxOptions.chkNoBody.Checked = Convert.ToBoolean(updIgnoreBodyText.Value);
+                upIgnoreBodyText = m_oMail.UserProperties.Find("FIgnoreBodyText", true);
+                if (upIgnoreBodyText != null)
+                    m_dlgFaxOptions.chkNoBody.Checked = Convert.ToBoolean(upIgnoreBodyText.Value);
 
-                upPrintCopyOff = m_oMail.UserProperties.Find("FPrinterCopyOff", true);
-                if (upPrintCopyOff != null)
-                    m_dlgFaxOptions.chkNoPrintout.Checked = Convert.ToBoolean(upPrintCopyOff.Value);
+                upPrinterCopyOff = m_oMail.UserProperties.Find("FPrinterCopyOff", true);
+                if (upPrinterCopyOff != null)
+                    m_dlgFaxOptions.chkNoPrintout.Checked = Convert.ToBoolean(upPrinterCopyOff.Value);
 
                 upResolution = m_oMail.UserProperties.Find("FResolution", true);
                 if (upResolution != null)
@@ -1186,9 +1186,9 @@ namespace BrareMex.Client.OutlookAddin.welleno
                     m_dlgFaxOptions.dtSendTimeLater.Value = DateTime.ParseExact(upSendTime.Value.ToString(), "HH:mm dd.MM.yyyy", new System.Globalization.DateTimeFormatInfo());
                 }
 
-                upSignature = m_oMail.UserProperties.Find("FSignatureOff", true);
-                if (upSignature != null)
-                    m_dlgFaxOptions.chkNoSignature.Checked = Convert.ToBoolean(upSignature.Value);
+                upSignatureOff = m_oMail.UserProperties.Find("FSignatureOff", true);
+                if (upSignatureOff != null)
+                    m_dlgFaxOptions.chkNoSignature.Checked = Convert.ToBoolean(upSignatureOff.Value);
 
             }
             catch (System.Runtime.InteropServices.COMException excCom)
@@ -1209,14 +1209,14 @@ namespace BrareMex.Client.OutlookAddin.welleno
                 // Set Attributes to mail
                 try
                 {
-                    if (upCoverpage != null)
+                    if (upCoverpageName != null)
                     {
-                        upCoverpage.Value = m_dlgFaxOptions.cboCover.Text;
+                        upCoverpageName.Value = m_dlgFaxOptions.cboCover.Text;
                     }
                     else if (!string.IsNullOrEmpty(m_dlgFaxOptions.cboCover.Text))
                     {
-                        upCoverpage = m_oMail.UserProperties.Add("FCoverpageName", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
-                        upCoverpage.Value = m_dlgFaxOptions.cboCover.Text;
+                        upCoverpageName = m_oMail.UserProperties.Add("FCoverpageName", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, missing);
+                        upCoverpageName.Value = m_dlgFaxOptions.cboCover.Text;
                     }
 
                     if (upCoverpageOff != null)
@@ -1239,34 +1239,34 @@ namespace BrareMex.Client.OutlookAddin.welleno
                         upECMOff.Value = m_dlgFaxOptions.chkNoECM.Checked;
                     }
 
-                    if (upElectronicSigOff != null)
+                    if (upElectronicSignatureOff != null)
                     {
-                        upElectronicSigOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
+                        upElectronicSignatureOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
                     }
                     else if (m_dlgFaxOptions.chkNoDigiSeal.Checked)
                     {
-                        upElectronicSigOff = m_oMail.UserProperties.Add("FElectronicSignatureOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        upElectronicSigOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
+                        upElectronicSignatureOff = m_oMail.UserProperties.Add("FElectronicSignatureOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        upElectronicSignatureOff.Value = m_dlgFaxOptions.chkNoDigiSeal.Checked;
                     }
 
-                    if (upFaxPollingOff != null)
+                    if (upFaxPolling != null)
                     {
-                        upFaxPollingOff.Value = m_dlgFaxOptions.chkFaxPoll.Checked;
+                        upFaxPolling.Value = m_dlgFaxOptions.chkFaxPoll.Checked;
                     }
                     else if (m_dlgFaxOptions.chkFaxPoll.Checked)
                     {
-                        upFaxPollingOff = m_oMail.UserProperties.Add("FFaxPolling", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        upFaxPollingOff.Value = m_dlgFaxOptions.chkFaxPoll.Checked;
+                        upFaxPolling = m_oMail.UserProperties.Add("FFaxPolling", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        upFaxPolling.Value = m_dlgFaxOptions.chkFaxPoll.Checked;
                     }
 
-                    if (upFileTransferOff != null)
+                    if (upFileTransfer != null)
                     {
-                        upFileTransferOff.Value = m_dlgFaxOptions.chkFileTransfer.Checked;
+                        upFileTransfer.Value = m_dlgFaxOptions.chkFileTransfer.Checked;
                     }
                     else if (m_dlgFaxOptions.chkFileTransfer.Checked)
                     {
-                        upFileTransferOff = m_oMail.UserProperties.Add("FFileTransfer", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        upFileTransferOff.Value = m_dlgFaxOptions.chkFileTransfer.Checked;
+                        upFileTransfer = m_oMail.UserProperties.Add("FFileTransfer", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        upFileTransfer.Value = m_dlgFaxOptions.chkFileTransfer.Checked;
                     }
 
                     if (upFullFeedback != null)
@@ -1329,24 +1329,24 @@ namespace BrareMex.Client.OutlookAddin.welleno
                         upLetterCoverpageOff.Value = m_dlgFaxOptions.chkNoLetterBody.Checked;
                     }
 
-                    if (updIgnoreBodyText != null)
+                    if (upIgnoreBodyText != null)
                     {
-                        updIgnoreBodyText.Value = m_dlgFaxOptions.chkNoBody.Checked;
+                        upIgnoreBodyText.Value = m_dlgFaxOptions.chkNoBody.Checked;
                     }
                     else if (m_dlgFaxOptions.chkNoBody.Checked)
                     {
-                        updIgnoreBodyText = m_oMail.UserProperties.Add("FIgnoreBodyText", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        updIgnoreBodyText.Value = m_dlgFaxOptions.chkNoBody.Checked;
+                        upIgnoreBodyText = m_oMail.UserProperties.Add("FIgnoreBodyText", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        upIgnoreBodyText.Value = m_dlgFaxOptions.chkNoBody.Checked;
                     }
 
-                    if (upPrintCopyOff != null)
+                    if (upPrinterCopyOff != null)
                     {
-                        upPrintCopyOff.Value = m_dlgFaxOptions.chkNoPrintout.Checked;
+                        upPrinterCopyOff.Value = m_dlgFaxOptions.chkNoPrintout.Checked;
                     }
                     else if (m_dlgFaxOptions.chkNoPrintout.Checked)
                     {
-                        upPrintCopyOff = m_oMail.UserProperties.Add("FPrinterCopyOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        upPrintCopyOff.Value = m_dlgFaxOptions.chkNoPrintout.Checked;
+                        upPrinterCopyOff = m_oMail.UserProperties.Add("FPrinterCopyOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        upPrinterCopyOff.Value = m_dlgFaxOptions.chkNoPrintout.Checked;
                     }
 
                     if (upResolution != null)
@@ -1374,14 +1374,14 @@ namespace BrareMex.Client.OutlookAddin.welleno
                         upSendTime.Value = m_dlgFaxOptions.dtSendTimeLater.Value.ToString("HH:mm dd.MM.yyyy");
                     }
 
-                    if (upSignature != null)
+                    if (upSignatureOff != null)
                     {
-                        upSignature.Value = m_dlgFaxOptions.chkNoSignature.Checked;
+                        upSignatureOff.Value = m_dlgFaxOptions.chkNoSignature.Checked;
                     }
                     else if (m_dlgFaxOptions.chkNoSignature.Checked)
                     {
-                        upSignature = m_oMail.UserProperties.Add("FSignatureOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
-                        upSignature.Value = m_dlgFaxOptions.chkNoSignature.Checked;
+                        upSignatureOff = m_oMail.UserProperties.Add("FSignatureOff", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo, false, missing);
+                        upSignatureOff.Value = m_dlgFaxOptions.chkNoSignature.Checked;
                     }
                     
                     // Saving stores the changed user properties on the mail item. If any earlier
