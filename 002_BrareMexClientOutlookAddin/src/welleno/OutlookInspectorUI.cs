@@ -65,7 +65,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
                 m_bIsNewMail = !m_oMail.Sent;
             }
 
-            Outlook.InspectorEvents_10_Event evInspector = (Outlook.InspectorEvents_10_Event)m_oiOutlookInspector;
+            Outlook.InspectorEvents_10_Event evInspector = m_oiOutlookInspector;
             evInspector.Activate += new Outlook.InspectorEvents_10_ActivateEventHandler(ReattachInspector);
             evInspector.Close += new Outlook.InspectorEvents_10_CloseEventHandler(ReleaseInspectorItem);
 
@@ -130,7 +130,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
 
             if (m_bIsMail)
             {
-                Outlook.ItemEvents_10_Event evItem = (Outlook.ItemEvents_10_Event)m_oMail;
+                Outlook.ItemEvents_10_Event evItem = m_oMail;
                 evItem.Send += new Outlook.ItemEvents_10_SendEventHandler(itemEvents_Send);
                 evItem.BeforeCheckNames += new Outlook.ItemEvents_10_BeforeCheckNamesEventHandler(itemEvents_BeforeCheckNames);
             }
@@ -160,7 +160,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
 
             if (m_bIsMail)
             {
-                Outlook.ItemEvents_10_Event evItem = (Outlook.ItemEvents_10_Event)m_oMail;
+                Outlook.ItemEvents_10_Event evItem = m_oMail;
                 evItem.Send -= new Outlook.ItemEvents_10_SendEventHandler(itemEvents_Send);
                 evItem.BeforeCheckNames -= new Outlook.ItemEvents_10_BeforeCheckNamesEventHandler(itemEvents_BeforeCheckNames);
             }
