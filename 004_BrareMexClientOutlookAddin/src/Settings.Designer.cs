@@ -878,115 +878,115 @@ namespace BrareMex.Client.OutlookAddin {
 
         internal delegate void SettingChangingDelegate(object sender, System.Configuration.SettingChangingEventArgs e);
 
-        private SettingChangingDelegate p;
+        private SettingChangingDelegate m_SettingChanging;
 
         internal event SettingChangingDelegate SettingChanging {
             add {
-                SettingChangingDelegate eventHandler = p;
+                SettingChangingDelegate eventHandler = m_SettingChanging;
                 SettingChangingDelegate eventHandler1;
                 do
                 {
                     eventHandler1 = eventHandler;
                     SettingChangingDelegate settingChangingDelegate = (SettingChangingDelegate)Delegate.Combine(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingChangingDelegate>(ref p, settingChangingDelegate, eventHandler1);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingChangingDelegate>(ref m_SettingChanging, settingChangingDelegate, eventHandler1);
                 }
                 while ((object)eventHandler != (object)eventHandler1);
             }
             remove {
-                SettingChangingDelegate eventHandler = p;
+                SettingChangingDelegate eventHandler = m_SettingChanging;
                 SettingChangingDelegate eventHandler1;
                 do
                 {
                     eventHandler1 = eventHandler;
                     SettingChangingDelegate settingChangingDelegate = (SettingChangingDelegate)Delegate.Remove(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingChangingDelegate>(ref p, settingChangingDelegate, eventHandler1);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingChangingDelegate>(ref m_SettingChanging, settingChangingDelegate, eventHandler1);
                 }
                 while ((object)eventHandler != (object)eventHandler1);
             }
         }
 
-        private SettingsSavingDelegate q;
+        private SettingsSavingDelegate m_SettingsSaving;
 
         internal delegate void SettingsSavingDelegate(object sender, System.ComponentModel.CancelEventArgs e);
 
         internal event SettingsSavingDelegate SettingsSaving {
             add {
-                SettingsSavingDelegate eventHandler = q;
+                SettingsSavingDelegate eventHandler = m_SettingsSaving;
                 SettingsSavingDelegate eventHandler1;
                 do
                 {
                     eventHandler1 = eventHandler;
                     SettingsSavingDelegate settingsSavingDelegate = (SettingsSavingDelegate)Delegate.Combine(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingsSavingDelegate>(ref q, settingsSavingDelegate, eventHandler1);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingsSavingDelegate>(ref m_SettingsSaving, settingsSavingDelegate, eventHandler1);
                 }
                 while ((object)eventHandler != (object)eventHandler1);
             }
             remove {
-                SettingsSavingDelegate eventHandler = q;
+                SettingsSavingDelegate eventHandler = m_SettingsSaving;
                 SettingsSavingDelegate eventHandler1;
                 do
                 {
                     eventHandler1 = eventHandler;
                     SettingsSavingDelegate settingsSavingDelegate = (SettingsSavingDelegate)Delegate.Remove(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingsSavingDelegate>(ref q, settingsSavingDelegate, eventHandler1);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingsSavingDelegate>(ref m_SettingsSaving, settingsSavingDelegate, eventHandler1);
                 }
                 while ((object)eventHandler != (object)eventHandler1);
             }
         }
 
-        private SettingsLoadedDelegate r;
+        private SettingsLoadedDelegate m_SettingsLoaded;
 
         internal delegate void SettingsLoadedDelegate(object sender, System.Configuration.SettingsLoadedEventArgs e);
 
         internal event SettingsLoadedDelegate SettingsLoaded {
             add {
-                SettingsLoadedDelegate eventHandler = r;
+                SettingsLoadedDelegate eventHandler = m_SettingsLoaded;
                 SettingsLoadedDelegate eventHandler1;
                 do
                 {
                     eventHandler1 = eventHandler;
                     SettingsLoadedDelegate settingsLoadedDelegate = (SettingsLoadedDelegate)Delegate.Combine(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingsLoadedDelegate>(ref r, settingsLoadedDelegate, eventHandler1);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingsLoadedDelegate>(ref m_SettingsLoaded, settingsLoadedDelegate, eventHandler1);
                 }
                 while ((object)eventHandler != (object)eventHandler1);
             }
             remove {
-                SettingsLoadedDelegate eventHandler = r;
+                SettingsLoadedDelegate eventHandler = m_SettingsLoaded;
                 SettingsLoadedDelegate eventHandler1;
                 do
                 {
                     eventHandler1 = eventHandler;
                     SettingsLoadedDelegate settingsLoadedDelegate = (SettingsLoadedDelegate)Delegate.Remove(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingsLoadedDelegate>(ref r, settingsLoadedDelegate, eventHandler1);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<SettingsLoadedDelegate>(ref m_SettingsLoaded, settingsLoadedDelegate, eventHandler1);
                 }
                 while ((object)eventHandler != (object)eventHandler1);
             }
         }
 
-        private PropertyChangedDelegate s;
+        private PropertyChangedDelegate m_PropertyChanged;
 
         internal delegate void PropertyChangedDelegate(object sender, System.ComponentModel.PropertyChangedEventArgs e);
 
         internal event PropertyChangedDelegate PropertyChanged {
             add {
-                PropertyChangedDelegate eventHandler = s;
+                PropertyChangedDelegate eventHandler = m_PropertyChanged;
                 PropertyChangedDelegate eventHandler1;
                 do
                 {
                     eventHandler1 = eventHandler;
                     PropertyChangedDelegate propertyChangedDelegate = (PropertyChangedDelegate)Delegate.Combine(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<PropertyChangedDelegate>(ref s, propertyChangedDelegate, eventHandler1);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<PropertyChangedDelegate>(ref m_PropertyChanged, propertyChangedDelegate, eventHandler1);
                 }
                 while ((object)eventHandler != (object)eventHandler1);
             }
             remove {
-                PropertyChangedDelegate eventHandler = s;
+                PropertyChangedDelegate eventHandler = m_PropertyChanged;
                 PropertyChangedDelegate eventHandler1;
                 do
                 {
                     eventHandler1 = eventHandler;
                     PropertyChangedDelegate propertyChangedDelegate = (PropertyChangedDelegate)Delegate.Remove(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<PropertyChangedDelegate>(ref s, propertyChangedDelegate, eventHandler1);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<PropertyChangedDelegate>(ref m_PropertyChanged, propertyChangedDelegate, eventHandler1);
                 }
                 while ((object)eventHandler != (object)eventHandler1);
             }
@@ -1236,8 +1236,8 @@ namespace BrareMex.Client.OutlookAddin {
                 }
                 }
                 m_bLoaded = true;
-                if (r != null)
-                    r(this, null);
+                if (m_SettingsLoaded != null)
+                    m_SettingsLoaded(this, null);
             }
             catch (Exception exp)
             {
@@ -1257,8 +1257,8 @@ namespace BrareMex.Client.OutlookAddin {
             if (OMClientAddin_Globals.g_log != null)
                 OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Info, "Save Settings - Start");
 
-            if (q != null)
-                q(this, new System.ComponentModel.CancelEventArgs(false));
+            if (m_SettingsSaving != null)
+                m_SettingsSaving(this, new System.ComponentModel.CancelEventArgs(false));
             try
             {
                 Microsoft.Win32.RegistryKey keyUser = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(sHkcuKeyClientOutlAddin);
@@ -1975,11 +1975,11 @@ namespace BrareMex.Client.OutlookAddin {
         {
             set
             {
-                if (p != null && m_bLoaded)
-                    p(this, new System.Configuration.SettingChangingEventArgs(settingname, GetType().ToString(), settingname, value, false));
+                if (m_SettingChanging != null && m_bLoaded)
+                    m_SettingChanging(this, new System.Configuration.SettingChangingEventArgs(settingname, GetType().ToString(), settingname, value, false));
                 m_dicSettings[settingname] = value;
-                if (s != null && m_bLoaded)
-                    s(this, new System.ComponentModel.PropertyChangedEventArgs(settingname)); 
+                if (m_PropertyChanged != null && m_bLoaded)
+                    m_PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(settingname)); 
             }
         }
 
