@@ -33,7 +33,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string OutlookCaption {
             get {
-                return System.Convert.ToString(this["OutlookCaption", (object)("BrareMex Client")]);
+                return System.Convert.ToString(this["OutlookCaption", "BrareMex Client"]);
             }
             set {
                 this["OutlookCaption"] = value;
@@ -42,7 +42,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool ExplorerTbPositionWasSaved {
             get {
-                return System.Convert.ToBoolean(this["ExplorerTbPositionWasSaved", (object)(false)]);
+                return System.Convert.ToBoolean(this["ExplorerTbPositionWasSaved", false]);
             }
             set {
                 this["ExplorerTbPositionWasSaved"] = value;
@@ -51,7 +51,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int ExplorerTbRowIndex {
             get {
-                return System.Convert.ToInt32(this["ExplorerTbRowIndex", (object)(0)]);
+                return System.Convert.ToInt32(this["ExplorerTbRowIndex", 0]);
             }
             set {
                 this["ExplorerTbRowIndex"] = value;
@@ -60,7 +60,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int ExplorerTbWidth {
             get {
-                return System.Convert.ToInt32(this["ExplorerTbWidth", (object)(0)]);
+                return System.Convert.ToInt32(this["ExplorerTbWidth", 0]);
             }
             set {
                 this["ExplorerTbWidth"] = value;
@@ -69,7 +69,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int ExplorerTbLeft {
             get {
-                return System.Convert.ToInt32(this["ExplorerTbLeft", (object)(0)]);
+                return System.Convert.ToInt32(this["ExplorerTbLeft", 0]);
             }
             set {
                 this["ExplorerTbLeft"] = value;
@@ -78,7 +78,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int ExplorerTbTop {
             get {
-                return System.Convert.ToInt32(this["ExplorerTbTop", (object)(0)]);
+                return System.Convert.ToInt32(this["ExplorerTbTop", 0]);
             }
             set {
                 this["ExplorerTbTop"] = value;
@@ -87,7 +87,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int ExplorerTbHeight {
             get {
-                return System.Convert.ToInt32(this["ExplorerTbHeight", (object)(0)]);
+                return System.Convert.ToInt32(this["ExplorerTbHeight", 0]);
             }
             set {
                 this["ExplorerTbHeight"] = value;
@@ -96,7 +96,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool ExplorerTbVisible {
             get {
-                return System.Convert.ToBoolean(this["ExplorerTbVisible", (object)(true)]);
+                return System.Convert.ToBoolean(this["ExplorerTbVisible", true]);
             }
             set {
                 this["ExplorerTbVisible"] = value;
@@ -105,7 +105,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool FaxOptionsVisible {
             get {
-                return System.Convert.ToBoolean(this["FaxOptionsVisible", (object)(true)]);
+                return System.Convert.ToBoolean(this["FaxOptionsVisible", true]);
             }
             set {
                 this["FaxOptionsVisible"] = value;
@@ -116,7 +116,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["VoiceVisible", (object)true]);
+                return System.Convert.ToBoolean(this["VoiceVisible", true]);
             }
             set
             {
@@ -128,7 +128,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["FaxAddrExtVisible", (object)true]);
+                return System.Convert.ToBoolean(this["FaxAddrExtVisible", true]);
             }
             set
             {
@@ -140,7 +140,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["SmsAddrExtVisible", (object)true]);
+                return System.Convert.ToBoolean(this["SmsAddrExtVisible", true]);
             }
             set
             {
@@ -152,7 +152,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["GeneralSettingsVisible", (object)true]);
+                return System.Convert.ToBoolean(this["GeneralSettingsVisible", true]);
             }
             set
             {
@@ -164,7 +164,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["SettingsVisible", (object)true]);
+                return System.Convert.ToBoolean(this["SettingsVisible", true]);
             }
             set
             {
@@ -174,7 +174,7 @@ namespace BrareMex.Client.OutlookAddin {
         internal Microsoft.Office.Core.MsoBarPosition ExplorerTbPosition {
             get {
                 Microsoft.Office.Core.MsoBarPosition retval = Microsoft.Office.Core.MsoBarPosition.msoBarTop;
-                switch(this["ExplorerTbPosition", (object)("msoBarTop")].ToString())
+                switch(this["ExplorerTbPosition", "msoBarTop"].ToString())
                 {
                     case "msoBarLeft":
                     case "0":
@@ -216,7 +216,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool InspectorTbPositionWasSaved {
             get {
-                return System.Convert.ToBoolean(this["InspectorTbPositionWasSaved", (object)(false)]);
+                return System.Convert.ToBoolean(this["InspectorTbPositionWasSaved", false]);
             }
             set {
                 this["InspectorTbPositionWasSaved"] = value;
@@ -225,7 +225,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int InspectorTbRowIndex {
             get {
-                return System.Convert.ToInt32(this["InspectorTbRowIndex", (object)(0)]);
+                return System.Convert.ToInt32(this["InspectorTbRowIndex", 0]);
             }
             set {
                 this["InspectorTbRowIndex"] = value;
@@ -234,7 +234,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int InspectorTbWidth {
             get {
-                return System.Convert.ToInt32(this["InspectorTbWidth", (object)(0)]);
+                return System.Convert.ToInt32(this["InspectorTbWidth", 0]);
             }
             set {
                 this["InspectorTbWidth"] = value;
@@ -243,7 +243,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int InspectorTbLeft {
             get {
-                return System.Convert.ToInt32(this["InspectorTbLeft", (object)(0)]);
+                return System.Convert.ToInt32(this["InspectorTbLeft", 0]);
             }
             set {
                 this["InspectorTbLeft"] = value;
@@ -252,7 +252,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int InspectorTbTop {
             get {
-                return System.Convert.ToInt32(this["InspectorTbTop", (object)(0)]);
+                return System.Convert.ToInt32(this["InspectorTbTop", 0]);
             }
             set {
                 this["InspectorTbTop"] = value;
@@ -261,7 +261,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int InspectorTbHeight {
             get {
-                return System.Convert.ToInt32(this["InspectorTbHeight", (object)(0)]);
+                return System.Convert.ToInt32(this["InspectorTbHeight", 0]);
             }
             set {
                 this["InspectorTbHeight"] = value;
@@ -270,7 +270,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal Microsoft.Office.Core.MsoBarPosition InspectorTbPosition {
             get {
-                object obj = this["InspectorTbPosition", (object)("msoBarTop")];
+                object obj = this["InspectorTbPosition", "msoBarTop"];
                 if (obj is Microsoft.Office.Core.MsoBarPosition)
                     return (Microsoft.Office.Core.MsoBarPosition)obj;
                 return (Microsoft.Office.Core.MsoBarPosition)Enum.Parse(typeof(Microsoft.Office.Core.MsoBarPosition), obj.ToString());
@@ -282,7 +282,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool SavePositions {
             get {
-                return System.Convert.ToBoolean(this["SavePositions", (object)(true)]);
+                return System.Convert.ToBoolean(this["SavePositions", true]);
             }
             set {
                 this["SavePositions"] = value;
@@ -291,7 +291,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int SettingsTop {
             get {
-                return System.Convert.ToInt32(this["SettingsTop", (object)(200)]);
+                return System.Convert.ToInt32(this["SettingsTop", 200]);
             }
             set {
                 this["SettingsTop"] = value;
@@ -300,7 +300,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool HideBuiltInDialButtons {
             get {
-                return System.Convert.ToBoolean(this["HideBuiltInDialButtons", (object)(false)]);
+                return System.Convert.ToBoolean(this["HideBuiltInDialButtons", false]);
             }
             set {
                 this["HideBuiltInDialButtons"] = value;
@@ -309,7 +309,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int SettingsLeft {
             get {
-                return System.Convert.ToInt32(this["SettingsLeft", (object)(200)]);
+                return System.Convert.ToInt32(this["SettingsLeft", 200]);
             }
             set {
                 this["SettingsLeft"] = value;
@@ -319,7 +319,7 @@ namespace BrareMex.Client.OutlookAddin {
         internal int NumbersMaxLen
         {
             get {
-                return System.Convert.ToInt32(this["NumbersMaxLen", (object)(20)]);
+                return System.Convert.ToInt32(this["NumbersMaxLen", 20]);
             }
             set {
                 this["NumbersMaxLen"] = value;
@@ -330,7 +330,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToInt32(this["NumbersMinLen", (object)(6)]);
+                return System.Convert.ToInt32(this["NumbersMinLen", 6]);
             }
             set {
                 this["NumbersMinLen"] = value;
@@ -341,7 +341,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToInt32(this["OpenJournalMode", (object)(0)]);
+                return System.Convert.ToInt32(this["OpenJournalMode", 0]);
             }
             set {
                 this["OpenJournalMode"] = value;
@@ -352,7 +352,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["CreateJournalEntries", (object)(true)]);
+                return System.Convert.ToBoolean(this["CreateJournalEntries", true]);
             }
             set {
                 this["CreateJournalEntries"] = value;
@@ -362,7 +362,7 @@ namespace BrareMex.Client.OutlookAddin {
         internal string VoicePrefix
         {
             get {
-                return System.Convert.ToString(this["VoicePrefix", (object)("")]);
+                return System.Convert.ToString(this["VoicePrefix", ""]);
             }
             set {
                 this["VoicePrefix"] = value;
@@ -371,7 +371,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int VoicePrefixCut {
             get {
-                return System.Convert.ToInt32(this["VoicePrefixCut", (object)(0)]);
+                return System.Convert.ToInt32(this["VoicePrefixCut", 0]);
             }
             set {
                 this["VoicePrefixCut"] = value;
@@ -380,7 +380,7 @@ namespace BrareMex.Client.OutlookAddin {
 
         internal bool OpenJournalEntry {
             get {
-                return System.Convert.ToBoolean(this["OpenJournalEntry", (object)(false)]);
+                return System.Convert.ToBoolean(this["OpenJournalEntry", false]);
             }
             set {
                 this["OpenJournalEntry"] = value;
@@ -389,7 +389,7 @@ namespace BrareMex.Client.OutlookAddin {
 
         internal bool OpenContacts {
             get {
-                return System.Convert.ToBoolean(this["OpenContacts", (object)(false)]);
+                return System.Convert.ToBoolean(this["OpenContacts", false]);
             }
             set {
                 this["OpenContacts"] = value;
@@ -398,7 +398,7 @@ namespace BrareMex.Client.OutlookAddin {
 
         internal int OpenContactsMode {
             get {
-                return System.Convert.ToInt32(this["OpenContactsMode", (object)0]);
+                return System.Convert.ToInt32(this["OpenContactsMode", 0]);
             }
             set {
                 this["OpenContactsMode"] = value;
@@ -409,7 +409,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["FindEmailInContactEnabled", (object)(true)]);
+                return System.Convert.ToBoolean(this["FindEmailInContactEnabled", true]);
             }
             set
             {
@@ -458,7 +458,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["FindEmailInAddrBookEnabled", (object)(true)]);
+                return System.Convert.ToBoolean(this["FindEmailInAddrBookEnabled", true]);
             }
             set
             {
@@ -499,7 +499,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["FindNumberInAddrBookEnabled", (object)(true)]);
+                return System.Convert.ToBoolean(this["FindNumberInAddrBookEnabled", true]);
             }
             set
             {
@@ -560,7 +560,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["UseSimpleNumberComparison", (object)(true)]);
+                return System.Convert.ToBoolean(this["UseSimpleNumberComparison", true]);
             }
             set
             {
@@ -636,7 +636,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxNumber {
             get {
-                return System.Convert.ToString(this["VoxNumber", (object)("")]);
+                return System.Convert.ToString(this["VoxNumber", ""]);
             }
             set {
                 this["VoxNumber"] = value;
@@ -645,7 +645,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxToMyPhone {
             get {
-                return System.Convert.ToString(this["VoxToMyPhone", (object)("")]);
+                return System.Convert.ToString(this["VoxToMyPhone", ""]);
             }
             set {
                 this["VoxToMyPhone"] = value;
@@ -676,7 +676,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxLanguage {
             get {
-                return System.Convert.ToString(this["VoxLanguage", (object)("")]);
+                return System.Convert.ToString(this["VoxLanguage", ""]);
             }
             set {
                 this["VoxLanguage"] = value;
@@ -685,7 +685,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxProject {
             get {
-                return System.Convert.ToString(this["VoxProject", (object)("")]);
+                return System.Convert.ToString(this["VoxProject", ""]);
             }
             set {
                 this["VoxProject"] = value;
@@ -694,7 +694,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxPin {
             get {
-                return System.Convert.ToString(this["VoxPin", (object)("")]);
+                return System.Convert.ToString(this["VoxPin", ""]);
             }
             set {
                 this["VoxPin"] = value;
@@ -703,7 +703,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxEnableCalendarReporting {
             get {
-                return System.Convert.ToString(this["VoxEnableCalendarReporting", (object)("")]);
+                return System.Convert.ToString(this["VoxEnableCalendarReporting", ""]);
             }
             set {
                 this["VoxEnableCalendarReporting"] = value;
@@ -714,7 +714,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToString(this["VoxMwiMode", (object)("")]);
+                return System.Convert.ToString(this["VoxMwiMode", ""]);
             }
             set
             {
@@ -724,7 +724,7 @@ namespace BrareMex.Client.OutlookAddin {
 
         internal string VoxToMyPhoneMsn {
             get {
-                return System.Convert.ToString(this["VoxToMyPhoneMsn", (object)("")]);
+                return System.Convert.ToString(this["VoxToMyPhoneMsn", ""]);
             }
             set {
                 this["VoxToMyPhoneMsn"] = value;
@@ -733,7 +733,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxMwi {
             get {
-                return System.Convert.ToString(this["VoxMwi", (object)("")]);
+                return System.Convert.ToString(this["VoxMwi", ""]);
             }
             set {
                 this["VoxMwi"] = value;
@@ -742,7 +742,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string FmsrvServer {
             get {
-                return System.Convert.ToString(this["FmsrvServer", (object)("")]);
+                return System.Convert.ToString(this["FmsrvServer", ""]);
             }
             set {
                 this["FmsrvServer"] = value;
@@ -751,7 +751,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string FmsrvPort {
             get {
-                return System.Convert.ToString(this["FmsrvPort", (object)("")]);
+                return System.Convert.ToString(this["FmsrvPort", ""]);
             }
             set {
                 this["FmsrvPort"] = value;
@@ -760,7 +760,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string FmsrvCfgSet {
             get {
-                return System.Convert.ToString(this["FmsrvCfgSet", (object)("")]);
+                return System.Convert.ToString(this["FmsrvCfgSet", ""]);
             }
             set {
                 this["FmsrvCfgSet"] = value;
@@ -769,7 +769,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string FmsrvInfoComp {
             get {
-                return System.Convert.ToString(this["FmsrvInfoComp", (object)("")]);
+                return System.Convert.ToString(this["FmsrvInfoComp", ""]);
             }
             set {
                 this["FmsrvInfoComp"] = value;
@@ -778,7 +778,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string FmsrvVoiceGwComp {
             get {
-                return System.Convert.ToString(this["FmsrvVoiceGwComp", (object)("")]);
+                return System.Convert.ToString(this["FmsrvVoiceGwComp", ""]);
             }
             set {
                 this["FmsrvVoiceGwComp"] = value;
@@ -787,7 +787,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string FmsrvVoiceComp {
             get {
-                return System.Convert.ToString(this["FmsrvVoiceComp", (object)("")]);
+                return System.Convert.ToString(this["FmsrvVoiceComp", ""]);
             }
             set {
                 this["FmsrvVoiceComp"] = value;
@@ -796,7 +796,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxPhoneNumber {
             get {
-                return System.Convert.ToString(this["VoxPhoneNumber", (object)("")]);
+                return System.Convert.ToString(this["VoxPhoneNumber", ""]);
             }
             set {
                 this["VoxPhoneNumber"] = value;
@@ -805,7 +805,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string FaxNumber {
             get {
-                return System.Convert.ToString(this["FaxNumber", (object)("")]);
+                return System.Convert.ToString(this["FaxNumber", ""]);
             }
             set {
                 this["FaxNumber"] = value;
@@ -814,7 +814,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool FaxPreviewBeforeSend {
             get {
-                return System.Convert.ToBoolean(this["FaxPreviewBeforeSend", (object)(false)]);
+                return System.Convert.ToBoolean(this["FaxPreviewBeforeSend", false]);
             }
             set {
                 this["FaxPreviewBeforeSend"] = value;
@@ -823,7 +823,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string SmsNumber {
             get {
-                return System.Convert.ToString(this["SmsNumber", (object)("")]);
+                return System.Convert.ToString(this["SmsNumber", ""]);
             }
             set {
                 this["SmsNumber"] = value;
@@ -832,7 +832,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal int SmsMaxParts {
             get {
-                return System.Convert.ToInt32(this["SmsMaxParts", (object)("1")]);
+                return System.Convert.ToInt32(this["SmsMaxParts", "1"]);
             }
             set {
                 this["SmsMaxParts"] = value;
@@ -841,7 +841,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string UserId {
             get {
-                return System.Convert.ToString(this["UserId", (object)("")]);
+                return System.Convert.ToString(this["UserId", ""]);
             }
             set {
                 this["UserId"] = value;
@@ -1660,7 +1660,7 @@ namespace BrareMex.Client.OutlookAddin {
 
         internal string VoxLogCall {
             get {
-                return System.Convert.ToString(this["VoxLogCall", (object)("")]);
+                return System.Convert.ToString(this["VoxLogCall", ""]);
             }
             set {
                 this["VoxLogCall"] = value;
@@ -1669,7 +1669,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string VoxCallerNumberReporting {
             get {
-                return System.Convert.ToString(this["VoxCallerNumberReporting", (object)("")]);
+                return System.Convert.ToString(this["VoxCallerNumberReporting", ""]);
             }
             set {
                 this["VoxCallerNumberReporting"] = value;
@@ -1678,7 +1678,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string AddrExtFaxPrefix {
             get {
-                return System.Convert.ToString(this["AddrExtFaxPrefix", (object)("[FAX:")]);
+                return System.Convert.ToString(this["AddrExtFaxPrefix", "[FAX:"]);
             }
             set {
                 this["AddrExtFaxPrefix"] = value;
@@ -1687,7 +1687,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string AddrExtFaxPostfix {
             get {
-                return System.Convert.ToString(this["AddrExtFaxPostfix", (object)("]")]);
+                return System.Convert.ToString(this["AddrExtFaxPostfix", "]"]);
             }
             set {
                 this["AddrExtFaxPostfix"] = value;
@@ -1696,7 +1696,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string AddrExtSmsPrefix {
             get {
-                return System.Convert.ToString(this["AddrExtSmsPrefix", (object)("[SMS:")]);
+                return System.Convert.ToString(this["AddrExtSmsPrefix", "[SMS:"]);
             }
             set {
                 this["AddrExtSmsPrefix"] = value;
@@ -1705,7 +1705,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal string AddrExtSmsPostfix {
             get {
-                return System.Convert.ToString(this["AddrExtSmsPostfix", (object)("]")]);
+                return System.Convert.ToString(this["AddrExtSmsPostfix", "]"]);
             }
             set {
                 this["AddrExtSmsPostfix"] = value;
@@ -1749,7 +1749,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool AddrExtFaxEnabled {
             get {
-                return System.Convert.ToBoolean(this["AddrExtFaxEnabled", (object)(true)]);
+                return System.Convert.ToBoolean(this["AddrExtFaxEnabled", true]);
             }
             set {
                 this["AddrExtFaxEnabled"] = value;
@@ -1758,7 +1758,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal bool AddrExtSmsEnabled {
             get {
-                return System.Convert.ToBoolean(this["AddrExtSmsEnabled", (object)(true)]);
+                return System.Convert.ToBoolean(this["AddrExtSmsEnabled", true]);
             }
             set {
                 this["AddrExtSmsEnabled"] = value;
@@ -1769,7 +1769,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["AddrExtInTheCloud", (object)(true)]);
+                return System.Convert.ToBoolean(this["AddrExtInTheCloud", true]);
             }
             set
             {
@@ -1779,7 +1779,7 @@ namespace BrareMex.Client.OutlookAddin {
         
         public bool AddrExtEXAddr2Name {
             get {
-                return System.Convert.ToBoolean(this["AddrExtEXAddr2Name", (object)(true)]);
+                return System.Convert.ToBoolean(this["AddrExtEXAddr2Name", true]);
             }
             set {
                 this["AddrExtEXAddr2Name"] = value;
@@ -1790,7 +1790,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["FindNumberInContactEnabled", (object)(true)]);
+                return System.Convert.ToBoolean(this["FindNumberInContactEnabled", true]);
             }
             set
             {
@@ -1900,7 +1900,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["NoAutoFindEmailExplorer", (object)(true)]);
+                return System.Convert.ToBoolean(this["NoAutoFindEmailExplorer", true]);
             }
             set
             {
@@ -1912,7 +1912,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToBoolean(this["NoAutoFindEmailInspector", (object)(true)]);
+                return System.Convert.ToBoolean(this["NoAutoFindEmailInspector", true]);
             }
             set
             {
@@ -1924,7 +1924,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToString(this["LogLevel", (object)("Debug")]);
+                return System.Convert.ToString(this["LogLevel", "Debug"]);
             }
             set
             {
@@ -1936,7 +1936,7 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                return System.Convert.ToInt32(this["ReturnNameFormat", (object)0]);
+                return System.Convert.ToInt32(this["ReturnNameFormat", 0]);
             }
             set
             {
