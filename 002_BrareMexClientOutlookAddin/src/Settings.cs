@@ -739,14 +739,14 @@ namespace BrareMex.Client.OutlookAddin
                 // A StringCollection in the cache, set by Load or a setter, is returned as is. A
                 // raw registry string is appended to the defaults, so the defaults are always
                 // included in that case.
-                object o = this["FindEmailInContactColumns", scDefaultColumns];
-                if (o is System.Collections.Specialized.StringCollection)
+                object oStored = this["FindEmailInContactColumns", scDefaultColumns];
+                if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return o as System.Collections.Specialized.StringCollection;
+                    return oStored as System.Collections.Specialized.StringCollection;
                 }
-                else if (o is String)
+                else if (oStored is String)
                 {
-                    scDefaultColumns.AddRange(o.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    scDefaultColumns.AddRange(oStored.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                     return scDefaultColumns;
                 }
                 else
@@ -787,14 +787,14 @@ namespace BrareMex.Client.OutlookAddin
                 scDefaultColumns.Add("Name");
                 scDefaultColumns.Add("FirstName");
                 scDefaultColumns.Add("LastName");
-                object o = this["FindEmailInAddrBookColumns", scDefaultColumns];
-                if (o is System.Collections.Specialized.StringCollection)
+                object oStored = this["FindEmailInAddrBookColumns", scDefaultColumns];
+                if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return o as System.Collections.Specialized.StringCollection;
+                    return oStored as System.Collections.Specialized.StringCollection;
                 }
-                else if (o is String)
+                else if (oStored is String)
                 {
-                    scDefaultColumns.AddRange(o.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    scDefaultColumns.AddRange(oStored.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                     return scDefaultColumns;
                 }
                 else
@@ -829,14 +829,14 @@ namespace BrareMex.Client.OutlookAddin
                 scDefaultColumns.Add("MobileTelephoneNumber");
                 scDefaultColumns.Add("BusinessTelephoneNumber");
 
-                object o = this["FindNumberInAddrBookColumns", scDefaultColumns];
-                if (o is System.Collections.Specialized.StringCollection)
+                object oStored = this["FindNumberInAddrBookColumns", scDefaultColumns];
+                if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return o as System.Collections.Specialized.StringCollection;
+                    return oStored as System.Collections.Specialized.StringCollection;
                 }
-                else if (o is String)
+                else if (oStored is String)
                 {
-                    scDefaultColumns.AddRange(o.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    scDefaultColumns.AddRange(oStored.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                     return scDefaultColumns;
                 }
                 else
@@ -900,14 +900,14 @@ namespace BrareMex.Client.OutlookAddin
             get
             {
                 System.Collections.Specialized.StringCollection scDefaultFolders = new System.Collections.Specialized.StringCollection();
-                object o = this["FindEmailContactFolders", scDefaultFolders];
-                if (o is System.Collections.Specialized.StringCollection)
+                object oStored = this["FindEmailContactFolders", scDefaultFolders];
+                if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return o as System.Collections.Specialized.StringCollection;
+                    return oStored as System.Collections.Specialized.StringCollection;
                 }
-                else if (o is String)
+                else if (oStored is String)
                 {
-                    scDefaultFolders.AddRange(o.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    scDefaultFolders.AddRange(oStored.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                     return scDefaultFolders;
                 }
                 else
@@ -926,14 +926,14 @@ namespace BrareMex.Client.OutlookAddin
             get
             {
                 System.Collections.Specialized.StringCollection scDefaultFolders = new System.Collections.Specialized.StringCollection();
-                object o = this["FindNumberContactFolders", scDefaultFolders];
-                if (o is System.Collections.Specialized.StringCollection)
+                object oStored = this["FindNumberContactFolders", scDefaultFolders];
+                if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return o as System.Collections.Specialized.StringCollection;
+                    return oStored as System.Collections.Specialized.StringCollection;
                 }
-                else if (o is String)
+                else if (oStored is String)
                 {
-                    scDefaultFolders.AddRange(o.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    scDefaultFolders.AddRange(oStored.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                     return scDefaultFolders;
                 }
                 else
@@ -952,14 +952,14 @@ namespace BrareMex.Client.OutlookAddin
             get
             {
                 System.Collections.Specialized.StringCollection scDefaultFolders = new System.Collections.Specialized.StringCollection();
-                object o = this["NumberCacheContactFolders", scDefaultFolders];
-                if (o is System.Collections.Specialized.StringCollection)
+                object oStored = this["NumberCacheContactFolders", scDefaultFolders];
+                if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return o as System.Collections.Specialized.StringCollection;
+                    return oStored as System.Collections.Specialized.StringCollection;
                 }
-                else if (o is String)
+                else if (oStored is String)
                 {
-                    scDefaultFolders.AddRange(o.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    scDefaultFolders.AddRange(oStored.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                     return scDefaultFolders;
                 }
                 else
@@ -1001,20 +1001,20 @@ namespace BrareMex.Client.OutlookAddin
         {
             get
             {
-                System.Collections.Specialized.StringCollection scDefaultFolders = new System.Collections.Specialized.StringCollection();
-                object o = this["VoxAllowed", scDefaultFolders];
-                if (o is System.Collections.Specialized.StringCollection)
+                System.Collections.Specialized.StringCollection scDefaultNumbers = new System.Collections.Specialized.StringCollection();
+                object oStored = this["VoxAllowed", scDefaultNumbers];
+                if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return o as System.Collections.Specialized.StringCollection;
+                    return oStored as System.Collections.Specialized.StringCollection;
                 }
-                else if (o is String)
+                else if (oStored is String)
                 {
-                    scDefaultFolders.AddRange(o.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return scDefaultFolders;
+                    scDefaultNumbers.AddRange(oStored.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultNumbers;
                 }
                 else
                 {
-                    return (System.Collections.Specialized.StringCollection)this["VoxAllowed", scDefaultFolders];
+                    return (System.Collections.Specialized.StringCollection)this["VoxAllowed", scDefaultNumbers];
                 }
             }
             set
@@ -1340,12 +1340,12 @@ namespace BrareMex.Client.OutlookAddin
                 scDefaultStrings.Add("015");
                 scDefaultStrings.Add("016");
                 scDefaultStrings.Add("017");
-                object o = this["AddrExtSmsStarts", scDefaultStrings];
+                object oStored = this["AddrExtSmsStarts", scDefaultStrings];
                 // Unlike the column lists, a stored string replaces the defaults entirely, and
                 // empty items are kept. For example "015," gives "015" and "".
-                if (o is String)
+                if (oStored is String)
                 {
-                    string[] resultStringArray = o.ToString().Split(",".ToCharArray());
+                    string[] resultStringArray = oStored.ToString().Split(",".ToCharArray());
                     scDefaultStrings = new System.Collections.Specialized.StringCollection();
                     foreach (string st in resultStringArray)
                     {
@@ -1353,9 +1353,9 @@ namespace BrareMex.Client.OutlookAddin
                     }
                     
                 }
-                else if (o is System.Collections.Specialized.StringCollection)
+                else if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return (System.Collections.Specialized.StringCollection) o;
+                    return (System.Collections.Specialized.StringCollection) oStored;
 
                 }
 
@@ -1435,14 +1435,14 @@ namespace BrareMex.Client.OutlookAddin
                 scDefaultColumns.Add("PagerNumber");
                 scDefaultColumns.Add("RadioTelephoneNumber");
                 scDefaultColumns.Add("TTYTDDTelephoneNumber");
-                object o = this["FindNumberInContactColumns", scDefaultColumns];
-                if (o is System.Collections.Specialized.StringCollection)
+                object oStored = this["FindNumberInContactColumns", scDefaultColumns];
+                if (oStored is System.Collections.Specialized.StringCollection)
                 {
-                    return o as System.Collections.Specialized.StringCollection;
+                    return oStored as System.Collections.Specialized.StringCollection;
                 }
-                else if (o is String)
+                else if (oStored is String)
                 {
-                    scDefaultColumns.AddRange(o.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    scDefaultColumns.AddRange(oStored.ToString().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                     return scDefaultColumns;
                 }
                 else

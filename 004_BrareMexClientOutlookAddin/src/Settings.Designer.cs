@@ -270,10 +270,10 @@ namespace BrareMex.Client.OutlookAddin {
         
         internal Microsoft.Office.Core.MsoBarPosition InspectorTbPosition {
             get {
-                object obj = this["InspectorTbPosition", "msoBarTop"];
-                if (obj is Microsoft.Office.Core.MsoBarPosition)
-                    return (Microsoft.Office.Core.MsoBarPosition)obj;
-                return (Microsoft.Office.Core.MsoBarPosition)Enum.Parse(typeof(Microsoft.Office.Core.MsoBarPosition), obj.ToString());
+                object oStored = this["InspectorTbPosition", "msoBarTop"];
+                if (oStored is Microsoft.Office.Core.MsoBarPosition)
+                    return (Microsoft.Office.Core.MsoBarPosition)oStored;
+                return (Microsoft.Office.Core.MsoBarPosition)Enum.Parse(typeof(Microsoft.Office.Core.MsoBarPosition), oStored.ToString());
             }
             set {
                 this["InspectorTbPosition"] = value;
@@ -421,32 +421,32 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get 
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("Email1Address");
-                def.Add("Email2Address");
-                def.Add("Email3Address");
-                def.Add("Email1DisplayName");
-                def.Add("Email2DisplayName");
-                def.Add("Email3DisplayName");
-                def.Add("FullName");
-                def.Add("FirstName");
-                def.Add("LastName");
-                def.Add("LastNameAndFirstName");
-                def.Add("NickName");
-                def.Add("User1");
-                def.Add("User2");
-                def.Add("User3");
-                def.Add("User4");
-                object obj = this["FindEmailInContactColumns", def];
-                if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                else if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultColumns = new System.Collections.Specialized.StringCollection();
+                scDefaultColumns.Add("Email1Address");
+                scDefaultColumns.Add("Email2Address");
+                scDefaultColumns.Add("Email3Address");
+                scDefaultColumns.Add("Email1DisplayName");
+                scDefaultColumns.Add("Email2DisplayName");
+                scDefaultColumns.Add("Email3DisplayName");
+                scDefaultColumns.Add("FullName");
+                scDefaultColumns.Add("FirstName");
+                scDefaultColumns.Add("LastName");
+                scDefaultColumns.Add("LastNameAndFirstName");
+                scDefaultColumns.Add("NickName");
+                scDefaultColumns.Add("User1");
+                scDefaultColumns.Add("User2");
+                scDefaultColumns.Add("User3");
+                scDefaultColumns.Add("User4");
+                object oStored = this["FindEmailInContactColumns", scDefaultColumns];
+                if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                else if (oStored is string)
                 {
-                    def.AddRange(obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return def;
+                    scDefaultColumns.AddRange(oStored.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultColumns;
                 }
                 else
-                    return ((System.Collections.Specialized.StringCollection)(this["FindEmailInContactColumns", def])); 
+                    return ((System.Collections.Specialized.StringCollection)(this["FindEmailInContactColumns", scDefaultColumns])); 
             }
             set
             {
@@ -470,24 +470,24 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get 
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("Address");
-                def.Add("PrimarySmtpAddress");
-                def.Add("MobileTelephoneNumber");
-                def.Add("BusinessTelephoneNumber");
-                def.Add("Name");
-                def.Add("FirstName");
-                def.Add("LastName");
-                object obj = this["FindEmailInAddrBookColumns", def];
-                if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                else if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultColumns = new System.Collections.Specialized.StringCollection();
+                scDefaultColumns.Add("Address");
+                scDefaultColumns.Add("PrimarySmtpAddress");
+                scDefaultColumns.Add("MobileTelephoneNumber");
+                scDefaultColumns.Add("BusinessTelephoneNumber");
+                scDefaultColumns.Add("Name");
+                scDefaultColumns.Add("FirstName");
+                scDefaultColumns.Add("LastName");
+                object oStored = this["FindEmailInAddrBookColumns", scDefaultColumns];
+                if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                else if (oStored is string)
                 {
-                    def.AddRange(obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return def;
+                    scDefaultColumns.AddRange(oStored.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultColumns;
                 }
                 else
-                    return ((System.Collections.Specialized.StringCollection)(this["FindEmailInAddrBookColumns", def])); 
+                    return ((System.Collections.Specialized.StringCollection)(this["FindEmailInAddrBookColumns", scDefaultColumns])); 
             }
             set
             {
@@ -511,19 +511,19 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get 
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("MobileTelephoneNumber");
-                def.Add("BusinessTelephoneNumber");
-                object obj = this["FindNumberInAddrBookColumns", def];
-                if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                else if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultColumns = new System.Collections.Specialized.StringCollection();
+                scDefaultColumns.Add("MobileTelephoneNumber");
+                scDefaultColumns.Add("BusinessTelephoneNumber");
+                object oStored = this["FindNumberInAddrBookColumns", scDefaultColumns];
+                if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                else if (oStored is string)
                 {
-                    def.AddRange(obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return def;
+                    scDefaultColumns.AddRange(oStored.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultColumns;
                 }
                 else
-                    return ((System.Collections.Specialized.StringCollection)(this["FindNumberInAddrBookColumns", def]));
+                    return ((System.Collections.Specialized.StringCollection)(this["FindNumberInAddrBookColumns", scDefaultColumns]));
             }
             set
             {
@@ -534,25 +534,25 @@ namespace BrareMex.Client.OutlookAddin {
         internal System.Collections.Specialized.StringCollection FindEmailInAddrBookDefaultColumns {
             get
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("Address");
-                def.Add("PrimarySmtpAddress");
-                def.Add("MobileTelephoneNumber");
-                def.Add("BusinessTelephoneNumber");
-                def.Add("Name");
-                def.Add("FirstName");
-                def.Add("LastName");
-                return def;
+                System.Collections.Specialized.StringCollection scDefaultColumns = new System.Collections.Specialized.StringCollection();
+                scDefaultColumns.Add("Address");
+                scDefaultColumns.Add("PrimarySmtpAddress");
+                scDefaultColumns.Add("MobileTelephoneNumber");
+                scDefaultColumns.Add("BusinessTelephoneNumber");
+                scDefaultColumns.Add("Name");
+                scDefaultColumns.Add("FirstName");
+                scDefaultColumns.Add("LastName");
+                return scDefaultColumns;
             }
         }
 
         internal System.Collections.Specialized.StringCollection FindNumberInAddrBookDefaultColumns {
             get
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("MobileTelephoneNumber");
-                def.Add("BusinessTelephoneNumber");
-                return def;
+                System.Collections.Specialized.StringCollection scDefaultColumns = new System.Collections.Specialized.StringCollection();
+                scDefaultColumns.Add("MobileTelephoneNumber");
+                scDefaultColumns.Add("BusinessTelephoneNumber");
+                return scDefaultColumns;
             }
         }
 
@@ -572,17 +572,17 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                object obj = this["FindEmailContactFolders", def];
-                if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                else if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultFolders = new System.Collections.Specialized.StringCollection();
+                object oStored = this["FindEmailContactFolders", scDefaultFolders];
+                if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                else if (oStored is string)
                 {
-                    def.AddRange(obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return def;
+                    scDefaultFolders.AddRange(oStored.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultFolders;
                 }
                 else
-                    return ((System.Collections.Specialized.StringCollection)(this["FindEmailContactFolders", def]));
+                    return ((System.Collections.Specialized.StringCollection)(this["FindEmailContactFolders", scDefaultFolders]));
             }
             set
             {
@@ -594,17 +594,17 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                object obj = this["FindNumberContactFolders", def];
-                if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                else if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultFolders = new System.Collections.Specialized.StringCollection();
+                object oStored = this["FindNumberContactFolders", scDefaultFolders];
+                if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                else if (oStored is string)
                 {
-                    def.AddRange(obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return def;
+                    scDefaultFolders.AddRange(oStored.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultFolders;
                 }
                 else
-                    return ((System.Collections.Specialized.StringCollection)(this["FindNumberContactFolders", def]));
+                    return ((System.Collections.Specialized.StringCollection)(this["FindNumberContactFolders", scDefaultFolders]));
             }
             set
             {
@@ -616,17 +616,17 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                object obj = this["NumberCacheContactFolders", def];
-                if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                else if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultFolders = new System.Collections.Specialized.StringCollection();
+                object oStored = this["NumberCacheContactFolders", scDefaultFolders];
+                if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                else if (oStored is string)
                 {
-                    def.AddRange(obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return def;
+                    scDefaultFolders.AddRange(oStored.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultFolders;
                 }
                 else
-                    return ((System.Collections.Specialized.StringCollection)(this["NumberCacheContactFolders", def]));
+                    return ((System.Collections.Specialized.StringCollection)(this["NumberCacheContactFolders", scDefaultFolders]));
             }
             set
             {
@@ -656,17 +656,17 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get 
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                object obj = this["VoxAllowed", def];
-                if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                else if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultNumbers = new System.Collections.Specialized.StringCollection();
+                object oStored = this["VoxAllowed", scDefaultNumbers];
+                if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                else if (oStored is string)
                 {
-                    def.AddRange((obj as string).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return def;
+                    scDefaultNumbers.AddRange((oStored as string).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultNumbers;
                 }
                 else
-                    return ((System.Collections.Specialized.StringCollection)(this["VoxAllowed", def])); 
+                    return ((System.Collections.Specialized.StringCollection)(this["VoxAllowed", scDefaultNumbers])); 
             }
             set
             {
@@ -1716,30 +1716,30 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get 
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("+4915");
-                def.Add("+4916");
-                def.Add("+4917");
-                def.Add("004917");
-                def.Add("004915");
-                def.Add("004916");
-                def.Add("004917");
-                def.Add("015");
-                def.Add("016");
-                def.Add("017");
-                object obj = this["AddrExtSmsStarts", def];
-                if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultStrings = new System.Collections.Specialized.StringCollection();
+                scDefaultStrings.Add("+4915");
+                scDefaultStrings.Add("+4916");
+                scDefaultStrings.Add("+4917");
+                scDefaultStrings.Add("004917");
+                scDefaultStrings.Add("004915");
+                scDefaultStrings.Add("004916");
+                scDefaultStrings.Add("004917");
+                scDefaultStrings.Add("015");
+                scDefaultStrings.Add("016");
+                scDefaultStrings.Add("017");
+                object oStored = this["AddrExtSmsStarts", scDefaultStrings];
+                if (oStored is string)
                 {
-                    string[] cols = obj.ToString().Split(',');
-                    def = new System.Collections.Specialized.StringCollection();
+                    string[] cols = oStored.ToString().Split(',');
+                    scDefaultStrings = new System.Collections.Specialized.StringCollection();
                     foreach (string col in cols)
                     {
-                        def.Add(col);
+                        scDefaultStrings.Add(col);
                     }
                 }
-                else if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                return def;
+                else if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                return scDefaultStrings;
             }
             set
             {
@@ -1802,32 +1802,32 @@ namespace BrareMex.Client.OutlookAddin {
         {
             get
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("PrimaryTelephoneNumber");
-                def.Add("BusinessTelephoneNumber");
-                def.Add("Business2TelephoneNumber");
-                def.Add("MobileTelephoneNumber");
-                def.Add("HomeTelephoneNumber");
-                def.Add("CompanyMainTelephoneNumber");
-                def.Add("AssistantTelephoneNumber");
-                def.Add("CallbackTelephoneNumber");
-                def.Add("CarTelephoneNumber");
-                def.Add("ISDNNumber");
-                def.Add("Home2TelephoneNumber");
-                def.Add("OtherTelephoneNumber");
-                def.Add("PagerNumber");
-                def.Add("RadioTelephoneNumber");
-                def.Add("TTYTDDTelephoneNumber");
-                object obj = this["FindNumberInContactColumns", def];
-                if (obj is System.Collections.Specialized.StringCollection)
-                    return (System.Collections.Specialized.StringCollection)obj;
-                else if (obj is string)
+                System.Collections.Specialized.StringCollection scDefaultColumns = new System.Collections.Specialized.StringCollection();
+                scDefaultColumns.Add("PrimaryTelephoneNumber");
+                scDefaultColumns.Add("BusinessTelephoneNumber");
+                scDefaultColumns.Add("Business2TelephoneNumber");
+                scDefaultColumns.Add("MobileTelephoneNumber");
+                scDefaultColumns.Add("HomeTelephoneNumber");
+                scDefaultColumns.Add("CompanyMainTelephoneNumber");
+                scDefaultColumns.Add("AssistantTelephoneNumber");
+                scDefaultColumns.Add("CallbackTelephoneNumber");
+                scDefaultColumns.Add("CarTelephoneNumber");
+                scDefaultColumns.Add("ISDNNumber");
+                scDefaultColumns.Add("Home2TelephoneNumber");
+                scDefaultColumns.Add("OtherTelephoneNumber");
+                scDefaultColumns.Add("PagerNumber");
+                scDefaultColumns.Add("RadioTelephoneNumber");
+                scDefaultColumns.Add("TTYTDDTelephoneNumber");
+                object oStored = this["FindNumberInContactColumns", scDefaultColumns];
+                if (oStored is System.Collections.Specialized.StringCollection)
+                    return (System.Collections.Specialized.StringCollection)oStored;
+                else if (oStored is string)
                 {
-                    def.AddRange(obj.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                    return def;
+                    scDefaultColumns.AddRange(oStored.ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                    return scDefaultColumns;
                 }
                 else
-                    return ((System.Collections.Specialized.StringCollection)(this["FindNumberInContactColumns", def]));
+                    return ((System.Collections.Specialized.StringCollection)(this["FindNumberInContactColumns", scDefaultColumns]));
             }
             set
             {
@@ -1838,61 +1838,61 @@ namespace BrareMex.Client.OutlookAddin {
         internal System.Collections.Specialized.StringCollection FindEmailInContactDefaultColumns {
             get
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("Email1Address");
-                def.Add("Email2Address");
-                def.Add("Email3Address");
-                def.Add("Email1DisplayName");
-                def.Add("Email2DisplayName");
-                def.Add("Email3DisplayName");
-                def.Add("FullName");
-                def.Add("FirstName");
-                def.Add("LastName");
-                def.Add("LastNameAndFirstName");
-                def.Add("NickName");
-                def.Add("PrimaryTelephoneNumber");
-                def.Add("BusinessTelephoneNumber");
-                def.Add("Business2TelephoneNumber");
-                def.Add("MobileTelephoneNumber");
-                def.Add("HomeTelephoneNumber");
-                def.Add("CompanyMainTelephoneNumber");
-                def.Add("AssistantTelephoneNumber");
-                def.Add("CallbackTelephoneNumber");
-                def.Add("CarTelephoneNumber");
-                def.Add("ISDNNumber");
-                def.Add("Home2TelephoneNumber");
-                def.Add("OtherTelephoneNumber");
-                def.Add("PagerNumber");
-                def.Add("RadioTelephoneNumber");
-                def.Add("TTYTDDTelephoneNumber");
-                def.Add("User1");
-                def.Add("User2");
-                def.Add("User3");
-                def.Add("User4");
-                return def;
+                System.Collections.Specialized.StringCollection scDefaultColumns = new System.Collections.Specialized.StringCollection();
+                scDefaultColumns.Add("Email1Address");
+                scDefaultColumns.Add("Email2Address");
+                scDefaultColumns.Add("Email3Address");
+                scDefaultColumns.Add("Email1DisplayName");
+                scDefaultColumns.Add("Email2DisplayName");
+                scDefaultColumns.Add("Email3DisplayName");
+                scDefaultColumns.Add("FullName");
+                scDefaultColumns.Add("FirstName");
+                scDefaultColumns.Add("LastName");
+                scDefaultColumns.Add("LastNameAndFirstName");
+                scDefaultColumns.Add("NickName");
+                scDefaultColumns.Add("PrimaryTelephoneNumber");
+                scDefaultColumns.Add("BusinessTelephoneNumber");
+                scDefaultColumns.Add("Business2TelephoneNumber");
+                scDefaultColumns.Add("MobileTelephoneNumber");
+                scDefaultColumns.Add("HomeTelephoneNumber");
+                scDefaultColumns.Add("CompanyMainTelephoneNumber");
+                scDefaultColumns.Add("AssistantTelephoneNumber");
+                scDefaultColumns.Add("CallbackTelephoneNumber");
+                scDefaultColumns.Add("CarTelephoneNumber");
+                scDefaultColumns.Add("ISDNNumber");
+                scDefaultColumns.Add("Home2TelephoneNumber");
+                scDefaultColumns.Add("OtherTelephoneNumber");
+                scDefaultColumns.Add("PagerNumber");
+                scDefaultColumns.Add("RadioTelephoneNumber");
+                scDefaultColumns.Add("TTYTDDTelephoneNumber");
+                scDefaultColumns.Add("User1");
+                scDefaultColumns.Add("User2");
+                scDefaultColumns.Add("User3");
+                scDefaultColumns.Add("User4");
+                return scDefaultColumns;
             }
         }
 
         internal System.Collections.Specialized.StringCollection FindNumberInContactDefaultColumns {
             get
             {
-                System.Collections.Specialized.StringCollection def = new System.Collections.Specialized.StringCollection();
-                def.Add("PrimaryTelephoneNumber");
-                def.Add("BusinessTelephoneNumber");
-                def.Add("Business2TelephoneNumber");
-                def.Add("MobileTelephoneNumber");
-                def.Add("HomeTelephoneNumber");
-                def.Add("CompanyMainTelephoneNumber");
-                def.Add("AssistantTelephoneNumber");
-                def.Add("CallbackTelephoneNumber");
-                def.Add("CarTelephoneNumber");
-                def.Add("ISDNNumber");
-                def.Add("Home2TelephoneNumber");
-                def.Add("OtherTelephoneNumber");
-                def.Add("PagerNumber");
-                def.Add("RadioTelephoneNumber");
-                def.Add("TTYTDDTelephoneNumber");
-                return def;
+                System.Collections.Specialized.StringCollection scDefaultColumns = new System.Collections.Specialized.StringCollection();
+                scDefaultColumns.Add("PrimaryTelephoneNumber");
+                scDefaultColumns.Add("BusinessTelephoneNumber");
+                scDefaultColumns.Add("Business2TelephoneNumber");
+                scDefaultColumns.Add("MobileTelephoneNumber");
+                scDefaultColumns.Add("HomeTelephoneNumber");
+                scDefaultColumns.Add("CompanyMainTelephoneNumber");
+                scDefaultColumns.Add("AssistantTelephoneNumber");
+                scDefaultColumns.Add("CallbackTelephoneNumber");
+                scDefaultColumns.Add("CarTelephoneNumber");
+                scDefaultColumns.Add("ISDNNumber");
+                scDefaultColumns.Add("Home2TelephoneNumber");
+                scDefaultColumns.Add("OtherTelephoneNumber");
+                scDefaultColumns.Add("PagerNumber");
+                scDefaultColumns.Add("RadioTelephoneNumber");
+                scDefaultColumns.Add("TTYTDDTelephoneNumber");
+                return scDefaultColumns;
             }
         }
 
