@@ -1877,20 +1877,20 @@ namespace BrareMex.Client.OutlookAddin
                 {
                     sHklmKeyClientProgram = "HKEY_LOCAL_MACHINE\\Software\\Wow6432Node\\Priroza\\fomclient\\program";
                 }
-                object o2 = null;
+                object oMaxLen = null;
                 try
                 {
-                    o2 = Registry.GetValue(sHkcuKeyClientProgram, "numgrabmaxlen", null);
-                    if (o2 == null)
+                    oMaxLen = Registry.GetValue(sHkcuKeyClientProgram, "numgrabmaxlen", null);
+                    if (oMaxLen == null)
                     {
-                        o2 = Registry.GetValue(sHklmKeyClientProgram, "numgrabmaxlen", null);
+                        oMaxLen = Registry.GetValue(sHklmKeyClientProgram, "numgrabmaxlen", null);
                     }
                 }
                 catch
                 {
                 }
 
-                if (o2 == null)
+                if (oMaxLen == null)
                 {
                     NumbersMaxLen = 20;
                 }
@@ -1898,29 +1898,29 @@ namespace BrareMex.Client.OutlookAddin
                 {
                     // Convert.ToInt32 on a non-numeric registry string throws. That lands in the
                     // outer catch, leaves m_bLoaded false and skips the remaining load steps.
-                    NumbersMaxLen = Convert.ToInt32(o2);
+                    NumbersMaxLen = Convert.ToInt32(oMaxLen);
                 }
 
-                object o3 = null;
+                object oMinLen = null;
                 try
                 {
-                    o3 = Registry.GetValue(sHkcuKeyClientProgram, "numgrabminlen", null);
-                    if (o3 == null)
+                    oMinLen = Registry.GetValue(sHkcuKeyClientProgram, "numgrabminlen", null);
+                    if (oMinLen == null)
                     {
-                        o3 = Registry.GetValue(sHklmKeyClientProgram, "numgrabminlen", null);
+                        oMinLen = Registry.GetValue(sHklmKeyClientProgram, "numgrabminlen", null);
                     }
                 }
                 catch
                 {
                 }
 
-                if (o3 == null)
+                if (oMinLen == null)
                 {
                     NumbersMinLen = 6;
                 }
                 else
                 {
-                    NumbersMinLen = Convert.ToInt32(o3);
+                    NumbersMinLen = Convert.ToInt32(oMinLen);
                 }
                 // Fax then voice settings; each catches its own exceptions and returns false, so
                 // neither aborts Load.

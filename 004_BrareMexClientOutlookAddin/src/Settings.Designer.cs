@@ -1119,34 +1119,34 @@ namespace BrareMex.Client.OutlookAddin {
                 }
                 if (Is64Bit)
                     sHklmKeyClientProgram = "HKEY_LOCAL_MACHINE\\Software\\Wow6432Node\\Priroza\\fomclient\\program";
-                object obj = null;
+                object oMaxLen = null;
                 try
                 {
-                    obj = Microsoft.Win32.Registry.GetValue(sHkcuKeyClientProgram, "numgrabmaxlen", null);
-                    if (obj == null)
-                        obj = Microsoft.Win32.Registry.GetValue(sHklmKeyClientProgram, "numgrabmaxlen", null);
+                    oMaxLen = Microsoft.Win32.Registry.GetValue(sHkcuKeyClientProgram, "numgrabmaxlen", null);
+                    if (oMaxLen == null)
+                        oMaxLen = Microsoft.Win32.Registry.GetValue(sHklmKeyClientProgram, "numgrabmaxlen", null);
                 }
                 catch
                 {
                 }
-                if (obj == null)
+                if (oMaxLen == null)
                     NumbersMaxLen = 20;
                 else
-                    NumbersMaxLen = Convert.ToInt32(obj);
-                object obj2 = null;
+                    NumbersMaxLen = Convert.ToInt32(oMaxLen);
+                object oMinLen = null;
                 try
                 {
-                    obj2 = Microsoft.Win32.Registry.GetValue(sHkcuKeyClientProgram, "numgrabminlen", null);
-                    if (obj2 == null)
-                        obj2 = Microsoft.Win32.Registry.GetValue(sHklmKeyClientProgram, "numgrabminlen", null);
+                    oMinLen = Microsoft.Win32.Registry.GetValue(sHkcuKeyClientProgram, "numgrabminlen", null);
+                    if (oMinLen == null)
+                        oMinLen = Microsoft.Win32.Registry.GetValue(sHklmKeyClientProgram, "numgrabminlen", null);
                 }
                 catch
                 {
                 }
-                if (obj2 == null)
+                if (oMinLen == null)
                     NumbersMinLen = 6;
                 else
-                    NumbersMinLen = Convert.ToInt32(obj2);
+                    NumbersMinLen = Convert.ToInt32(oMinLen);
 
                 ReadFaxSettings();
                 ReadVoxSettings();
