@@ -2556,18 +2556,18 @@ namespace BrareMex.Client.OutlookAddin
                     key.SetValue("AddrExtAktiv", AddrExtSmsEnabled ? 1 : 0, Microsoft.Win32.RegistryValueKind.DWord);
                     key.SetValue("FaxPostfix", AddrExtFaxPostfix, Microsoft.Win32.RegistryValueKind.String);
                     key.SetValue("FaxPrefix", AddrExtFaxPrefix, Microsoft.Win32.RegistryValueKind.String);
-                    string xxx = "";
+                    string sSmsNumbers = "";
                     // Empty entries are skipped in the joined list because the comma is only added
                     // after a non-empty prefix. For example {"", "015"} becomes "015".
                     foreach (string s in AddrExtSmsStarts)
                     {
-                        if (!String.IsNullOrEmpty(xxx))
+                        if (!String.IsNullOrEmpty(sSmsNumbers))
                         {
-                            xxx += ",";
+                            sSmsNumbers += ",";
                         }
-                        xxx += s;
+                        sSmsNumbers += s;
                     }
-                    key.SetValue("SMSNumbers", xxx, Microsoft.Win32.RegistryValueKind.String);
+                    key.SetValue("SMSNumbers", sSmsNumbers, Microsoft.Win32.RegistryValueKind.String);
                     key.SetValue("SmsPostfix", AddrExtSmsPostfix, Microsoft.Win32.RegistryValueKind.String);
                     key.SetValue("SmsPrefix", AddrExtSmsPrefix, Microsoft.Win32.RegistryValueKind.String);
                 }

@@ -1345,14 +1345,14 @@ namespace BrareMex.Client.OutlookAddin {
                     key.SetValue("AddrExtAktiv", (AddrExtSmsEnabled ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
                     key.SetValue("FaxPostfix", AddrExtFaxPostfix, Microsoft.Win32.RegistryValueKind.String);
                     key.SetValue("FaxPrefix", AddrExtFaxPrefix, Microsoft.Win32.RegistryValueKind.String);
-                    string cols = "";
+                    string sSmsNumbers = "";
                     foreach (string str in AddrExtSmsStarts)
                     {
-                        if (!string.IsNullOrEmpty(cols))
-                            cols += ",";
-                        cols += str;
+                        if (!string.IsNullOrEmpty(sSmsNumbers))
+                            sSmsNumbers += ",";
+                        sSmsNumbers += str;
                     }
-                    key.SetValue("SMSNumbers", cols, Microsoft.Win32.RegistryValueKind.String);
+                    key.SetValue("SMSNumbers", sSmsNumbers, Microsoft.Win32.RegistryValueKind.String);
                     key.SetValue("SmsPostfix", AddrExtSmsPostfix, Microsoft.Win32.RegistryValueKind.String);
                     key.SetValue("SmsPrefix", AddrExtSmsPrefix, Microsoft.Win32.RegistryValueKind.String);
                 }
