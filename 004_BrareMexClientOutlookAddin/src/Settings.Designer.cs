@@ -1999,27 +1999,27 @@ namespace BrareMex.Client.OutlookAddin {
                         m_sUserName = String.Format("{0}\\{1}", Environment.UserDomainName, Environment.UserName);
                         
                         o = Microsoft.Win32.Registry.GetValue(sHkcuKeyClientProgram, "cfgpw", null);
-                        bool bAddrBook = false;
+                        bool bcfgpw = false;
                         if (o != null)
                         {
                             if (o.ToString() == "1")
-                                bAddrBook = true;
+                                bcfgpw = true;
                         }
                         else 
                             o = Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Priroza\\fomclient\\program", "cfgpw", null);
                         if (o != null)
                         {
                             if (o.ToString() == "1")
-                                bAddrBook = true;
+                                bcfgpw = true;
                         }
                         else if (Is64Bit)
                             o = Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Priroza\\fomclient\\program", "cfgpw", null);
                         if (o != null)
                         {
                             if (o.ToString() == "1")
-                                bAddrBook = true;
+                                bcfgpw = true;
                         }
-                        if (bAddrBook)
+                        if (bcfgpw)
                         {
                             o = Microsoft.Win32.Registry.GetValue(sHkcuKeyClient, "username", null);
                             if (o != null)
