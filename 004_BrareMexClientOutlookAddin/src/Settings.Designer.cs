@@ -1151,12 +1151,12 @@ namespace BrareMex.Client.OutlookAddin {
                 ReadFaxSettings();
                 ReadVoxSettings();
 
-                Microsoft.Win32.RegistryKey keyUser = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuKeyClientOutlAddin);
-                if (keyUser == null)
-                    keyUser = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmKeyClientOutlAddin);
-                if (keyUser != null)
+                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuKeyClientOutlAddin);
+                if (key == null)
+                    key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmKeyClientOutlAddin);
+                if (key != null)
                 {
-                o = keyUser.GetValue("FindNumberInContactColumns");
+                o = key.GetValue("FindNumberInContactColumns");
                 if (o == null)
                     FindNumberInContactColumns = FindNumberInContactDefaultColumns;
                 else
@@ -1169,7 +1169,7 @@ namespace BrareMex.Client.OutlookAddin {
                     }
                     FindNumberInContactColumns = sc;
                 }
-                o = keyUser.GetValue("FindNumberInAddrBookColumns");
+                o = key.GetValue("FindNumberInAddrBookColumns");
                 if (o == null)
                     FindNumberInAddrBookColumns = FindNumberInAddrBookDefaultColumns;
                 else
@@ -1182,7 +1182,7 @@ namespace BrareMex.Client.OutlookAddin {
                     }
                     FindNumberInAddrBookColumns = sc;
                 }
-                o = keyUser.GetValue("FindEmailInAddrBookColumns");
+                o = key.GetValue("FindEmailInAddrBookColumns");
                 if (o == null)
                     FindEmailInAddrBookColumns = FindEmailInAddrBookDefaultColumns;
                 else
@@ -1195,7 +1195,7 @@ namespace BrareMex.Client.OutlookAddin {
                     }
                     FindEmailInAddrBookColumns = sc;
                 }
-                o = keyUser.GetValue("FindEmailInContactColumns");
+                o = key.GetValue("FindEmailInContactColumns");
                 if (o == null)
                     FindEmailInContactColumns = FindEmailInContactDefaultColumns;
                 else
@@ -1208,7 +1208,7 @@ namespace BrareMex.Client.OutlookAddin {
                     }
                     FindEmailInContactColumns = sc;
                 }
-                o = keyUser.GetValue("FindNumberContactFolders");
+                o = key.GetValue("FindNumberContactFolders");
                 if (o == null)
                     FindNumberContactFolders = new System.Collections.Specialized.StringCollection();
                 else 
@@ -1221,7 +1221,7 @@ namespace BrareMex.Client.OutlookAddin {
                     }
                     FindNumberContactFolders = sc;
                 }
-                o = keyUser.GetValue("FindEmailContactFolders");
+                o = key.GetValue("FindEmailContactFolders");
                 if (o == null)
                     FindEmailContactFolders = new System.Collections.Specialized.StringCollection();
                 else 
@@ -1586,26 +1586,26 @@ namespace BrareMex.Client.OutlookAddin {
                         OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Exception, "Read Fax Fmsrv settings:\n" + exp.Message + "\n" + exp.InnerException + "\n" + exp.StackTrace + "\n" + exp.Source);
                 }
 
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuAddrExt);
+                Microsoft.Win32.RegistryKey addrExtKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuAddrExt);
                 if (Is64Bit)
                     sHklmAddrExt = "SOFTWARE\\Wow6432Node\\Priroza\\AddrExt";
-                if (key == null)
-                    key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmAddrExt);
-                if (key != null)
+                if (addrExtKey == null)
+                    addrExtKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmAddrExt);
+                if (addrExtKey != null)
                 {
-                    o = key.GetValue("AddrExtAktiv", 1);
+                    o = addrExtKey.GetValue("AddrExtAktiv", 1);
                     if (o != null)
                     {
                         AddrExtSmsEnabled = (System.Convert.ToInt32(o) > 0 ? true : false);
                         AddrExtFaxEnabled = (System.Convert.ToInt32(o) > 0 ? true : false);
                     }
-                    o = key.GetValue("FaxPostfix", "]");
+                    o = addrExtKey.GetValue("FaxPostfix", "]");
                     if (o != null)
                         AddrExtFaxPostfix = o.ToString();
-                    o = key.GetValue("FaxPrefix", "[FAX:");
+                    o = addrExtKey.GetValue("FaxPrefix", "[FAX:");
                     if (o != null)
                         AddrExtFaxPrefix = o.ToString();
-                    o = key.GetValue("SMSNumbers", "+4915,+4916,+4917,004915,004916,004917,015,016,017");
+                    o = addrExtKey.GetValue("SMSNumbers", "+4915,+4916,+4917,004915,004916,004917,015,016,017");
                     if (o != null)
                     {
                         AddrExtSmsStarts = new System.Collections.Specialized.StringCollection();
@@ -1615,35 +1615,35 @@ namespace BrareMex.Client.OutlookAddin {
                             AddrExtSmsStarts.Add(col);
                         }
                     }
-                    o = key.GetValue("SmsPostfix", "]");
+                    o = addrExtKey.GetValue("SmsPostfix", "]");
                     if (o != null)
                         AddrExtSmsPostfix = o.ToString();
-                    o = key.GetValue("SmsPrefix", "[SMS:");
+                    o = addrExtKey.GetValue("SmsPrefix", "[SMS:");
                     if (o != null)
                         AddrExtSmsPrefix = o.ToString();
                 }
-                Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuFaxclient);
+                Microsoft.Win32.RegistryKey faxKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sHkcuFaxclient);
                 if (Is64Bit)
                     sHklmFaxclient = "SOFTWARE\\Wow6432Node\\Priroza\\FaxClient";
-                if (key2 == null)
-                    key2 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmFaxclient);
-                if (key2 != null)
+                if (faxKey == null)
+                    faxKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmFaxclient);
+                if (faxKey != null)
                 {
-                    object muxMailMode = key2.GetValue("MuxerMailMode");
+                    object muxMailMode = faxKey.GetValue("MuxerMailMode");
                     if (muxMailMode == null)
                     {
-                        key2 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmFaxclient);
-                        if (key2 != null)
-                            muxMailMode = key2.GetValue("MuxerMailMode");
+                        faxKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sHklmFaxclient);
+                        if (faxKey != null)
+                            muxMailMode = faxKey.GetValue("MuxerMailMode");
                     }
                     if (muxMailMode == null)
                         FaxPreviewBeforeSend = false;
                     else if (muxMailMode != null)
                     {
-                        long val = 1;
-                        if (!long.TryParse(muxMailMode.ToString(), out val))
-                            val = 1;
-                        FaxPreviewBeforeSend = ((val / 2) > 0);
+                        long lMode = 1;
+                        if (!long.TryParse(muxMailMode.ToString(), out lMode))
+                            lMode = 1;
+                        FaxPreviewBeforeSend = ((lMode / 2) > 0);
                     }
                 }
                 else
