@@ -2132,8 +2132,7 @@ namespace BrareMex.Client.OutlookAddin
                             (kvp.Value as System.Collections.Specialized.StringCollection).CopyTo(saArray, 0);
                             // Collections are joined with commas, for example {"A","B"} to "A,B".
                             // An entry containing a comma will split into two on the next load.
-                            string joinedString = String.Join(",", saArray);
-                            key.SetValue(kvp.Key, joinedString);
+                            key.SetValue(kvp.Key, String.Join(",", saArray));
                         }
                         else
                         {

@@ -1288,8 +1288,7 @@ namespace BrareMex.Client.OutlookAddin {
                         {
                             string[] cols = new string[(item.Value as System.Collections.Specialized.StringCollection).Count];
                             (item.Value as System.Collections.Specialized.StringCollection).CopyTo(cols, 0);
-                            string value = string.Join(",", cols);
-                            keyUser.SetValue(item.Key, value);
+                            keyUser.SetValue(item.Key, string.Join(",", cols));
                         }
                         else
                             keyUser.SetValue(item.Key, item.Value.ToString());
