@@ -22,8 +22,8 @@ namespace BrareMex.Client.OutlookAddin
 			OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Debug, "AddinSettings ctor");
 			InitializeComponent();
 
-			string sAssemblyName = this.GetType().Assembly.GetName().Version.ToString();
-			lblVersion.Text = "Version: " + sAssemblyName;
+			string sAssemblyVersion = this.GetType().Assembly.GetName().Version.ToString();
+			lblVersion.Text = "Version: " + sAssemblyVersion;
 			try
 			{
 				// The file version replaces the assembly version when it can be read. On any
