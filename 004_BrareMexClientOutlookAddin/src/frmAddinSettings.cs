@@ -227,30 +227,30 @@ namespace BrareMex.Client.OutlookAddin
 			if (cboFmsrvCfgSet.Tag != null && !string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.FmsrvCfgSet))
 			{
 				Dictionary<string, Dictionary<string, string>> configSetList = (cboFmsrvCfgSet.Tag as Dictionary<string, Dictionary<string, string>>);
-				Dictionary<string, string> infoComp = null;
+				Dictionary<string, string> dComps = null;
 
-				if (configSetList.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out infoComp))
+				if (configSetList.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out dComps))
 				{
-					string sInfoComp = null;
-					if (infoComp.TryGetValue("InfoComp", out sInfoComp))
+					string sComp = null;
+					if (dComps.TryGetValue("InfoComp", out sComp))
 					{
-						OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sInfoComp;
+						OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sComp;
 					}
 					else
 					{
 						OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
 					}
-					if (infoComp.TryGetValue("VoiceComp", out sInfoComp))
+					if (dComps.TryGetValue("VoiceComp", out sComp))
 					{
-						OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sInfoComp;
+						OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sComp;
 					}
 					else
 					{
 						OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
 					}
-					if (infoComp.TryGetValue("VoiceGW", out sInfoComp))
+					if (dComps.TryGetValue("VoiceGW", out sComp))
 					{
-						OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sInfoComp;
+						OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sComp;
 					}
 					else
 					{
@@ -352,30 +352,30 @@ namespace BrareMex.Client.OutlookAddin
 			if (cboFmsrvCfgSet.Tag != null && !string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.FmsrvCfgSet))
 			{
 				Dictionary<string, Dictionary<string, string>> configSetList = (cboFmsrvCfgSet.Tag as Dictionary<string, Dictionary<string, string>>);
-				Dictionary<string, string> infoComp = null;
+				Dictionary<string, string> dComps = null;
 
-				if (configSetList.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out infoComp))
+				if (configSetList.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out dComps))
 				{
-					string sInfoComp = null;
-					if (infoComp.TryGetValue("InfoComp", out sInfoComp))
+					string sComp = null;
+					if (dComps.TryGetValue("InfoComp", out sComp))
 					{
-						OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sInfoComp;
+						OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sComp;
 					}
 					else
 					{
 						OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
 					}
-					if (infoComp.TryGetValue("VoiceComp", out sInfoComp))
+					if (dComps.TryGetValue("VoiceComp", out sComp))
 					{
-						OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sInfoComp;
+						OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sComp;
 					}
 					else
 					{
 						OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
 					}
-					if (infoComp.TryGetValue("VoiceGW", out sInfoComp))
+					if (dComps.TryGetValue("VoiceGW", out sComp))
 					{
-						OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sInfoComp;
+						OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sComp;
 					}
 					else
 					{
@@ -497,30 +497,30 @@ namespace BrareMex.Client.OutlookAddin
 				cboFmsrvCfgSet.SelectedIndex = (cboFmsrvCfgSet.Items.Count > 0) ? i : -1;
 				if (i >= 0 && cboFmsrvCfgSet.SelectedItem != null)
 				{
-					Dictionary<string, string> infoComp = null;
+					Dictionary<string, string> dComps = null;
 
-					if (dInfoComps.TryGetValue(cboFmsrvCfgSet.SelectedItem.ToString(), out infoComp))
+					if (dInfoComps.TryGetValue(cboFmsrvCfgSet.SelectedItem.ToString(), out dComps))
 					{
-						string sInfoComp = null;
-						if (infoComp.TryGetValue("InfoComp", out sInfoComp))
+						string sComp = null;
+						if (dComps.TryGetValue("InfoComp", out sComp))
 						{
-							OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sInfoComp;
+							OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sComp;
 						}
 						else
 						{
 							OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
 						}
-						if (infoComp.TryGetValue("VoiceComp", out sInfoComp))
+						if (dComps.TryGetValue("VoiceComp", out sComp))
 						{
-							OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sInfoComp;
+							OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sComp;
 						}
 						else
 						{
 							OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
 						}
-						if (infoComp.TryGetValue("VoiceGW", out sInfoComp))
+						if (dComps.TryGetValue("VoiceGW", out sComp))
 						{
-							OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sInfoComp;
+							OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sComp;
 						}
 						else
 						{
@@ -636,30 +636,30 @@ namespace BrareMex.Client.OutlookAddin
 				if (cboFmsrvCfgSet.Tag != null && cboFmsrvCfgSet.SelectedItem != null)
 				{
 					Dictionary<string, Dictionary<string, string>> configSetList = (cboFmsrvCfgSet.Tag as Dictionary<string, Dictionary<string, string>>);
-					Dictionary<string, string> infoComp = null;
+					Dictionary<string, string> dComps = null;
 
-					if (configSetList.TryGetValue(cboFmsrvCfgSet.SelectedItem.ToString(), out infoComp))
+					if (configSetList.TryGetValue(cboFmsrvCfgSet.SelectedItem.ToString(), out dComps))
 					{
-						string sInfoComp = null;
-						if (infoComp.TryGetValue("InfoComp", out sInfoComp))
+						string sComp = null;
+						if (dComps.TryGetValue("InfoComp", out sComp))
 						{
-							OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sInfoComp;
+							OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sComp;
 						}
 						else
 						{
 							OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
 						}
-						if (infoComp.TryGetValue("VoiceComp", out sInfoComp))
+						if (dComps.TryGetValue("VoiceComp", out sComp))
 						{
-							OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sInfoComp;
+							OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sComp;
 						}
 						else
 						{
 							OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
 						}
-						if (infoComp.TryGetValue("VoiceGW", out sInfoComp))
+						if (dComps.TryGetValue("VoiceGW", out sComp))
 						{
-							OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sInfoComp;
+							OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sComp;
 						}
 						else
 						{
