@@ -357,7 +357,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.GetString("cboVoxMwiMode.Items4")});
 			this.cboVoxMwiMode.Name = "cboVoxMwiMode";
 			this.ttToolTip.SetToolTip(this.cboVoxMwiMode, resources.GetString("cboVoxMwiMode.ToolTip"));
-			this.cboVoxMwiMode.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.cboVoxMwiMode.SelectedIndexChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxMwiMode
 			// 
@@ -376,7 +376,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.GetString("cboVoxEnableCalendarReporting.Items2")});
 			this.cboVoxEnableCalendarReporting.Name = "cboVoxEnableCalendarReporting";
 			this.ttToolTip.SetToolTip(this.cboVoxEnableCalendarReporting, resources.GetString("cboVoxEnableCalendarReporting.ToolTip"));
-			this.cboVoxEnableCalendarReporting.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.cboVoxEnableCalendarReporting.SelectedIndexChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxEnableCalendarReporting
 			// 
@@ -395,7 +395,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.GetString("cboVoxCallerNumberReporting.Items2")});
 			this.cboVoxCallerNumberReporting.Name = "cboVoxCallerNumberReporting";
 			this.ttToolTip.SetToolTip(this.cboVoxCallerNumberReporting, resources.GetString("cboVoxCallerNumberReporting.ToolTip"));
-			this.cboVoxCallerNumberReporting.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.cboVoxCallerNumberReporting.SelectedIndexChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxCallerNumberReporting
 			// 
@@ -414,7 +414,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.GetString("cboVoxLogCalls.Items2")});
 			this.cboVoxLogCalls.Name = "cboVoxLogCalls";
 			this.ttToolTip.SetToolTip(this.cboVoxLogCalls, resources.GetString("cboVoxLogCalls.ToolTip"));
-			this.cboVoxLogCalls.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.cboVoxLogCalls.SelectedIndexChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxLogCalls
 			// 
@@ -429,7 +429,7 @@ namespace BrareMex.Client.OutlookAddin
 			this.cboVoxLang.FormattingEnabled = true;
 			this.cboVoxLang.Name = "cboVoxLang";
 			this.ttToolTip.SetToolTip(this.cboVoxLang, resources.GetString("cboVoxLang.ToolTip"));
-			this.cboVoxLang.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.cboVoxLang.SelectedIndexChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxLang
 			// 
@@ -444,7 +444,7 @@ namespace BrareMex.Client.OutlookAddin
 			this.cboVoxProject.FormattingEnabled = true;
 			this.cboVoxProject.Name = "cboVoxProject";
 			this.ttToolTip.SetToolTip(this.cboVoxProject, resources.GetString("cboVoxProject.ToolTip"));
-			this.cboVoxProject.SelectedIndexChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.cboVoxProject.SelectedIndexChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxProject
 			// 
@@ -457,7 +457,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.ApplyResources(this.txtVoxAllowed3, "txtVoxAllowed3");
 			this.txtVoxAllowed3.Name = "txtVoxAllowed3";
 			this.ttToolTip.SetToolTip(this.txtVoxAllowed3, resources.GetString("txtVoxAllowed3.ToolTip"));
-			this.txtVoxAllowed3.TextChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.txtVoxAllowed3.TextChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxAllowed3
 			// 
@@ -470,7 +470,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.ApplyResources(this.txtVoxAllowed2, "txtVoxAllowed2");
 			this.txtVoxAllowed2.Name = "txtVoxAllowed2";
 			this.ttToolTip.SetToolTip(this.txtVoxAllowed2, resources.GetString("txtVoxAllowed2.ToolTip"));
-			this.txtVoxAllowed2.TextChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.txtVoxAllowed2.TextChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxAllowed2
 			// 
@@ -483,7 +483,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.ApplyResources(this.txtVoxAllowed1, "txtVoxAllowed1");
 			this.txtVoxAllowed1.Name = "txtVoxAllowed1";
 			this.ttToolTip.SetToolTip(this.txtVoxAllowed1, resources.GetString("txtVoxAllowed1.ToolTip"));
-			this.txtVoxAllowed1.TextChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.txtVoxAllowed1.TextChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxAllowed1
 			// 
@@ -496,7 +496,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.ApplyResources(this.txtVoxPin, "txtVoxPin");
 			this.txtVoxPin.Name = "txtVoxPin";
 			this.ttToolTip.SetToolTip(this.txtVoxPin, resources.GetString("txtVoxPin.ToolTip"));
-			this.txtVoxPin.TextChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.txtVoxPin.TextChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxPin
 			// 
@@ -509,7 +509,7 @@ namespace BrareMex.Client.OutlookAddin
 			resources.ApplyResources(this.txtVoxToMyPhoneNumber, "txtVoxToMyPhoneNumber");
 			this.txtVoxToMyPhoneNumber.Name = "txtVoxToMyPhoneNumber";
 			this.ttToolTip.SetToolTip(this.txtVoxToMyPhoneNumber, resources.GetString("txtVoxToMyPhoneNumber.ToolTip"));
-			this.txtVoxToMyPhoneNumber.TextChanged += new System.EventHandler(this.txtVoxToMyPhoneNumber_TextChanged);
+			this.txtVoxToMyPhoneNumber.TextChanged += new System.EventHandler(this.VoxSetting_Changed);
 			// 
 			// lblVoxToMyPhoneNumber
 			// 

@@ -620,7 +620,7 @@ namespace BrareMex.Client.OutlookAddin
 		/// <summary>
 		/// Shared change handler: the designer wires every voice text box and voice combo to it.
 		/// </summary>
-		private void txtVoxToMyPhoneNumber_TextChanged(object sender, EventArgs e)
+		private void VoxSetting_Changed(object sender, EventArgs e)
 		{
 			m_bVoxChanged = true;
 		}
