@@ -183,8 +183,8 @@ namespace BrareMex.Client.OutlookAddin
                         string strFilename = ((System.Configuration.ConfigurationException)(ex.InnerException)).Filename;
                         System.IO.File.Delete(strFilename);
 
-                        Process cun = Process.GetCurrentProcess();
-                        cun.Kill();
+                        Process procCurrent = Process.GetCurrentProcess();
+                        procCurrent.Kill();
                     }
                 }
                 catch (System.Exception ex)
@@ -201,10 +201,10 @@ namespace BrareMex.Client.OutlookAddin
             if (g_log == null)
             {
                 // init logging
-                string logfileDir = MyWorkPath;
+                string strLogFile = MyWorkPath;
 
-                logfileDir += @"\Clientoutl\log\Clientoutl.{weekday}.log";
-                g_log = Logger.CreateFileLogger(logfileDir, "{timestamp}: ({threadid}) {levelname}: {message}\r");
+                strLogFile += @"\Clientoutl\log\Clientoutl.{weekday}.log";
+                g_log = Logger.CreateFileLogger(strLogFile, "{timestamp}: ({threadid}) {levelname}: {message}\r");
                 g_log.IsExceptionAutoFlushEnabled = true;
                 g_log.AutoFlushInterval = 1;
                 g_log.IsContextEnabled = true;
