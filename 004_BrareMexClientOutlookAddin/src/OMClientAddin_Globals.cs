@@ -301,7 +301,7 @@ namespace BrareMex.Client.OutlookAddin
                 if (string.IsNullOrEmpty(arg_readtext.ToString()))
                     return;
                 
-                string[] strings = (arg_readtext.ToString()).Split(new char[] { ';'});
+                string[] saParams = (arg_readtext.ToString()).Split(new char[] { ';'});
 
                 // to send 1st param contains number of attachments to send
                 // and first n entries are fullpaths of attachments
@@ -314,36 +314,36 @@ namespace BrareMex.Client.OutlookAddin
                 // mail params
                 string strSentOnIfFaxDelegate = null;
                 string strSubject = String.Empty;
-                DateTime strtimeSend = DateTime.MinValue;
+                DateTime dtTimeSend = DateTime.MinValue;
                 bool bPreview = false;
 
                 try
                 {
-                    for (int i = 0; i < strings.Length; i++)
+                    for (int i = 0; i < saParams.Length; i++)
                     {
-                        string szString = strings[i];
-                        if (!string.IsNullOrEmpty(szString))
+                        string strParam = saParams[i];
+                        if (!string.IsNullOrEmpty(strParam))
                         {
                             switch (i)
                             {
                                 case 0:
                                     int iNrOfAttachments = 0;
-                                    if (int.TryParse(szString, out iNrOfAttachments))
+                                    if (int.TryParse(strParam, out iNrOfAttachments))
                                     {
                                         i = 1;
                                         for (; i < (iNrOfAttachments + 1); i++)
-                                            strAttachments.Add(strings[i]);
+                                            strAttachments.Add(saParams[i]);
                                         i--;
                                     }
                                     break;
                             }
 
-                            if (szString.StartsWith("@@MAILADDRESS@@"))
+                            if (strParam.StartsWith("@@MAILADDRESS@@"))
                             {
-                                strAddress.Add(szString.Substring("@@MAILADDRESS@@".Length));
-                                if (i + 1 < strings.Length && (strings[i + 1].StartsWith("@@MAILNAME@@")))
+                                strAddress.Add(strParam.Substring("@@MAILADDRESS@@".Length));
+                                if (i + 1 < saParams.Length && (saParams[i + 1].StartsWith("@@MAILNAME@@")))
                                 {
-                                    strAddressName.Add(strings[i + 1].Substring("@@MAILNAME@@".Length));
+                                    strAddressName.Add(saParams[i + 1].Substring("@@MAILNAME@@".Length));
                                     i++;
                                 }
                                 else
@@ -351,13 +351,13 @@ namespace BrareMex.Client.OutlookAddin
                                     strAddressName.Add("");
                                 }
                             }
-                            else if (szString.StartsWith("@@MAILSENT@@"))
-                                strSentOnIfFaxDelegate = szString.Substring("@@MAILSENT@@".Length);
-                            else if (szString.StartsWith("@@SUBJECT@@"))
-                                strSubject = strSubject + szString.Substring("@@SUBJECT@@".Length);
-                            else if (szString.StartsWith("@@PREVIEW@@"))
+                            else if (strParam.StartsWith("@@MAILSENT@@"))
+                                strSentOnIfFaxDelegate = strParam.Substring("@@MAILSENT@@".Length);
+                            else if (strParam.StartsWith("@@SUBJECT@@"))
+                                strSubject = strSubject + strParam.Substring("@@SUBJECT@@".Length);
+                            else if (strParam.StartsWith("@@PREVIEW@@"))
                             {
-                                string strPreview = szString.Substring("@@PREVIEW@@".Length);
+                                string strPreview = strParam.Substring("@@PREVIEW@@".Length);
                                 bool boolPreview = false;
 
                                 if (!bool.TryParse(strPreview, out boolPreview))
@@ -366,10 +366,10 @@ namespace BrareMex.Client.OutlookAddin
                                     bPreview = boolPreview;
                             }
                             // new in 2.0.2.1
-                            else if (szString.StartsWith("@@DATETIME@@"))
+                            else if (strParam.StartsWith("@@DATETIME@@"))
                             {
-                                string strTimeSend = szString.Substring("@@DATETIME@@".Length);
-                                DateTime.TryParseExact(strTimeSend, "yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out strtimeSend);
+                                string strTimeSend = strParam.Substring("@@DATETIME@@".Length);
+                                DateTime.TryParseExact(strTimeSend, "yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out dtTimeSend);
                             }
                         }
                     }
@@ -396,20 +396,20 @@ namespace BrareMex.Client.OutlookAddin
                         }
 
                         outlMailItem.Subject = strSubject;
-                        if (strtimeSend > DateTime.Now)
+                        if (dtTimeSend > DateTime.Now)
                         {
                             // new in 2.2.2.1
-                            Microsoft.Office.Interop.Outlook.UserProperty flaguidsendtime = outlMailItem.UserProperties.Find("FSendTime", true);
-                            if (flaguidsendtime != null)
+                            Microsoft.Office.Interop.Outlook.UserProperty upSendTime = outlMailItem.UserProperties.Find("FSendTime", true);
+                            if (upSendTime != null)
                             {
-                                flaguidsendtime.Value = strtimeSend.ToString("HH:mm dd.MM.yyyy");
-                                outlMailItem.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", strtimeSend.ToString("HH:mm dd.MM.yyyy"));
+                                upSendTime.Value = dtTimeSend.ToString("HH:mm dd.MM.yyyy");
+                                outlMailItem.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", dtTimeSend.ToString("HH:mm dd.MM.yyyy"));
                             }
                             else
                             {
-                                flaguidsendtime = outlMailItem.UserProperties.Add("FSendTime", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, System.Reflection.Missing.Value);
-                                flaguidsendtime.Value = strtimeSend.ToString("HH:mm dd.MM.yyyy");
-                                outlMailItem.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", strtimeSend.ToString("HH:mm dd.MM.yyyy"));
+                                upSendTime = outlMailItem.UserProperties.Add("FSendTime", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, System.Reflection.Missing.Value);
+                                upSendTime.Value = dtTimeSend.ToString("HH:mm dd.MM.yyyy");
+                                outlMailItem.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", dtTimeSend.ToString("HH:mm dd.MM.yyyy"));
                             }
                         }
                     }
@@ -564,11 +564,11 @@ namespace BrareMex.Client.OutlookAddin
                         }
 						else if (strAddress.Count > 0)
                         {
-							foreach(string strCurrentMAPIAddress_n in strAddress)
+							foreach(string strRawAddress in strAddress)
                             {
-								string strCurrentMAPIAddress = strCurrentMAPIAddress_n.Substring(strCurrentMAPIAddress_n.IndexOf(":") + 1);
+								string strCurrentMAPIAddress = strRawAddress.Substring(strRawAddress.IndexOf(":") + 1);
 
-								if (!strCurrentMAPIAddress_n.StartsWith("@") && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
+								if (!strRawAddress.StartsWith("@") && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
 								{
 									switch (strCurrentMAPIAddress.Substring(0, 1))
 									{
@@ -597,7 +597,7 @@ namespace BrareMex.Client.OutlookAddin
                                 if (sbRecipients.Length > 0)
 									sbRecipients.Append(";");
 
-								if (strCurrentMAPIAddress_n.StartsWith("FAX:") && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
+								if (strRawAddress.StartsWith("FAX:") && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
 								{
 									if (!string.IsNullOrEmpty(g_Settings.AddrExtFaxPrefix) || !string.IsNullOrEmpty(g_Settings.AddrExtFaxPostfix))
 									{
@@ -607,7 +607,7 @@ namespace BrareMex.Client.OutlookAddin
 									else
 										sbRecipients.AppendFormat("[{0}]", strCurrentMAPIAddress);
 								}
-								else if (strCurrentMAPIAddress_n.StartsWith("SMS:") && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
+								else if (strRawAddress.StartsWith("SMS:") && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
 								{
 									if (!string.IsNullOrEmpty(g_Settings.AddrExtSmsPrefix) || !string.IsNullOrEmpty(g_Settings.AddrExtSmsPostfix))
 									{
@@ -617,7 +617,7 @@ namespace BrareMex.Client.OutlookAddin
 									else
 										sbRecipients.AppendFormat("[{0}]", strCurrentMAPIAddress);
 								}
-								else if (strCurrentMAPIAddress_n.Contains(":") && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
+								else if (strRawAddress.Contains(":") && !string.IsNullOrWhiteSpace(strCurrentMAPIAddress))
 								{
 									while (strCurrentMAPIAddress.StartsWith("@"))
 										strCurrentMAPIAddress = strCurrentMAPIAddress.Substring(1);
@@ -646,13 +646,13 @@ namespace BrareMex.Client.OutlookAddin
                     {
                         if (strAttachments.Count > 0)
                         {
-                            for (int i_n = 0; i_n < strAttachments.Count; i_n++)
+                            for (int iAttachment = 0; iAttachment < strAttachments.Count; iAttachment++)
                             {
                                 // added for new Fax via Preview feature (the .mailsync file)
-                                FileInfo fin2Attach2 = new FileInfo(strAttachments[i_n] + ".mailsync");
+                                FileInfo finMailSync = new FileInfo(strAttachments[iAttachment] + ".mailsync");
 
-                                FileInfo fin2Attach = new FileInfo(strAttachments[i_n]);
-                                if (!fin2Attach2.Exists)
+                                FileInfo fin2Attach = new FileInfo(strAttachments[iAttachment]);
+                                if (!finMailSync.Exists)
                                 {
                                     if (!fin2Attach.Exists)
                                     {
@@ -683,22 +683,22 @@ namespace BrareMex.Client.OutlookAddin
 
                                     try
                                     {
-                                        fin2Attach = fin2Attach2.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name), true);
+                                        fin2Attach = finMailSync.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name), true);
                                     }
                                     catch (System.IO.IOException ioex)
                                     {
-                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach2.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name) + " because: " + ioex.Message);
+                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + finMailSync.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name) + " because: " + ioex.Message);
                                         // generate "unique name" and try again
-                                        fin2Attach = fin2Attach2.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, System.Guid.NewGuid().ToString("N").Substring(18, 8) + fin2Attach.Extension), true);
+                                        fin2Attach = finMailSync.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, System.Guid.NewGuid().ToString("N").Substring(18, 8) + fin2Attach.Extension), true);
                                     }
                                     catch (System.UnauthorizedAccessException uaex)
                                     {
-                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + fin2Attach2.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name) + " because: " + uaex.Message);
+                                        g_log.Log(Level.Exception, "pipeClientSender_OnPipeRead - attachment file " + finMailSync.FullName + " could not be copied to " + System.IO.Path.Combine(FaxPipeServer.TempFaxPath, fin2Attach.Name) + " because: " + uaex.Message);
                                         // generate "unique name" and try again
-                                        fin2Attach = fin2Attach2.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, System.Guid.NewGuid().ToString("N").Substring(18, 8) + fin2Attach.Extension), true);
+                                        fin2Attach = finMailSync.CopyTo(System.IO.Path.Combine(FaxPipeServer.TempFaxPath, System.Guid.NewGuid().ToString("N").Substring(18, 8) + fin2Attach.Extension), true);
                                     }
 
-                                    System.IO.File.Delete(strAttachments[i_n] + ".mailsync");
+                                    System.IO.File.Delete(strAttachments[iAttachment] + ".mailsync");
                                 }
 
                                 if (!fin2Attach.Exists)
@@ -714,7 +714,7 @@ namespace BrareMex.Client.OutlookAddin
                                     }
                                     else
                                     {
-                                        System.IO.File.Delete(strAttachments[i_n]);
+                                        System.IO.File.Delete(strAttachments[iAttachment]);
                                     }
                                 }
                             }
