@@ -837,7 +837,7 @@ namespace BrareMex.Client.OutlookAddin
                                 }
                             }
 
-                            Microsoft.Office.Interop.Outlook.Items items1 = objfldr.Items;
+                            Microsoft.Office.Interop.Outlook.Items folderItems = objfldr.Items;
                             string sFind = string.Empty;
                             foreach (string strFieldValueToLookFor in arg_lstFieldValuesToLookFor)
                             {
@@ -857,11 +857,11 @@ namespace BrareMex.Client.OutlookAddin
                                     if (!string.IsNullOrEmpty(sFind))
                                     {
                                         g_log.Log(Level.Debug, string.Format("FindEmailEntries: Query={0} in Folder {1}", sFind, strCurFolder));
-                                        Microsoft.Office.Interop.Outlook.ContactItem item = (Microsoft.Office.Interop.Outlook.ContactItem)items1.Find(sFind);
+                                        Microsoft.Office.Interop.Outlook.ContactItem item = (Microsoft.Office.Interop.Outlook.ContactItem)folderItems.Find(sFind);
                                         while (item != null)
                                         {
                                             worker.ReportProgress(0, item);
-                                            item = (Microsoft.Office.Interop.Outlook.ContactItem)items1.FindNext();
+                                            item = (Microsoft.Office.Interop.Outlook.ContactItem)folderItems.FindNext();
                                         }
                                     }
                                 }
