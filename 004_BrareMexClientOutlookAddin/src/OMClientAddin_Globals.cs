@@ -229,7 +229,7 @@ namespace BrareMex.Client.OutlookAddin
 
             if (arg_application != null)
             {
-                g_MapiSession = (Microsoft.Office.Interop.Outlook.NameSpace)arg_application.Session;
+                g_MapiSession = arg_application.Session;
             }
 
 
