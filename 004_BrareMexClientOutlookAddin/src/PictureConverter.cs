@@ -24,7 +24,7 @@ namespace BrareMex.Client.OutlookAddin
         }
         public static System.Drawing.Image PictureDispToImage(stdole.IPictureDisp picture)
         {
-            return (Image)GetPictureFromIPicture(picture);
+            return GetPictureFromIPicture(picture);
         }
     }   
 }
