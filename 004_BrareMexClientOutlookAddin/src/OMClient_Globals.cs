@@ -113,16 +113,16 @@ namespace BrareMex.Client.OutlookAddin
             string sBuffer = string.Empty;
             int iBufferLen = 0;
             char[] charlst = arg_sIn.ToCharArray();
-            long iLen = 0;
+            long iPos = 0;
             long iLength = charlst.GetLongLength(0);
 
-            for (iLen = 0; iLen < iLength; ++iLen)
+            for (iPos = 0; iPos < iLength; ++iPos)
             {
-                char actchar = (char)charlst.GetValue(iLen);
+                char actchar = (char)charlst.GetValue(iPos);
 
                 if (actchar == 'i' || actchar == 'I')   // i is strange, fax '#' to German Telekom
                 {
-                    if (iLen < (iLength - 1) && sBuffer == string.Empty && char.IsDigit((char)charlst.GetValue(iLen + 1)))
+                    if (iPos < (iLength - 1) && sBuffer == string.Empty && char.IsDigit((char)charlst.GetValue(iPos + 1)))
                         sBuffer += actchar;
                     continue;
                 }
@@ -136,9 +136,9 @@ namespace BrareMex.Client.OutlookAddin
                 // before a digit.
                 if (actchar == '+')
                 {
-                    if ((iLen < (iLength - 1))
+                    if ((iPos < (iLength - 1))
                         && !sBuffer.Contains(actchar.ToString())                        
-                        && (sBuffer.Trim() == string.Empty || char.IsDigit((char)charlst.GetValue(iLen + 1))))
+                        && (sBuffer.Trim() == string.Empty || char.IsDigit((char)charlst.GetValue(iPos + 1))))
                     {
                         sBuffer = sBuffer.Trim();
                         sBuffer += actchar;
@@ -156,9 +156,9 @@ namespace BrareMex.Client.OutlookAddin
                 // one is dropped.
                 if (actchar == '-' || actchar == '\\' || actchar == '/' || actchar == '–' || actchar == '\u0096' || actchar == '.')
                 {   //not first character
-                    if (iLen < (iLength - 1)
+                    if (iPos < (iLength - 1)
                         && sBuffer.Trim() != string.Empty
-                        && char.IsDigit((char)charlst.GetValue(iLen + 1)))
+                        && char.IsDigit((char)charlst.GetValue(iPos + 1)))
                     {
                         sBuffer += actchar;
                     }
