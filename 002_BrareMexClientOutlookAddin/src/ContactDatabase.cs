@@ -14,7 +14,7 @@ namespace BrareMex.Client.OutlookAddin {
         /// <summary>
         /// Always returns null; the number search flag has no effect here.
         /// </summary>
-        public object GetGALFromCache(StringCollection arg_lstFieldsToLookIn, StringCollection arg_lstFieldValuesToLookFor, bool arb_UseNumberSearch) 
+        public object GetGALFromCache(StringCollection arg_lstFieldsToLookIn, StringCollection arg_lstFieldValuesToLookFor, bool arg_bUseNumberSearch) 
         { return null; }
                 
 
