@@ -908,7 +908,7 @@ namespace BrareMex.Client.OutlookAddin
                 bool bLookupContactByMailItem = false;
 
                 StringCollection scRelevantNumbers_inMailItem = new StringCollection();
-                StringCollection scLookupNumbers_AddressBook = new StringCollection();
+                StringCollection scLookupSender_Contacts = new StringCollection();
 
                 if (arg_item is Microsoft.Office.Interop.Outlook.MailItem && !worker.CancellationPending)
                 {
@@ -950,9 +950,9 @@ namespace BrareMex.Client.OutlookAddin
                     bVoiceMessage = Voxing.IsVoiceMessage(maiItem);
                     
                     if (!string.IsNullOrEmpty(strSender))
-                        scLookupNumbers_AddressBook.Add(strSender);
+                        scLookupSender_Contacts.Add(strSender);
                     if (!string.IsNullOrEmpty(strSenderAddress))
-                        scLookupNumbers_AddressBook.Add(strSenderAddress);
+                        scLookupSender_Contacts.Add(strSenderAddress);
 
                     bLookupContactByMailItem = true;
                 }
@@ -1028,11 +1028,11 @@ namespace BrareMex.Client.OutlookAddin
                     }
                 }
 
-                g_log.Log(Level.Verbose, string.Format("FindNumbersInOutlookItem: Found {0} Numbers to look for in AddressBooks", scLookupNumbers_AddressBook.Count));
+                g_log.Log(Level.Verbose, string.Format("FindNumbersInOutlookItem: Found {0} Numbers to look for in AddressBooks", scLookupSender_Contacts.Count));
 
                 if (bLookupContactByMailItem && !worker.CancellationPending && g_Settings.FindEmailInContactEnabled)
                 {
-                    FindPrivateAddressEmailEntries(worker, g_MapiSession, null, g_Settings.FindEmailInContactColumns, scLookupNumbers_AddressBook, g_Settings.FindEmailContactFolders);
+                    FindPrivateAddressEmailEntries(worker, g_MapiSession, null, g_Settings.FindEmailInContactColumns, scLookupSender_Contacts, g_Settings.FindEmailContactFolders);
                 }
             }
             catch (COMException comex)
