@@ -192,16 +192,16 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 // Split at the last '|', so only the part after the final bar is taken as the
                 // second field. For "Smith|0123" the part before is "Smith" and the part after is
                 // "0123"; for "|0123" (a tag built without a name) the part before is empty.
-                string faxnr = sTag.Substring(0, sTag.LastIndexOf("|"));
-                string name = sTag.Substring(sTag.LastIndexOf("|") + 1);
+                string sTagName = sTag.Substring(0, sTag.LastIndexOf("|"));
+                string sTagNumber = sTag.Substring(sTag.LastIndexOf("|") + 1);
                 // The parts are placed by position: the text before the bar goes to the display
                 // text and AddressEntry.Name, the text after it goes into the "[FAX:...]" token
                 // and AddressEntry.Address.
-                Recipient recipient = objMailItem.Recipients.Add(String.Format("{0} [FAX:{1}]", faxnr, name));
+                Recipient recipient = objMailItem.Recipients.Add(String.Format("{0} [FAX:{1}]", sTagName, sTagNumber));
                 recipient.Type = 1;
                 AddressEntry address = recipient.AddressEntry;
-                address.Address = name;
-                address.Name = faxnr;
+                address.Address = sTagNumber;
+                address.Name = sTagName;
                 address.Type = "FAX";
             }
             // Resolve after all recipient fields are set, so Outlook sees the final Address and
@@ -239,13 +239,13 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
             }
             else
             {
-                string smsnr = sTag.Substring(0, sTag.LastIndexOf("|"));
-                string name = sTag.Substring(sTag.LastIndexOf("|") + 1);
-                Recipient recipient = objMailItem.Recipients.Add(String.Format("{0} [SMS:{1}]", smsnr, name));
+                string sTagName = sTag.Substring(0, sTag.LastIndexOf("|"));
+                string sTagNumber = sTag.Substring(sTag.LastIndexOf("|") + 1);
+                Recipient recipient = objMailItem.Recipients.Add(String.Format("{0} [SMS:{1}]", sTagName, sTagNumber));
                 recipient.Type = 1;
                 AddressEntry address = recipient.AddressEntry;
-                address.Address = name;
-                address.Name = smsnr;
+                address.Address = sTagNumber;
+                address.Name = sTagName;
                 address.Type = "SMS";
             }
             objMailItem.Recipients.ResolveAll();
