@@ -198,7 +198,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 // text and AddressEntry.Name, the text after it goes into the "[FAX:...]" token
                 // and AddressEntry.Address.
                 Recipient recipient = objMailItem.Recipients.Add(String.Format("{0} [FAX:{1}]", sTagName, sTagNumber));
-                recipient.Type = 1;
+                recipient.Type = (int)OlMailRecipientType.olTo;
                 AddressEntry address = recipient.AddressEntry;
                 address.Address = sTagNumber;
                 address.Name = sTagName;
@@ -242,7 +242,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 string sTagName = sTag.Substring(0, sTag.LastIndexOf("|"));
                 string sTagNumber = sTag.Substring(sTag.LastIndexOf("|") + 1);
                 Recipient recipient = objMailItem.Recipients.Add(String.Format("{0} [SMS:{1}]", sTagName, sTagNumber));
-                recipient.Type = 1;
+                recipient.Type = (int)OlMailRecipientType.olTo;
                 AddressEntry address = recipient.AddressEntry;
                 address.Address = sTagNumber;
                 address.Name = sTagName;
