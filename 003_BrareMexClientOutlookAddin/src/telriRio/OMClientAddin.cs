@@ -227,10 +227,9 @@ namespace BrareMex.Client.OutlookAddin.telriRio
 
         private void btnNewFax_Click(office.CommandBarButton Ctrl, ref bool CancelDefault)
         {
-            office.CommandBarButton cb = Ctrl;
             // A command bar button carries only the number in Parameter, with no "|". NewFax then
             // fills the To line directly.
-            string sNumber = cb.Parameter;
+            string sNumber = Ctrl.Parameter;
             if (!string.IsNullOrEmpty(sNumber))
                 NewFax(sNumber);
         }
@@ -274,8 +273,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
 
         private void btnNewSms_Click(office.CommandBarButton Ctrl, ref bool CancelDefault)
         {
-            office.CommandBarButton cb = Ctrl;
-            string sNumber = cb.Parameter;
+            string sNumber = Ctrl.Parameter;
             if (!string.IsNullOrEmpty(sNumber))
                 NewSms(sNumber);
         }

@@ -160,8 +160,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
         private void btnNewFax_Click(Microsoft.Office.Core.CommandBarButton Ctrl, ref bool CancelDefault)
         {
-            Microsoft.Office.Core.CommandBarButton btnSender = Ctrl;
-            string strTag = btnSender.Parameter;
+            string strTag = Ctrl.Parameter;
 
             if (!string.IsNullOrEmpty(strTag))
             {
@@ -212,8 +211,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
         private void btnNewSms_Click(Microsoft.Office.Core.CommandBarButton Ctrl, ref bool CancelDefault)
         {
-            Microsoft.Office.Core.CommandBarButton btnSender = Ctrl;
-            string strTag = btnSender.Parameter;
+            string strTag = Ctrl.Parameter;
 
             if (!string.IsNullOrEmpty(strTag))
             {
