@@ -497,21 +497,21 @@ namespace BrareMex.Client.OutlookAddin.telriRio
 
         internal static void Fax_Click(object sender, Microsoft.Office.Tools.Ribbon.RibbonControlEventArgs e)
         {
-            Microsoft.Office.Tools.Ribbon.RibbonButton br = sender as Microsoft.Office.Tools.Ribbon.RibbonButton;
+            Microsoft.Office.Tools.Ribbon.RibbonButton btnSender = sender as Microsoft.Office.Tools.Ribbon.RibbonButton;
             // The tag is always set to a string in ThreadSafeInsertPopupFaxButton, so ToString
             // returns the "name|number" value.
-            if (br.Tag != null)
+            if (btnSender.Tag != null)
             {
-                NewFax(br.Tag.ToString());
+                NewFax(btnSender.Tag.ToString());
             }
         }
 
         internal static void Sms_Click(object sender, Microsoft.Office.Tools.Ribbon.RibbonControlEventArgs e)
         {
-            Microsoft.Office.Tools.Ribbon.RibbonButton br = sender as Microsoft.Office.Tools.Ribbon.RibbonButton;
-            if (br.Tag != null)
+            Microsoft.Office.Tools.Ribbon.RibbonButton btnSender = sender as Microsoft.Office.Tools.Ribbon.RibbonButton;
+            if (btnSender.Tag != null)
             {
-                NewSms(br.Tag.ToString());
+                NewSms(btnSender.Tag.ToString());
             }
         }
         #endregion Helper
