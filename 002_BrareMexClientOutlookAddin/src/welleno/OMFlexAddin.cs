@@ -38,9 +38,9 @@ namespace BrareMex.Client.OutlookAddin.welleno
             s_evNewInspector = new Microsoft.Office.Interop.Outlook.InspectorsEvents_NewInspectorEventHandler(newInspector_Fired);
             this.m_oiOutlookInspectors.NewInspector += s_evNewInspector;
 
-            foreach (Microsoft.Office.Interop.Outlook.Explorer pE in this.m_oeOutlookExplorers)
+            foreach (Microsoft.Office.Interop.Outlook.Explorer oeExplorer in this.m_oeOutlookExplorers)
             {
-                HandleExplorerWrapperAdded(pE);
+                HandleExplorerWrapperAdded(oeExplorer);
             }
         }
 
@@ -48,11 +48,11 @@ namespace BrareMex.Client.OutlookAddin.welleno
         {
 
             // Clean up the OutlookExplorerUI objects stored in the list.
-            foreach (OutlookExplorerUI lR in this.m_lstOutlExplorers)
+            foreach (OutlookExplorerUI explorerUI in this.m_lstOutlExplorers)
             {
                 // Each wrapper is detached before the list is cleared, so no explorer keeps its
                 // hooks after shutdown.
-                lR.Detach();
+                explorerUI.Detach();
             }
             this.m_lstOutlExplorers.Clear();
 
@@ -70,20 +70,19 @@ namespace BrareMex.Client.OutlookAddin.welleno
         }
         #endregion
 
-        void HandleExplorerWrapperAdded(Microsoft.Office.Interop.Outlook.Explorer pE)
+        void HandleExplorerWrapperAdded(Microsoft.Office.Interop.Outlook.Explorer arg_oeExplorer)
         {
             // The wrapper also gets the shared list, so it can reach the same list this method
             // adds it to.
-            OutlookExplorerUI lrUI = new OutlookExplorerUI(pE, this.m_lstOutlExplorers, true);
-            this.m_lstOutlExplorers.Add(lrUI);
+            this.m_lstOutlExplorers.Add(new OutlookExplorerUI(arg_oeExplorer, this.m_lstOutlExplorers, true));
         }
 
         static void newInspector_Fired(Microsoft.Office.Interop.Outlook.Inspector Inspector)
         {
             // The wrapper is kept in the list until its window closes.
-            OutlookInspectorUI pUI1 = new OutlookInspectorUI(Inspector, false);
-            s_lstOutlInspectors.Add(pUI1);
-            ((Microsoft.Office.Interop.Outlook.InspectorEvents_10_Event)Inspector).Close += delegate { s_lstOutlInspectors.Remove(pUI1); };
+            OutlookInspectorUI inspectorUI = new OutlookInspectorUI(Inspector, false);
+            s_lstOutlInspectors.Add(inspectorUI);
+            ((Microsoft.Office.Interop.Outlook.InspectorEvents_10_Event)Inspector).Close += delegate { s_lstOutlInspectors.Remove(inspectorUI); };
         }
 
         # endregion

@@ -110,8 +110,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
             try
             {
                 // Explorer 
-                OutlookExplorerUI om_explorer = new OutlookExplorerUI(arg_explorer, g_lstOutlExplorers, true);
-                g_lstOutlExplorers.Add(om_explorer);
+                g_lstOutlExplorers.Add(new OutlookExplorerUI(arg_explorer, g_lstOutlExplorers, true));
             }
             catch (Exception)
             {
@@ -138,23 +137,23 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                     arg_inspector.CurrentItem is outlook.MailItem)
                 {
                     // wenn diese Inspector-Window noch nicht kapuusselt ist ...
-                    OutlookInspectorUI om_inspector = FindOutlookInspector(arg_inspector);
+                    OutlookInspectorUI existingInspectorUI = FindOutlookInspector(arg_inspector);
                     // The check keeps one wrapper per inspector, so NewInspector firing again for
                     // the same window adds no duplicate entry or event handlers.
-                    if (om_inspector == null)
+                    if (existingInspectorUI == null)
                     {
                         // ... das neue OutlookInsptector-Object erzeugen ...
-                        OutlookInspectorUI inspectorWindow = new OutlookInspectorUI(arg_inspector);
+                        OutlookInspectorUI inspectorUI = new OutlookInspectorUI(arg_inspector);
                         // ... Event-Handler koppeln ...
-                        inspectorWindow.Close += new EventHandler(WrappedInspectorWindow_Close);
+                        inspectorUI.Close += new EventHandler(WrappedInspectorWindow_Close);
                         // Wrappers raise this event to refresh their own ribbon. Without the
                         // subscription their drop-downs would not refresh after buttons are
                         // inserted.
-                        inspectorWindow.InvalidateControl += new EventHandler
+                        inspectorUI.InvalidateControl += new EventHandler
                             <OutlookInspectorUI.InvalidateEventArgs>(WrappedInspectorWindow_InvalidateControl);
 
                         // ... und das neue Inspector Object in die Liste der kapuusselten Inspectoren eintragen ...
-                        g_lstOutlInspectors.Add(inspectorWindow);
+                        g_lstOutlInspectors.Add(inspectorUI);
                     }
                 }
             }

@@ -73,10 +73,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
         {
             try
             {
-                OutlookExplorerUI explorer = new OutlookExplorerUI(arg_explorer);
-                explorer.Close += WrappedExplorerWindow_Close;
-                explorer.InvalidateControl += WrappedExplorerWindow_InvalidateControl;
-                g_lstOutlExplorers.Add(explorer);
+                OutlookExplorerUI explorerUI = new OutlookExplorerUI(arg_explorer);
+                explorerUI.Close += WrappedExplorerWindow_Close;
+                explorerUI.InvalidateControl += WrappedExplorerWindow_InvalidateControl;
+                g_lstOutlExplorers.Add(explorerUI);
             }
             catch (System.Exception ex)
             {
@@ -94,8 +94,8 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 {
                     // Outlook can report the same inspector more than once, so an existing wrapper
                     // is reused instead of adding a second one with duplicate handlers.
-                    OutlookInspectorUI ui = FindOutlookInspector(arg_inspector);
-                    if (ui == null)
+                    OutlookInspectorUI existingInspectorUI = FindOutlookInspector(arg_inspector);
+                    if (existingInspectorUI == null)
                     {
                         OutlookInspectorUI inspectorUI = new OutlookInspectorUI(arg_inspector);
                         inspectorUI.Close += WrappedInspectorWindow_Close;
@@ -124,13 +124,13 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
         /// </summary>
         internal static void WrappedInspectorWindow_Close(Object sender, EventArgs e)
         {
-            OutlookInspectorUI item = (OutlookInspectorUI)sender;
-            if (item != null)
+            OutlookInspectorUI inspectorUI = (OutlookInspectorUI)sender;
+            if (inspectorUI != null)
             {
-                g_lstOutlInspectors.Remove(item);
-                item.InvalidateControl -= WrappedInspectorWindow_InvalidateControl;
-                item.Close -= WrappedInspectorWindow_Close;
-                item = null;
+                g_lstOutlInspectors.Remove(inspectorUI);
+                inspectorUI.InvalidateControl -= WrappedInspectorWindow_InvalidateControl;
+                inspectorUI.Close -= WrappedInspectorWindow_Close;
+                inspectorUI = null;
             }
         }
 
@@ -145,13 +145,13 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
         internal static void WrappedExplorerWindow_Close(Object sender, EventArgs e)
         {
-            OutlookExplorerUI item = (OutlookExplorerUI)sender;
-            if (item != null)
+            OutlookExplorerUI explorerUI = (OutlookExplorerUI)sender;
+            if (explorerUI != null)
             {
-                g_lstOutlExplorers.Remove(item);
-                item.InvalidateControl -= WrappedExplorerWindow_InvalidateControl;
-                item.Close -= WrappedExplorerWindow_Close;
-                item = null;
+                g_lstOutlExplorers.Remove(explorerUI);
+                explorerUI.InvalidateControl -= WrappedExplorerWindow_InvalidateControl;
+                explorerUI.Close -= WrappedExplorerWindow_Close;
+                explorerUI = null;
             }
         }
 
