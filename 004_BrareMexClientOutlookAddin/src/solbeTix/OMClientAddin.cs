@@ -387,7 +387,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
             try
             {
-                bool blnDublicated = false;
+                bool bAlreadyInList = false;
                 // The label and tag go into XML attributes, so characters such as '&', '<' or '"'
                 // must be escaped or the ribbon XML would fail to parse.
                 string sEscapedLabel = System.Security.SecurityElement.Escape(strLabel);
@@ -404,10 +404,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 foreach (string sItem in arg_lstItems)
                 {
                     if (!string.IsNullOrEmpty(sItem) && sItem.ToLower().Contains(sEscapedLabel.ToLower()))
-                    { blnDublicated = true; }
+                    { bAlreadyInList = true; }
                 }
 
-                if (!blnDublicated)
+                if (!bAlreadyInList)
                 {
                     arg_lstItems.Add(sToInsert);
                 }
@@ -448,7 +448,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
             try
             {
-                bool blnDublicated = false;
+                bool bAlreadyInList = false;
                 string sEscapedLabel = System.Security.SecurityElement.Escape(strLabel);
                 string sToInsert = string.Format(@"<button id=""faxbtnid{0}"" label=""{1}"" tag=""{2}"" onAction=""FaxButtonClicked"" />",
                                                  Guid.NewGuid().ToString(), sEscapedLabel,
@@ -457,10 +457,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 foreach (string sItem in arg_lstItems)
                 {
                     if (!string.IsNullOrEmpty(sItem) && sItem.ToLower().Contains(sEscapedLabel.ToLower()))
-                    { blnDublicated = true; }
+                    { bAlreadyInList = true; }
                 }
 
-                if (!blnDublicated)
+                if (!bAlreadyInList)
                 {
                     arg_lstItems.Add(sToInsert);
                 }
