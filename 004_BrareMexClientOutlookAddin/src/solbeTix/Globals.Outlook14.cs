@@ -53,7 +53,6 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
         /// </summary>
         public string GetCustomUI(string ribbonID)
         {
-            string ret = string.Empty;
             // The application can still be null if the ribbon was built without it, so it falls
             // back to the add-in's application. The same lazy fallback appears before each
             // ActiveInspector or ActiveExplorer call below.
@@ -61,20 +60,15 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
             switch (ribbonID)
             {
                 case "Microsoft.Outlook.Explorer":
-                    ret = GetResourceText("Outlook14ExplorerRibbon.xml");
-                    return ret;
+                    return GetResourceText("Outlook14ExplorerRibbon.xml");
                 case "Microsoft.Outlook.Mail.Read":
-                    ret = GetResourceText("Outlook14InspectorReadmailRibbon.xml");
-                    return ret;
+                    return GetResourceText("Outlook14InspectorReadmailRibbon.xml");
                 case "Microsoft.Outlook.Response.Read":
-                    ret = GetResourceText("Outlook14InspectorResponseRibbon.xml");
-                    return ret;
+                    return GetResourceText("Outlook14InspectorResponseRibbon.xml");
                 case "Microsoft.Outlook.Mail.Compose":
-                    ret = GetResourceText("Outlook14InspectorComposeRibbon.xml");
-                    return ret;
+                    return GetResourceText("Outlook14InspectorComposeRibbon.xml");
                 case "Microsoft.Outlook.Contact":
-                    ret = GetResourceText("Outlook14InspectorContactRibbon.xml");
-                    return ret;
+                    return GetResourceText("Outlook14InspectorContactRibbon.xml");
             }
             return string.Empty;
         }
