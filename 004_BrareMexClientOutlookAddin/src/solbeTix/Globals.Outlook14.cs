@@ -82,8 +82,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
             if (control.Context == null) return null;
             if (control.Context is Microsoft.Office.Interop.Outlook.Inspector)
             {
-                var wrappedWindow = OMClientAddin.FindOutlookInspector((Microsoft.Office.Interop.Outlook.Inspector)control.Context);
-                return wrappedWindow;
+                return OMClientAddin.FindOutlookInspector(control.Context);
             }
             return null;
         }
@@ -327,8 +326,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
             if (control.Context == null) return null;
             if (control.Context is Microsoft.Office.Interop.Outlook.Explorer)
             {
-                var wrappedWindow = OMClientAddin.FindOutlookExplorer((Microsoft.Office.Interop.Outlook.Explorer)control.Context);
-                return wrappedWindow;
+                return OMClientAddin.FindOutlookExplorer(control.Context);
             }
             return null;
         }
