@@ -379,10 +379,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     else
                     {
                         if (m_olApplication == null) m_olApplication = Globals.OMClientAddin.Application;
-                        var wrapper2 = OMClientAddin.FindOutlookExplorer(m_olApplication.ActiveExplorer());
-                        if (wrapper2 != null)
+                        var wrapper = OMClientAddin.FindOutlookExplorer(m_olApplication.ActiveExplorer());
+                        if (wrapper != null)
                         {
-                            wrapper2.PlayVoice();
+                            wrapper.PlayVoice();
                         }
                     }
                     break;
