@@ -140,8 +140,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     if (wantedInspector == null)
                         if (control.Context is Microsoft.Office.Interop.Outlook.Inspector)
                         {
-                            var window = (Microsoft.Office.Interop.Outlook.Inspector)control.Context;
-                            wantedInspector = new OutlookInspectorUI(window);
+                            wantedInspector = new OutlookInspectorUI((Microsoft.Office.Interop.Outlook.Inspector)control.Context);
                             wantedInspector.Close += OMClientAddin.WrappedInspectorWindow_Close;
                             wantedInspector.InvalidateControl += OMClientAddin.WrappedInspectorWindow_InvalidateControl;
                             OMClientAddin.g_lstOutlInspectors.Add(wantedInspector);
