@@ -557,7 +557,7 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                 case "mnuLanrinexClient":
                     // A new Bitmap is made on each call, so Office receives its own copy rather
                     // than the shared resource image.
-                    return new System.Drawing.Bitmap((System.Drawing.Image)OMClientAddin_Resources.ledred32);
+                    return new System.Drawing.Bitmap(OMClientAddin_Resources.ledred32);
                 default:
                     return null;
             }
