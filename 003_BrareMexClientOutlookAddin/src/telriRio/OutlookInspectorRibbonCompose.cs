@@ -38,8 +38,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
 
 			if (m_inspector == null && Context is Inspector)
 			{
-				Inspector insp = (Inspector)Context as Inspector;
-				m_inspector = new OutlookInspectorUI(insp);
+				m_inspector = new OutlookInspectorUI((Inspector)Context);
 				m_inspector.Close += new EventHandler(OMClientAddin.WrappedInspectorWindow_Close);
 				m_inspector.InvalidateControl += new EventHandler<OutlookInspectorUI.InvalidateEventArgs>(OMClientAddin.WrappedInspectorWindow_InvalidateControl);
 				OMClientAddin.g_lstOutlInspectors.Add(m_inspector);
