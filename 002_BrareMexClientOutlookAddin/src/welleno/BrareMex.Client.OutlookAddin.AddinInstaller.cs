@@ -93,11 +93,11 @@ namespace BrareMex.Client.OutlookAddin.welleno
       {
          string policyLabel = bAllUsers ? "Machine" : "User";
          
-         Assembly ass = this.GetType().Assembly;
-         string asspath = ass.Location;
+         Assembly ownAssembly = this.GetType().Assembly;
+         string assemblyDirectory = ownAssembly.Location;
          // Cuts the file name off, e.g. C:\App\x.dll becomes C:\App, which the URL conditions
          // below build on.
-         asspath = asspath.Substring(0, asspath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+         assemblyDirectory = assemblyDirectory.Substring(0, assemblyDirectory.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
          PolicyLevel pLevel = null;
          IEnumerator ie = SecurityManager.PolicyHierarchy();
@@ -110,41 +110,41 @@ namespace BrareMex.Client.OutlookAddin.welleno
          }
 
          // The cast assumes the root group of the level is a UnionCodeGroup.
-         UnionCodeGroup rootug = (UnionCodeGroup)pLevel.RootCodeGroup;
+         UnionCodeGroup ugRoot = (UnionCodeGroup)pLevel.RootCodeGroup;
 
          PermissionSet fullTrust = pLevel.GetNamedPermissionSet("FullTrust");
-         PermissionSet remote = pLevel.GetNamedPermissionSet("Execution");
+         PermissionSet execution = pLevel.GetNamedPermissionSet("Execution");
 
-         UrlMembershipCondition ccCodeGroup = new UrlMembershipCondition(asspath + "\\*");
-         UnionCodeGroup ugClientCodeGroup = new UnionCodeGroup(ccCodeGroup, new PolicyStatement(remote));
+         UrlMembershipCondition ccCodeGroup = new UrlMembershipCondition(assemblyDirectory + "\\*");
+         UnionCodeGroup ugClientCodeGroup = new UnionCodeGroup(ccCodeGroup, new PolicyStatement(execution));
          ugClientCodeGroup.Name = CodeGroupName;
          ugClientCodeGroup.Description = CodeGroupDescription;
 
-         UrlMembershipCondition ccOutlookDll = new UrlMembershipCondition(asspath + @"\welleno.dll");
+         UrlMembershipCondition ccOutlookDll = new UrlMembershipCondition(assemblyDirectory + @"\welleno.dll");
          UnionCodeGroup ugOutlookDll = new UnionCodeGroup(ccOutlookDll, new PolicyStatement(fullTrust));
          ugOutlookDll.Name = "welleno.dll";
          ugOutlookDll.Description = CodeGroupDescription;
          ugClientCodeGroup.AddChild(ugOutlookDll);
 
-         UrlMembershipCondition ccNSpringDll = new UrlMembershipCondition(asspath + @"\nspring.dll");
+         UrlMembershipCondition ccNSpringDll = new UrlMembershipCondition(assemblyDirectory + @"\nspring.dll");
          UnionCodeGroup ugNSpringDll = new UnionCodeGroup(ccNSpringDll, new PolicyStatement(fullTrust));
          ugNSpringDll.Name = "nspring.dll";
          ugNSpringDll.Description = CodeGroupDescription;
          ugClientCodeGroup.AddChild(ugNSpringDll);
 
-         UrlMembershipCondition ccFOAMDll = new UrlMembershipCondition(asspath + @"\foam_cs.dll");
+         UrlMembershipCondition ccFOAMDll = new UrlMembershipCondition(assemblyDirectory + @"\foam_cs.dll");
          UnionCodeGroup ugFOAMDll = new UnionCodeGroup(ccFOAMDll, new PolicyStatement(fullTrust));
          ugFOAMDll.Name = "foam_cs.dll";
          ugFOAMDll.Description = CodeGroupDescription;
          ugClientCodeGroup.AddChild(ugFOAMDll);
 
-         UrlMembershipCondition ccSNFSDll = new UrlMembershipCondition(asspath + @"\snfs_cs.dll");
+         UrlMembershipCondition ccSNFSDll = new UrlMembershipCondition(assemblyDirectory + @"\snfs_cs.dll");
          UnionCodeGroup ugSNFSDll = new UnionCodeGroup(ccSNFSDll, new PolicyStatement(fullTrust));
          ugSNFSDll.Name = "snfs_cs.dll";
          ugSNFSDll.Description = CodeGroupDescription;
          ugClientCodeGroup.AddChild(ugSNFSDll);
 
-         rootug.AddChild(ugClientCodeGroup);
+         ugRoot.AddChild(ugClientCodeGroup);
 
          SecurityManager.SavePolicy();
       }
@@ -166,10 +166,10 @@ namespace BrareMex.Client.OutlookAddin.welleno
                break;
          }
 
-         UnionCodeGroup rootug = (UnionCodeGroup)pLevel.RootCodeGroup;
+         UnionCodeGroup ugRoot = (UnionCodeGroup)pLevel.RootCodeGroup;
 
          // Remove Addincodegroup
-         IEnumerator e = rootug.Children.GetEnumerator();
+         IEnumerator e = ugRoot.Children.GetEnumerator();
          while (e.MoveNext())
          {
             CodeGroup cg = (CodeGroup)e.Current;
@@ -177,7 +177,7 @@ namespace BrareMex.Client.OutlookAddin.welleno
             if (cg.Name == CodeGroupName)
             {
                // Removing while the enumerator is still in use can make the next MoveNext throw.
-               rootug.RemoveChild(cg);
+               ugRoot.RemoveChild(cg);
                SecurityManager.SavePolicy();
             }
          }
