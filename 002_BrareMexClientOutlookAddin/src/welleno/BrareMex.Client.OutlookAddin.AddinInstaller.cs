@@ -191,14 +191,14 @@ namespace BrareMex.Client.OutlookAddin.welleno
       private void RegisterOutlookAddin(bool arg_bAllUsers)
       {
          // Getting Manifest-Location
-         Assembly assm = this.GetType().Assembly;
-         string assemblyPath = assm.Location;
+         Assembly ownAssembly = this.GetType().Assembly;
+         string assemblyPath = ownAssembly.Location;
          string assemblyManifestPath = assemblyPath + ".manifest";
          string assemblyDirectory = assemblyPath.Substring(0, assemblyPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
          // Addin Constants
          string CLSID = "{8C2660C9-30A5-4FAA-BE25-BE3AC395370D}";
-         string AddinName = assm.GetName().Name;
+         string AddinName = ownAssembly.GetName().Name;
 
          RegistryKey subKey = null;
          if (arg_bAllUsers)
@@ -207,21 +207,21 @@ namespace BrareMex.Client.OutlookAddin.welleno
             subKey = Registry.CurrentUser.CreateSubKey("Software");
 
          // Basic Informations
-         RegistryKey microsoftKey = subKey.CreateSubKey("Classes");
+         RegistryKey classesKey = subKey.CreateSubKey("Classes");
 
-         RegistryKey progidKey = microsoftKey.CreateSubKey(AddinName);
+         RegistryKey progidKey = classesKey.CreateSubKey(AddinName);
          Settings ProgramSettings = new Settings();
          progidKey.SetValue("", ProgramSettings.OutlookCaption + " Addin for Outlook 11", RegistryValueKind.String);
-         RegistryKey progidClidKey = progidKey.CreateSubKey("CLSID");
-         progidClidKey.SetValue("", CLSID, RegistryValueKind.String);
+         RegistryKey progidClsidKey = progidKey.CreateSubKey("CLSID");
+         progidClsidKey.SetValue("", CLSID, RegistryValueKind.String);
 
-         RegistryKey clsidKey = microsoftKey.CreateSubKey("CLSID");
-         RegistryKey clidKey = clsidKey.CreateSubKey(CLSID);
-         RegistryKey inprocKey = clidKey.CreateSubKey("InprocServer32");
+         RegistryKey clsidKey = classesKey.CreateSubKey("CLSID");
+         RegistryKey addinClsidKey = clsidKey.CreateSubKey(CLSID);
+         RegistryKey inprocKey = addinClsidKey.CreateSubKey("InprocServer32");
 
-         RegistryKey progidAliasKey = clidKey.CreateSubKey("ProgID");
-         RegistryKey autoConvertKey = clidKey.CreateSubKey("Programmable");
-         RegistryKey vindProgidAliasKey = clidKey.CreateSubKey("VersionIndependentProgID");
+         RegistryKey progidAliasKey = addinClsidKey.CreateSubKey("ProgID");
+         RegistryKey programmableKey = addinClsidKey.CreateSubKey("Programmable");
+         RegistryKey vindProgidAliasKey = addinClsidKey.CreateSubKey("VersionIndependentProgID");
 
          // ExpandString, so %CommonProgramFiles% is resolved when the key is read.
          inprocKey.SetValue("", @"%CommonProgramFiles%\Microsoft Shared\VSTO\8.0\AddinLoader.dll", RegistryValueKind.ExpandString);
@@ -233,16 +233,16 @@ namespace BrareMex.Client.OutlookAddin.welleno
          vindProgidAliasKey.SetValue("", AddinName, RegistryValueKind.String);
 
          // Add-in Location in Outlook-Addin Registry
-         RegistryKey microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
-         RegistryKey progidAliasKey2 = microsoftOfficeKey.CreateSubKey(AddinName);
+         RegistryKey outlookAddinsKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+         RegistryKey outlookAddinKey = outlookAddinsKey.CreateSubKey(AddinName);
 
-         progidAliasKey2.SetValue("CommandLineSafe", 1, RegistryValueKind.DWord);
-         progidAliasKey2.SetValue("Description", ProgramSettings.OutlookCaption + " Addin in Outlook 11", RegistryValueKind.String);
-         progidAliasKey2.SetValue("FriendlyName", ProgramSettings.OutlookCaption, RegistryValueKind.String);
+         outlookAddinKey.SetValue("CommandLineSafe", 1, RegistryValueKind.DWord);
+         outlookAddinKey.SetValue("Description", ProgramSettings.OutlookCaption + " Addin in Outlook 11", RegistryValueKind.String);
+         outlookAddinKey.SetValue("FriendlyName", ProgramSettings.OutlookCaption, RegistryValueKind.String);
          // In the Office LoadBehavior value, 3 means the add-in loads at startup and is currently
          // loaded.
-         progidAliasKey2.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
-         progidAliasKey2.SetValue("Manifest", assemblyManifestPath, RegistryValueKind.String);
+         outlookAddinKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+         outlookAddinKey.SetValue("Manifest", assemblyManifestPath, RegistryValueKind.String);
 
 
          //
@@ -252,11 +252,11 @@ namespace BrareMex.Client.OutlookAddin.welleno
          //
          try
          {
-            microsoftOfficeKey.Close();
+            outlookAddinsKey.Close();
             subKey.Close();
             subKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE");
-            microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
-            microsoftOfficeKey.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+            outlookAddinsKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+            outlookAddinsKey.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
 
             // Zweifelhaft diese entfernung...
             RegistryKey subExchangeKey = subKey.CreateSubKey("Microsoft\\Exchange\\Client\\Extensions");
@@ -278,11 +278,11 @@ namespace BrareMex.Client.OutlookAddin.welleno
          //
          try
          {
-            microsoftOfficeKey.Close();
+            outlookAddinsKey.Close();
             subKey.Close();
             subKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
-            microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
-            microsoftOfficeKey.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+            outlookAddinsKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+            outlookAddinsKey.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
 
          }
          catch
@@ -314,15 +314,15 @@ namespace BrareMex.Client.OutlookAddin.welleno
                subKey = Registry.CurrentUser.CreateSubKey("Software");
 
             // Remove Basic Informations
-            RegistryKey microsoftKey = subKey.CreateSubKey("Classes");
-            microsoftKey.DeleteSubKeyTree(AddinName, false);
+            RegistryKey classesKey = subKey.CreateSubKey("Classes");
+            classesKey.DeleteSubKeyTree(AddinName, false);
 
-            RegistryKey clsidKey = microsoftKey.CreateSubKey("CLSID");
+            RegistryKey clsidKey = classesKey.CreateSubKey("CLSID");
             clsidKey.DeleteSubKeyTree(CLSID, false);
 
             // Remove Add-in Location in Outlook-Addin Registry
-            RegistryKey microsoftOfficeKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
-            microsoftOfficeKey.DeleteSubKeyTree(AddinName, false);
+            RegistryKey outlookAddinsKey = subKey.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+            outlookAddinsKey.DeleteSubKeyTree(AddinName, false);
          }
          catch (ArgumentException )
          {
