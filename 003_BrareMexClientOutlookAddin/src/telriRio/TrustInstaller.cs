@@ -466,12 +466,10 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 string strCreateKeyName = "CREATE\\" + GetApplicationPath("outlook") + "\\" + addInName;        
                 rkInstructionKey = rkAddInPreferences.CreateSubKey(strCreateKeyName);
 
-                // Step 7 -----------------------------------------------------------
                 // Increment the Counter value so the Add-In will load.
 
                 IncrementCounter(rkAddInPreferences);
 
-                // Step 8 -----------------------------------------------------------
                 // Create entries for this Add-In that define the Description,
                 // FriendlyName, LoadBehavior, and Manifest.
                 rkInstructionKey.SetValue("Description",
@@ -482,7 +480,6 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 rkInstructionKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                 rkInstructionKey.SetValue("Manifest", vstoPath + "|vstolocal", RegistryValueKind.String);
 
-                // Step 9 -----------------------------------------------------------
                 // Close the last instruction key so that we can create a new one.
                 rkInstructionKey.Close();
 
@@ -492,13 +489,11 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 // Set values on that key to provide the trust information (URL and public key).
                 /////////////////////////////////////////////////////////////////////////////////
 
-                // Step 10 ----------------------------------------------------------
                 // Create the part that defines what we need to do for the trust
                 // information.
 				strCreateKeyName = "CREATE\\" + GetApplicationPath("vsto") + "\\" + Guid.NewGuid().ToString();
                 rkInstructionKey = rkAddInPreferences.CreateSubKey(strCreateKeyName);
 
-                // Step 11 ----------------------------------------------------------
                 // Set values for the URL and public key.
                 rkInstructionKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
                 rkInstructionKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
@@ -541,7 +536,6 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 // updated and the path to the key is not the same, so we throw.
                 /////////////////////////////////////////////////////////////////////////////////
 
-                // Step 3 -----------------------------------------------------------
                 // Open the 'User Settings' key (child of given Microsoft key).
                 rkPreferences = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
 
@@ -559,7 +553,6 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                     throw new InstallException("Internal error: Office 12 User Settings key does not exist", null);
                 }
 
-                // Step 4 -----------------------------------------------------------
                 // Open the user preferences for the add-in.
                 rkAddInPreferences = rkPreferences.OpenSubKey(addInName, true);
                 // If it doesn't exist...
@@ -593,12 +586,10 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 //      HKLM\SOFTWARE(\Wow6432Node)\Microsoft\Office\12.0\User Settings\<Add-in Name>\DELETE\Software\Microsoft\Office\Outlook\<Add-in Name>
                 /////////////////////////////////////////////////////////////////////////////////
 
-                // Step 5 -----------------------------------------------------------
                 // Define the delete instructions.
                 string strDeleteKeyName = "DELETE\\" + GetApplicationPath("outlook") + "\\" + addInName;
                 rkInstructionKey = rkAddInPreferences.CreateSubKey(strDeleteKeyName);
 
-                // Step 6 -----------------------------------------------------------
                 // Increment the Counter value so the instructions get applied.
                 IncrementCounter(rkAddInPreferences);
             }
