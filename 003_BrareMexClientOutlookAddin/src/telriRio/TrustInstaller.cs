@@ -460,7 +460,7 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 // Set values on that key to point to the .vsto file and dll.
                 /////////////////////////////////////////////////////////////////////////////////
 
-                Settings stts = new Settings();
+                Settings settings = new Settings();
 
                 // Define create instruction
                 string strCreateKeyName = "CREATE\\" + GetApplicationPath("outlook") + "\\" + addInName;        
@@ -473,10 +473,10 @@ namespace BrareMex.Client.OutlookAddin.telriRio
                 // Create entries for this Add-In that define the Description,
                 // FriendlyName, LoadBehavior, and Manifest.
                 rkInstructionKey.SetValue("Description",
-					stts.OutlookCaption + " Addin in Outlook 12",
+					settings.OutlookCaption + " Addin in Outlook 12",
 			    RegistryValueKind.String);
 				
-				rkInstructionKey.SetValue("FriendlyName", stts.OutlookCaption, RegistryValueKind.String);
+				rkInstructionKey.SetValue("FriendlyName", settings.OutlookCaption, RegistryValueKind.String);
                 rkInstructionKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                 rkInstructionKey.SetValue("Manifest", vstoPath + "|vstolocal", RegistryValueKind.String);
 
