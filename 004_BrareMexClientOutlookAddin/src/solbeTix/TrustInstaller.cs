@@ -142,8 +142,8 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 				RegistryKey regkey = Registry.CurrentUser.CreateSubKey("Software");
 
 				try {
-					RegistryKey regkey2 = regkey.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
-					RegistryKey addInKey = regkey2.CreateSubKey(friendlyName);
+					RegistryKey rkAddIns = regkey.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
+					RegistryKey addInKey = rkAddIns.CreateSubKey(friendlyName);
 					addInKey.SetValue("Description", settings.OutlookCaption + " Addin in Outlook 14", RegistryValueKind.String);
 					addInKey.SetValue("FriendlyName", settings.OutlookCaption, RegistryValueKind.String);
 					// LoadBehavior 3 makes Outlook load the add-in at startup.
@@ -157,8 +157,8 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 
 				// Office 2007 & later
 				try {
-					RegistryKey regkey3 = regkey.CreateSubKey(@"Microsoft\Office\14.0\Outlook\");
-					RegistryKey resiliencyKey = regkey3.CreateSubKey("Resiliency");
+					RegistryKey rkOutlook14 = regkey.CreateSubKey(@"Microsoft\Office\14.0\Outlook\");
+					RegistryKey resiliencyKey = rkOutlook14.CreateSubKey("Resiliency");
 					RegistryKey addinList = resiliencyKey.CreateSubKey("DoNotDisableAddinList");
 					// A value of 1 under DoNotDisableAddinList keeps Outlook from disabling the
 					// add-in for slow startup or crashes.
@@ -181,10 +181,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 				}
 
 				// remove the old addin registration
-				RegistryKey regkey2 = rkWorkingLocalMachine.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
+				RegistryKey rkAddIns = rkWorkingLocalMachine.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
 				// A key or value that is already gone is passed over, so the remaining deletions
 				// in the block still run.
-				regkey2.DeleteSubKeyTree("BrareMexCTI.OutlookAddin", false);
+				rkAddIns.DeleteSubKeyTree("BrareMexCTI.OutlookAddin", false);
 
 				// Exchange extensions: many people use an old buggy version of the formcontrol.dll
 				// that crashes Outlook. If Outlook refuses to start, things are too complicated to fix
@@ -203,8 +203,8 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 			try {
 				// always cleanup HCKU
 				RegistryKey regkeyCU = Registry.CurrentUser.CreateSubKey("Software");
-				RegistryKey tmp = regkeyCU.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
-				tmp.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+				RegistryKey rkAddIns = regkeyCU.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
+				rkAddIns.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
 				Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): removed old addin keys");
 			} catch (Exception ex) {
 				Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): " + ex.Message);
@@ -285,15 +285,15 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 				RegistryKey regkey = Registry.CurrentUser.CreateSubKey("Software");
 
 				try	{
-					RegistryKey regkey2 = regkey.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
-					regkey2.DeleteSubKeyTree(friendlyName);
+					RegistryKey rkAddIns = regkey.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
+					rkAddIns.DeleteSubKeyTree(friendlyName);
 				} catch (Exception ex) {
 					Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): " + ex.Message);
 				}
 
 				try	{
-					RegistryKey regkey3 = regkey.CreateSubKey(@"Microsoft\Office\14.0\Outlook\");
-					RegistryKey resiliencyKey = regkey3.CreateSubKey("Resiliency");
+					RegistryKey rkOutlook14 = regkey.CreateSubKey(@"Microsoft\Office\14.0\Outlook\");
+					RegistryKey resiliencyKey = rkOutlook14.CreateSubKey("Resiliency");
 					RegistryKey addinList = resiliencyKey.CreateSubKey("DoNotDisableAddinList");
 					addinList.DeleteValue(friendlyName);
 					Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): removed from HKCU");
@@ -517,16 +517,16 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 						 "Internal error: Office 14 User Settings key does not exist. Trying HKLM/Outlook/Addin");
 
 					try {
-						RegistryKey rkHky = null;
+						RegistryKey rkWorkingLocalMachine = null;
 
-						rkHky = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
+						rkWorkingLocalMachine = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
 						if ((Settings.Is64Bit) && (!IsOutlook64)) {
-							RegistryKey rkSoftware = rkHky;
-							rkHky = rkHky.OpenSubKey("Wow6432Node", true);
+							RegistryKey rkSoftware = rkWorkingLocalMachine;
+							rkWorkingLocalMachine = rkWorkingLocalMachine.OpenSubKey("Wow6432Node", true);
 							rkSoftware.Close();
 						}
-						RegistryKey rkworking =	rkHky.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
-						RegistryKey addInKey = rkworking.CreateSubKey(addInName);
+						RegistryKey rkAddIns =	rkWorkingLocalMachine.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
+						RegistryKey addInKey = rkAddIns.CreateSubKey(addInName);
 
                         Settings settings = new Settings();
 						addInKey.SetValue("Description", settings.OutlookCaption + " Addin in Outlook 14", RegistryValueKind.String);
@@ -535,19 +535,19 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                         addInKey.SetValue("Manifest", vstoPath + "|vstolocal", RegistryValueKind.String);
 
 						addInKey.Close();
-						rkworking.Close();
-						rkHky.Close();
+						rkAddIns.Close();
+						rkWorkingLocalMachine.Close();
 						Context.LogMessage("DoFancyGlobalRegisterAddIn14(" + addInName + "): wrote to HKLM/Outlook/Addin");
 					} catch (Exception ex) {
 						Context.LogMessage("DoFancyGlobalRegisterAddIn15(" + addInName + "): " + ex.Message);
 					}
 
 					try {
-						RegistryKey rkHky = null;
+						RegistryKey rkWorkingLocalMachine = null;
 
-						rkHky = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
-						RegistryKey rkWorking = rkHky.CreateSubKey(@"Microsoft\VSTO\Security\Inclusion");
-						RegistryKey manifestKey = rkWorking.CreateSubKey(Guid.NewGuid().ToString());
+						rkWorkingLocalMachine = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
+						RegistryKey rkInclusion = rkWorkingLocalMachine.CreateSubKey(@"Microsoft\VSTO\Security\Inclusion");
+						RegistryKey manifestKey = rkInclusion.CreateSubKey(Guid.NewGuid().ToString());
 						manifestKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
 						manifestKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
 
@@ -632,18 +632,18 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
 			}
 
 			try {
-				RegistryKey rkHky = null;
+				RegistryKey rkWorkingLocalMachine = null;
 
-				rkHky = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
+				rkWorkingLocalMachine = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
 				if ((Settings.Is64Bit) && (!IsOutlook64)) {
-					RegistryKey rkSoftware = rkHky;
-					rkHky = rkHky.OpenSubKey("Wow6432Node", true);
+					RegistryKey rkSoftware = rkWorkingLocalMachine;
+					rkWorkingLocalMachine = rkWorkingLocalMachine.OpenSubKey("Wow6432Node", true);
 					rkSoftware.Close();
 				}
-				RegistryKey rkworking = rkHky.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
+				RegistryKey rkAddIns = rkWorkingLocalMachine.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
 				// DeleteSubKey throws if the key is absent or still has subkeys. Either case is
 				// only logged.
-				rkworking.DeleteSubKey(addInName);
+				rkAddIns.DeleteSubKey(addInName);
 
 				Context.LogMessage("DoFancyGlobalUnRegisterAddIn14(" + addInName + "): deleted from HKLM/Outlook/Addin");
 			} catch (Exception ex) {
