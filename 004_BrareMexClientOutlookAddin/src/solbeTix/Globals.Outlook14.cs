@@ -119,10 +119,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     }
                     break;
                 case "btnPlayVoice":
-                    var inspectorWindow = GetInspector(control);
-                    if (inspectorWindow != null)
+                    var inspectorUI = GetInspector(control);
+                    if (inspectorUI != null)
                     {
-                        OMClientAddin_Globals.g_vox.Play(inspectorWindow.CurrentItem);
+                        OMClientAddin_Globals.g_vox.Play(inspectorUI.CurrentItem);
                     }
                     else
                     {
