@@ -128,16 +128,16 @@ namespace BrareMex.Client.OutlookAddin.telriRio
 
             try
             {
-                RegistryKey rkLocAll = Registry.LocalMachine.CreateSubKey("SOFTWARE");
+                RegistryKey rkWorkingLocalMachine = Registry.LocalMachine.CreateSubKey("SOFTWARE");
                 if (Settings.Is64Bit) //64-Bit??
                 {
-                    rkLocAll = rkLocAll.OpenSubKey("Wow6432Node", true);
+                    rkWorkingLocalMachine = rkWorkingLocalMachine.OpenSubKey("Wow6432Node", true);
                 }
 
-				RegistryKey rkAddIns = rkLocAll.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
+				RegistryKey rkAddIns = rkWorkingLocalMachine.CreateSubKey("Microsoft\\Office\\Outlook\\Addins");
 				rkAddIns.DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
 
-                RegistryKey rkExts = rkLocAll.CreateSubKey("Microsoft\\Exchange\\Client\\Extensions");
+                RegistryKey rkExts = rkWorkingLocalMachine.CreateSubKey("Microsoft\\Exchange\\Client\\Extensions");
                 rkExts.SetValue("Outlook Setup Extension", "4.0;Outxxx.dll;7;000000000000000;0000000000;OutXXX");
                 rkExts.DeleteValue("BrareMex™ Voice Client");
                 rkExts.DeleteValue("BrareMex™ Faxoptionen");
