@@ -370,10 +370,10 @@ namespace BrareMex.Client.OutlookAddin.solbeTix
                     break;
                 case "btnPlayVoice":
                     OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Debug, "OutlookExplorer Play Voice Clicked");
-                    var wantedExpUI2 = GetExplorer(control);
-                    if (wantedExpUI2 != null)
+                    var explorerUI = GetExplorer(control);
+                    if (explorerUI != null)
                     {
-                        wantedExpUI2.PlayVoice();
+                        explorerUI.PlayVoice();
                     }
                     else
                     {
