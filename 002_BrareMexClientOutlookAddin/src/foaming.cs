@@ -315,8 +315,7 @@ namespace BrareMex.Client.OutlookAddin
           }
 
           // A missing port defaults to 0 and is stored as "0".
-          ushort us = comp.getUShort(FMS_CTRL_REGPORT, 0, ref ret_val);
-          sCfgSvrPort = us.ToString();
+          sCfgSvrPort = comp.getUShort(FMS_CTRL_REGPORT, 0, ref ret_val).ToString();
         }
 
         // extract UID component computer and port
@@ -325,16 +324,14 @@ namespace BrareMex.Client.OutlookAddin
           // Unlike CFG, a loopback address is kept here as reported.
           sUIDSvrName = comp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref ret_val);
 
-          ushort us = comp.getUShort(FMS_CTRL_REGPORT, 0, ref ret_val);
-          sUIDSvrPort = us.ToString();
+          sUIDSvrPort = comp.getUShort(FMS_CTRL_REGPORT, 0, ref ret_val).ToString();
         }
 
         // Extract SNFS server data
         if (name.ToLower().CompareTo(FMS_COMP_SNFS.ToLower()) == 0)
         {
           sSNFSServerName = comp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref ret_val);
-          ushort us = comp.getUShort(FMS_CTRL_REGPORT, 0, ref ret_val);
-          sSNFSServerPort = us.ToString();
+          sSNFSServerPort = comp.getUShort(FMS_CTRL_REGPORT, 0, ref ret_val).ToString();
         }
 
         if (!String.IsNullOrEmpty(arg_sInfoComp) && name.ToLower().CompareTo(arg_sInfoComp.ToLower()) == 0)

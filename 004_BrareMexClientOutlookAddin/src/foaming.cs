@@ -275,20 +275,17 @@ namespace BrareMex.Client.OutlookAddin
                         sCfgSvrName = arg_sCtrlName;
                     }
                     
-                    ushort iTmp = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult);
-                    sCfgSvrPort = iTmp.ToString();
+                    sCfgSvrPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                 }
                 if (sTmpCompName.ToLower().CompareTo(FMS_COMP_UID.ToLower())== 0 ) 
                 {
                     sUIDSvrName = oDataComp.getString( FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
-                    ushort iTmp = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult);
-                    sUIDSvrPort = iTmp.ToString();
+                    sUIDSvrPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                 }
                 if (sTmpCompName.ToLower().CompareTo(FMS_COMP_SNFS.ToLower()) == 0)
                 {
                     sSNFSServerName = oDataComp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
-                    ushort iTmp = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult);
-                    sSNFSServerPort = iTmp.ToString();
+                    sSNFSServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                 }
                 if (!string.IsNullOrEmpty(arg_sInfoComp) && sTmpCompName.ToLower().CompareTo(arg_sInfoComp.ToLower()) == 0)
                 {
@@ -296,30 +293,25 @@ namespace BrareMex.Client.OutlookAddin
                     // The trailing 1 asks for a second port entry of RegPort; when the server
                     // reports none (iResult stays 0), the first entry is read instead, so a
                     // component with two ports is reached on the second one.
-                    ushort iTmp = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult,1);
-                    sInfoServerPort = iTmp.ToString();
+                    sInfoServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult,1).ToString();
                     if (iResult == 0)
                     {
-                        ushort jTmp = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult);
-                        sInfoServerPort = jTmp.ToString();
+                        sInfoServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                     }
                 }
                 if (!string.IsNullOrEmpty(arg_sVoiceComp) && sTmpCompName.ToLower().CompareTo(arg_sVoiceComp.ToLower()) == 0)
                 {
                     sVoiceServerName = oDataComp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
-                    ushort iTmp = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult, 1);
-                    sVoiceServerPort = iTmp.ToString();
+                    sVoiceServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult, 1).ToString();
                     if (iResult == 0)
                     {
-                        ushort jTmp = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult);
-                        sVoiceServerPort = jTmp.ToString();
+                        sVoiceServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                     }
                 }
                 if (!string.IsNullOrEmpty(arg_sVoiceGwComp) && sTmpCompName.ToLower().CompareTo(arg_sVoiceGwComp.ToLower()) == 0)
                 {
                     sVoiceGwServerName = oDataComp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
-                    ushort iTmp = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult, 1);
-                    sVoiceGwServerPort = iTmp.ToString();
+                    sVoiceGwServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult, 1).ToString();
                     if (iResult == 0)
                     {
                         sVoiceGwServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
