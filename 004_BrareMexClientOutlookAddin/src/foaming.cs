@@ -165,9 +165,9 @@ namespace BrareMex.Client.OutlookAddin
         /// </summary>
         internal static bool CreateFoamInitStrings(string arg_sCtrlName, string arg_sCtrlPort, string arg_sInfoComp, string arg_sVoiceComp, string arg_sVoiceGwComp)
         {
-            string sTmpCompName;
+            string sCompName;
             int iResult = 0;
-            int iCount = 0;
+            int iCompIdx = 0;
 
             if (OMClientAddin_Globals.g_log != null)
             {
@@ -254,16 +254,16 @@ namespace BrareMex.Client.OutlookAddin
             }
 
             /* iterate through registration list of control component to find cfg and uid connection */
-            iCount = 0;
+            iCompIdx = 0;
             // The loop ends at the first index for which getSubUnit returns false, so the
             // registration list is read from 0 upward with no gaps. One data unit is reused for
             // every entry.
-            for (CsFoamDataUnit oDataComp = new CsFoamDataUnit(); oRegList.getSubUnit(FMS_CTRL_REGLIST_COMPONENT, iCount, ref oDataComp); iCount++)
+            for (CsFoamDataUnit oDataComp = new CsFoamDataUnit(); oRegList.getSubUnit(FMS_CTRL_REGLIST_COMPONENT, iCompIdx, ref oDataComp); iCompIdx++)
             {
-                sTmpCompName = oDataComp.getString(FMS_CTRL_REGNAME, "NONAME", ref iResult);
+                sCompName = oDataComp.getString(FMS_CTRL_REGNAME, "NONAME", ref iResult);
                 // Names are compared case-insensitively. If two entries match the same name, the
                 // later one wins because each match overwrites the static fields.
-                if (sTmpCompName.ToLower().CompareTo(FMS_COMP_CFG.ToLower()) == 0)
+                if (sCompName.ToLower().CompareTo(FMS_COMP_CFG.ToLower()) == 0)
                 {
                     sCfgSvrName = oDataComp.getString( FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
                     
@@ -277,17 +277,17 @@ namespace BrareMex.Client.OutlookAddin
                     
                     sCfgSvrPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                 }
-                if (sTmpCompName.ToLower().CompareTo(FMS_COMP_UID.ToLower())== 0 ) 
+                if (sCompName.ToLower().CompareTo(FMS_COMP_UID.ToLower())== 0 ) 
                 {
                     sUIDSvrName = oDataComp.getString( FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
                     sUIDSvrPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                 }
-                if (sTmpCompName.ToLower().CompareTo(FMS_COMP_SNFS.ToLower()) == 0)
+                if (sCompName.ToLower().CompareTo(FMS_COMP_SNFS.ToLower()) == 0)
                 {
                     sSNFSServerName = oDataComp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
                     sSNFSServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                 }
-                if (!string.IsNullOrEmpty(arg_sInfoComp) && sTmpCompName.ToLower().CompareTo(arg_sInfoComp.ToLower()) == 0)
+                if (!string.IsNullOrEmpty(arg_sInfoComp) && sCompName.ToLower().CompareTo(arg_sInfoComp.ToLower()) == 0)
                 {
                     sInfoServerName = oDataComp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
                     // The trailing 1 asks for a second port entry of RegPort; when the server
@@ -299,7 +299,7 @@ namespace BrareMex.Client.OutlookAddin
                         sInfoServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                     }
                 }
-                if (!string.IsNullOrEmpty(arg_sVoiceComp) && sTmpCompName.ToLower().CompareTo(arg_sVoiceComp.ToLower()) == 0)
+                if (!string.IsNullOrEmpty(arg_sVoiceComp) && sCompName.ToLower().CompareTo(arg_sVoiceComp.ToLower()) == 0)
                 {
                     sVoiceServerName = oDataComp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
                     sVoiceServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult, 1).ToString();
@@ -308,7 +308,7 @@ namespace BrareMex.Client.OutlookAddin
                         sVoiceServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult).ToString();
                     }
                 }
-                if (!string.IsNullOrEmpty(arg_sVoiceGwComp) && sTmpCompName.ToLower().CompareTo(arg_sVoiceGwComp.ToLower()) == 0)
+                if (!string.IsNullOrEmpty(arg_sVoiceGwComp) && sCompName.ToLower().CompareTo(arg_sVoiceGwComp.ToLower()) == 0)
                 {
                     sVoiceGwServerName = oDataComp.getString(FMS_CTRL_REGCOMPUTER, arg_sCtrlName, ref iResult);
                     sVoiceGwServerPort = oDataComp.getUShort(FMS_CTRL_REGPORT, 0, ref iResult, 1).ToString();
