@@ -451,7 +451,7 @@ namespace BrareMex.Client.OutlookAddin
     {
       Dictionary<string, Dictionary<string, string>> dicCfgSets;
       Dictionary<string, string> dicCfgSetInfo;
-      string cfgSetName;
+      string compName;
 
       try
       {
@@ -473,28 +473,28 @@ namespace BrareMex.Client.OutlookAddin
               dicCfgSetInfo = null;
               if (dicCfgSets.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out dicCfgSetInfo))
               {
-                cfgSetName = null;
-                if (dicCfgSetInfo.TryGetValue(@"InfoComp", out cfgSetName))
+                compName = null;
+                if (dicCfgSetInfo.TryGetValue(@"InfoComp", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvInfoComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvInfoComp = compName;
                 } 
                 else
                 {
                   OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
                 }
 
-                if (dicCfgSetInfo.TryGetValue(@"VoiceComp", out cfgSetName))
+                if (dicCfgSetInfo.TryGetValue(@"VoiceComp", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = compName;
                 } 
                 else
                 {
                   OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
                 }
 
-                if (dicCfgSetInfo.TryGetValue(@"VoiceGW", out cfgSetName))
+                if (dicCfgSetInfo.TryGetValue(@"VoiceGW", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = compName;
                 } 
                 else
                 {
@@ -761,7 +761,7 @@ namespace BrareMex.Client.OutlookAddin
     {
       Dictionary<string, Dictionary<string, string>> dicCfgSets;
       Dictionary<string, string> dicCfgSetInfo;
-      string cfgSetName;
+      string compName;
 
       try
       {
@@ -779,28 +779,28 @@ namespace BrareMex.Client.OutlookAddin
               dicCfgSetInfo = null;
               if (dicCfgSets.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out dicCfgSetInfo))
               {
-                cfgSetName = null;
-                if (dicCfgSetInfo.TryGetValue(@"InfoComp", out cfgSetName))
+                compName = null;
+                if (dicCfgSetInfo.TryGetValue(@"InfoComp", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvInfoComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvInfoComp = compName;
                 }
                 else
                 {
                   OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
                 }
 
-                if (dicCfgSetInfo.TryGetValue(@"VoiceComp", out cfgSetName))
+                if (dicCfgSetInfo.TryGetValue(@"VoiceComp", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = compName;
                 }
                 else
                 {
                   OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
                 }
 
-                if (dicCfgSetInfo.TryGetValue(@"VoiceGW", out cfgSetName))
+                if (dicCfgSetInfo.TryGetValue(@"VoiceGW", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = compName;
                 }
                 else
                 {
@@ -1262,7 +1262,7 @@ namespace BrareMex.Client.OutlookAddin
 
       Dictionary<string, Dictionary<string, string>> dicCfgSets;
       Dictionary<string, string> dicCfgSetInfo;
-      string cfgSetName;
+      string compName;
 
       try
       {
@@ -1282,28 +1282,28 @@ namespace BrareMex.Client.OutlookAddin
               dicCfgSetInfo = null;
               if (dicCfgSets.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out dicCfgSetInfo))
               {
-                cfgSetName = null;
-                if (dicCfgSetInfo.TryGetValue(@"InfoComp", out cfgSetName))
+                compName = null;
+                if (dicCfgSetInfo.TryGetValue(@"InfoComp", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvInfoComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvInfoComp = compName;
                 }
                 else
                 {
                   OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
                 }
 
-                if (dicCfgSetInfo.TryGetValue(@"VoiceComp", out cfgSetName))
+                if (dicCfgSetInfo.TryGetValue(@"VoiceComp", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = compName;
                 }
                 else
                 {
                   OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
                 }
 
-                if (dicCfgSetInfo.TryGetValue(@"VoiceGW", out cfgSetName))
+                if (dicCfgSetInfo.TryGetValue(@"VoiceGW", out compName))
                 {
-                  OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = cfgSetName;
+                  OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = compName;
                 }
                 else
                 {
