@@ -530,30 +530,30 @@ namespace BrareMex.Client.OutlookAddin
       string userName = OMClientAddin_Globals.g_Settings.UserName;
       
       // Get UserId from InfoServer
-      CsFoamDataUnit oanReq = new CsFoamDataUnit(true);
+      CsFoamDataUnit userIdReq = new CsFoamDataUnit(true);
 
-      if (oanReq.isData())
+      if (userIdReq.isData())
       {
-        oanReq.setString("Command", "GetUserId");
-        oanReq.setString("MessageType", "rpcinfo");
-        oanReq.setString("QueryString", userName);
-        oanReq.setString("QueryType", "login");
+        userIdReq.setString("Command", "GetUserId");
+        userIdReq.setString("MessageType", "rpcinfo");
+        userIdReq.setString("QueryString", userName);
+        userIdReq.setString("QueryType", "login");
 
-        CsFoamConnection oanInfoConn = new CsFoamConnection(InfoConn);
+        CsFoamConnection infoConn = new CsFoamConnection(InfoConn);
 
-        if (oanInfoConn.isOk())
+        if (infoConn.isOk())
         {
           if (OMClientAddin_Globals.g_log != null)
-            OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("GetUserInfo: send GetUserId to InfoServer '{0}' '{1}'", InfoConn, oanReq.DumpBuf()));
+            OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("GetUserInfo: send GetUserId to InfoServer '{0}' '{1}'", InfoConn, userIdReq.DumpBuf()));
 
-          if (oanInfoConn.sendData(ref oanReq))
+          if (infoConn.sendData(ref userIdReq))
           {
             CsFoamDataUnit gotUserId = new CsFoamDataUnit();
 
             // In the reply handling, ret_val is non-zero only when the field was found. Status is
             // tried first and Result is the fallback. Failure means a non-zero code or neither
             // field present.
-            if (oanInfoConn.receiveDataTimeout(ref gotUserId, 10))
+            if (infoConn.receiveDataTimeout(ref gotUserId, 10))
             {
               if (OMClientAddin_Globals.g_log != null)
                 OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("GetUserInfo: receive GetUserId '{0}'", gotUserId.DumpBuf()));
@@ -585,21 +585,21 @@ namespace BrareMex.Client.OutlookAddin
 
               // The second request goes over the same info connection, so the order send, receive,
               // send, receive must be kept.
-              CsFoamDataUnit oanReq2 = new CsFoamDataUnit(true);
-              if (oanReq2.isData())
+              CsFoamDataUnit userInfoReq = new CsFoamDataUnit(true);
+              if (userInfoReq.isData())
               {
-                oanReq2.setString("Command", "GetUserInfo");
-                oanReq2.setString("MessageType", "rpcinfo");
-                oanReq2.setString("UserId", userId);
+                userInfoReq.setString("Command", "GetUserInfo");
+                userInfoReq.setString("MessageType", "rpcinfo");
+                userInfoReq.setString("UserId", userId);
 
                 if (OMClientAddin_Globals.g_log != null)
-                  OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("GetUserInfo: send GetUserInfo to InfoServer '{0}' '{1}'", InfoConn, oanReq2.DumpBuf()));
+                  OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("GetUserInfo: send GetUserInfo to InfoServer '{0}' '{1}'", InfoConn, userInfoReq.DumpBuf()));
 
-                if (oanInfoConn.sendData(ref oanReq2))
+                if (infoConn.sendData(ref userInfoReq))
                 {
                   CsFoamDataUnit responseUserInfo = new CsFoamDataUnit();
 
-                  if (oanInfoConn.receiveDataTimeout(ref responseUserInfo, 10))
+                  if (infoConn.receiveDataTimeout(ref responseUserInfo, 10))
                   {
                     if (OMClientAddin_Globals.g_log != null)
                       OMClientAddin_Globals.g_log.Log(Level.Debug, "GetUserInfo: receive GetUserInfo");
@@ -666,7 +666,7 @@ namespace BrareMex.Client.OutlookAddin
           else if (OMClientAddin_Globals.g_log != null)
             OMClientAddin_Globals.g_log.Log(Level.Exception, "GetUserInfo: can't send UserId request");
 
-          oanInfoConn.disconnectFromServer();
+          infoConn.disconnectFromServer();
         }
         else if (OMClientAddin_Globals.g_log != null)
           OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("GetUserInfo:  can't connect to Infoserver {0}", InfoConn));
@@ -676,30 +676,30 @@ namespace BrareMex.Client.OutlookAddin
       // the info stage succeeded.
       if (!string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxNumber))
       {
-        CsFoamDataUnit oanVoiceReq = new CsFoamDataUnit(true);
-        if (oanVoiceReq.isData())
+        CsFoamDataUnit voiceReq = new CsFoamDataUnit(true);
+        if (voiceReq.isData())
         {
-          oanVoiceReq.setString("MessageType", "MSXVoiceClient");
-          oanVoiceReq.setString("Function", "MSXClientCall");
-          oanVoiceReq.setString("ClientFunction", "GetMSXUserProps");
-          oanVoiceReq.setString("VoiceComp", OMClientAddin_Globals.g_Settings.FmsrvVoiceComp);
+          voiceReq.setString("MessageType", "MSXVoiceClient");
+          voiceReq.setString("Function", "MSXClientCall");
+          voiceReq.setString("ClientFunction", "GetMSXUserProps");
+          voiceReq.setString("VoiceComp", OMClientAddin_Globals.g_Settings.FmsrvVoiceComp);
           // VoiceConn in the request carries the voice gateway component name, not the VoiceConn
           // connection string.
-          oanVoiceReq.setString("VoiceConn", OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp);
-          oanVoiceReq.setString("VoiceAddress", OMClientAddin_Globals.g_Settings.VoxNumber);
+          voiceReq.setString("VoiceConn", OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp);
+          voiceReq.setString("VoiceAddress", OMClientAddin_Globals.g_Settings.VoxNumber);
 
-          CsFoamConnection oanVoiceConn = new CsFoamConnection(VoiceConn);
+          CsFoamConnection voiceConn = new CsFoamConnection(VoiceConn);
 
-          if (oanVoiceConn.isOk())
+          if (voiceConn.isOk())
           {
             if (OMClientAddin_Globals.g_log != null)
-              OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("GetUserInfo: send GetMsxUserInfo to VoiceServer '{0}' '{1}'", VoiceConn, oanVoiceReq.DumpBuf()));
+              OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("GetUserInfo: send GetMsxUserInfo to VoiceServer '{0}' '{1}'", VoiceConn, voiceReq.DumpBuf()));
 
-            if (oanVoiceConn.sendData(ref oanVoiceReq))
+            if (voiceConn.sendData(ref voiceReq))
             {
               CsFoamDataUnit gotUserInfo = new CsFoamDataUnit();
 
-              if (oanVoiceConn.receiveDataTimeout(ref gotUserInfo, 10))
+              if (voiceConn.receiveDataTimeout(ref gotUserInfo, 10))
               {
                 int rpcResult = 0;
 
@@ -708,7 +708,7 @@ namespace BrareMex.Client.OutlookAddin
                 if (OMClientAddin_Globals.g_log != null)
                   OMClientAddin_Globals.g_log.Log(Level.Debug, "GetUserInfo: receive GetMsxUserInfo");
 
-                oanVoiceConn.disconnectFromServer();
+                voiceConn.disconnectFromServer();
 
                 // Success needs ProcessFoamJob present and equal to 0. A missing field defaults to
                 // -1 and also leaves ret_val at 0.
@@ -743,7 +743,7 @@ namespace BrareMex.Client.OutlookAddin
             else if (OMClientAddin_Globals.g_log != null)
               OMClientAddin_Globals.g_log.Log(Level.Exception, "GetUserInfo: can't send SetUserInfo request");
 
-            oanVoiceConn.disconnectFromServer();
+            voiceConn.disconnectFromServer();
           }
           else if (OMClientAddin_Globals.g_log != null)
             OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("GetUserInfo:  can't connect to VoiceServer {0}", VoiceConn));
@@ -831,61 +831,61 @@ namespace BrareMex.Client.OutlookAddin
         return false;
       }
       
-      CsFoamDataUnit oanReq = new CsFoamDataUnit(true);
-      if (oanReq.isData())
+      CsFoamDataUnit voiceReq = new CsFoamDataUnit(true);
+      if (voiceReq.isData())
       {
-        oanReq.setString("MessageType", "MSXVoiceClient");
-        oanReq.setString("Function", "MSXClientCall");
-        oanReq.setString("ClientFunction", "SetMSXUserProps");
-        oanReq.setString("VoiceComp", OMClientAddin_Globals.g_Settings.FmsrvVoiceComp);
-        oanReq.setString("VoiceConn", OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp);
-        oanReq.setString("VoiceAddress", OMClientAddin_Globals.g_Settings.VoxNumber);
+        voiceReq.setString("MessageType", "MSXVoiceClient");
+        voiceReq.setString("Function", "MSXClientCall");
+        voiceReq.setString("ClientFunction", "SetMSXUserProps");
+        voiceReq.setString("VoiceComp", OMClientAddin_Globals.g_Settings.FmsrvVoiceComp);
+        voiceReq.setString("VoiceConn", OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp);
+        voiceReq.setString("VoiceAddress", OMClientAddin_Globals.g_Settings.VoxNumber);
         // All three AllowedNumber fields are always sent. An empty string fills each slot that is
         // not in the list, so fewer entries than three overwrite the remaining slots on the server
         // with empty values.
         if (OMClientAddin_Globals.g_Settings.VoxAllowed.Count > 0)
         {
-          oanReq.setString("AllowedNumber_1", OMClientAddin_Globals.g_Settings.VoxAllowed[0]);
+          voiceReq.setString("AllowedNumber_1", OMClientAddin_Globals.g_Settings.VoxAllowed[0]);
         }
         else
         {
-          oanReq.setString("AllowedNumber_1", "");
+          voiceReq.setString("AllowedNumber_1", "");
         }
         if (OMClientAddin_Globals.g_Settings.VoxAllowed.Count > 1)
         {
-          oanReq.setString("AllowedNumber_2", OMClientAddin_Globals.g_Settings.VoxAllowed[1]);
+          voiceReq.setString("AllowedNumber_2", OMClientAddin_Globals.g_Settings.VoxAllowed[1]);
         }
         else
         {
-          oanReq.setString("AllowedNumber_2", "");
+          voiceReq.setString("AllowedNumber_2", "");
         }
         if (OMClientAddin_Globals.g_Settings.VoxAllowed.Count > 2)
         {
-          oanReq.setString("AllowedNumber_3", OMClientAddin_Globals.g_Settings.VoxAllowed[2]);
+          voiceReq.setString("AllowedNumber_3", OMClientAddin_Globals.g_Settings.VoxAllowed[2]);
         }
         else
         {
-          oanReq.setString("AllowedNumber_3", "");
+          voiceReq.setString("AllowedNumber_3", "");
         }
-        oanReq.setString("User_Pin", OMClientAddin_Globals.g_Settings.VoxPin);
-        oanReq.setString("User_Script", OMClientAddin_Globals.g_Settings.VoxProject);
-        oanReq.setString("User_Audio", OMClientAddin_Globals.g_Settings.VoxLanguage);
-        oanReq.setString("User_Log_Call", OMClientAddin_Globals.g_Settings.VoxLogCall);
-        oanReq.setString("User_EnableCallerNumberReporting", OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting);
-        oanReq.setString("User_ToMyPhoneNumber", OMClientAddin_Globals.g_Settings.VoxToMyPhone);
+        voiceReq.setString("User_Pin", OMClientAddin_Globals.g_Settings.VoxPin);
+        voiceReq.setString("User_Script", OMClientAddin_Globals.g_Settings.VoxProject);
+        voiceReq.setString("User_Audio", OMClientAddin_Globals.g_Settings.VoxLanguage);
+        voiceReq.setString("User_Log_Call", OMClientAddin_Globals.g_Settings.VoxLogCall);
+        voiceReq.setString("User_EnableCallerNumberReporting", OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting);
+        voiceReq.setString("User_ToMyPhoneNumber", OMClientAddin_Globals.g_Settings.VoxToMyPhone);
         
-        CsFoamConnection oanVoiceConn = new CsFoamConnection(VoiceConn);
+        CsFoamConnection voiceConn = new CsFoamConnection(VoiceConn);
 
-        if (oanVoiceConn.isOk())
+        if (voiceConn.isOk())
         {
           if (OMClientAddin_Globals.g_log != null)
             OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("SetUserInfo: send SetMSXUserProps to VoiceServer '{0}'", VoiceConn));
 
-          if (oanVoiceConn.sendData(ref oanReq))
+          if (voiceConn.sendData(ref voiceReq))
           {
             CsFoamDataUnit gotUserInfo = new CsFoamDataUnit();
 
-            if (oanVoiceConn.receiveDataTimeout(ref gotUserInfo, 10))
+            if (voiceConn.receiveDataTimeout(ref gotUserInfo, 10))
             {
               int rpcResult = 0;
               int ret_val = 0;
@@ -893,7 +893,7 @@ namespace BrareMex.Client.OutlookAddin
               if (OMClientAddin_Globals.g_log != null)
                 OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("SetUserInfo: receive SetMSXUserProps '{0}'", gotUserInfo.DumpBuf()));
 
-              oanVoiceConn.disconnectFromServer();
+              voiceConn.disconnectFromServer();
 
               // Same success rule as in GetUserInfo: the field must be present and 0.
               rpcResult = gotUserInfo.getLong("ProcessFoamJob", -1, ref ret_val);
@@ -912,7 +912,7 @@ namespace BrareMex.Client.OutlookAddin
           else if (OMClientAddin_Globals.g_log != null)
             OMClientAddin_Globals.g_log.Log(Level.Exception, "SetUserInfo: can't send SetMSXUserProps request");
 
-          oanVoiceConn.disconnectFromServer();
+          voiceConn.disconnectFromServer();
         }
         else if (OMClientAddin_Globals.g_log != null)
           OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("SetUserInfo:  can't connect to VoiceServer {0}", VoiceConn));
