@@ -486,7 +486,7 @@ namespace BrareMex.Client.OutlookAddin
                                     string.Format("GetUserInfo: receive GetUserId '{0}'", oUserIdResult.DumpBuf()));
                             }
                             iResult = 0;
-                            string strRcUsername = strUsername;
+                            string strUserId = strUsername;
                             // Status is read first and Result only when Status is absent, so a
                             // reply may carry either key.
                             long lResult = oUserIdResult.getLong("Status", -1, ref iResult);
@@ -502,20 +502,20 @@ namespace BrareMex.Client.OutlookAddin
                                 if (OMClientAddin_Globals.g_log != null)
                                 {
                                     OMClientAddin_Globals.g_log.Log(Level.Exception,
-                                        string.Format("GetUserInfo: GetUserId failed --> trying Username '{0}' as Id", strRcUsername));
+                                        string.Format("GetUserInfo: GetUserId failed --> trying Username '{0}' as Id", strUserId));
                                 }
                             }
-                            strRcUsername = oUserIdResult.getString("UserId", strRcUsername, ref iResult);
+                            strUserId = oUserIdResult.getString("UserId", strUserId, ref iResult);
                             // Both a missing UserId field and an empty one fall back to the login
                             // name, so the GetUserInfo request below always gets a non-empty id
                             // when the login name is set.
-                            if (iResult == 0 || string.IsNullOrEmpty(strRcUsername))
+                            if (iResult == 0 || string.IsNullOrEmpty(strUserId))
                             {
-                                strRcUsername = strUsername;
+                                strUserId = strUsername;
                                 if (OMClientAddin_Globals.g_log != null)
                                 {
                                     OMClientAddin_Globals.g_log.Log(Level.Exception,
-                                        string.Format("GetUserInfo: GetUserId failed --> trying Username '{0}' as Id", strRcUsername));
+                                        string.Format("GetUserInfo: GetUserId failed --> trying Username '{0}' as Id", strUserId));
                                 }
                             }
                             CsFoamDataUnit oUserInfoQuery = new CsFoamDataUnit(true);
@@ -523,7 +523,7 @@ namespace BrareMex.Client.OutlookAddin
                             {
                                 oUserInfoQuery.setString("Command", "GetUserInfo");
                                 oUserInfoQuery.setString("MessageType", "rpcinfo");
-                                oUserInfoQuery.setString("UserId", strRcUsername);
+                                oUserInfoQuery.setString("UserId", strUserId);
 
                                 if (OMClientAddin_Globals.g_log != null)
                                 {
@@ -558,7 +558,7 @@ namespace BrareMex.Client.OutlookAddin
                                             if (OMClientAddin_Globals.g_log != null)
                                             {
                                                 OMClientAddin_Globals.g_log.Log(Level.Info,
-                                                    string.Format("GetUserInfo: GetUserInfo with UserId '{0}' succeeded", strRcUsername));
+                                                    string.Format("GetUserInfo: GetUserInfo with UserId '{0}' succeeded", strUserId));
                                             }
                                             OMClientAddin_Globals.g_Settings.VoxPhoneNumber = oUserInfoResult.getString("CtiPhone", OMClientAddin_Globals.g_Settings.VoxPhoneNumber, ref iResult);
                                             OMClientAddin_Globals.g_Settings.VoxToMyPhoneMsn = oUserInfoResult.getString("ToMyPhoneOAD", OMClientAddin_Globals.g_Settings.VoxToMyPhoneMsn, ref iResult);
