@@ -986,21 +986,21 @@ namespace BrareMex.Client.OutlookAddin
           // Only sub-units are taken as sets. Plain values at this level are skipped.
           if (ret_type == FOAM_DATA_TYPE.FoamTypeStruct)
           {
-            CsFoamDataUnit tbEnt = new CsFoamDataUnit(rdata.getSubUnit(element));
-            if (tbEnt.isData())
+            CsFoamDataUnit cfgSet = new CsFoamDataUnit(rdata.getSubUnit(element));
+            if (cfgSet.isData())
             {
-              Dictionary<string, string> dic = new Dictionary<string, string>();
-              dic.Add("StoreComp", tbEnt.getString("StoreComp", "", ref ret_val));
-              dic.Add("VoiceComp", tbEnt.getString("VoiceComp", "", ref ret_val));
-              dic.Add("VoiceGW", tbEnt.getString("VoiceGW", "", ref ret_val));
-              dic.Add("CtiComp", tbEnt.getString("CtiComp", "", ref ret_val));
-              dic.Add("InfoComp", tbEnt.getString("InfoComp", "", ref ret_val));
-              dic.Add("FifoComp", tbEnt.getString("FifoComp", "", ref ret_val));
-              dic.Add("FaxNfyComp", tbEnt.getString("FaxNfyComp", "", ref ret_val));
-              dic.Add("FaxSndComp", tbEnt.getString("FaxSndComp", "", ref ret_val));
-              dic.Add("SmsNfyComp", tbEnt.getString("SmsNfyComp", "", ref ret_val));
-              dic.Add("DialStoreComp", tbEnt.getString("DialStoreComp", "", ref ret_val));
-              rslt.Add(element, dic);
+              Dictionary<string, string> dicCompNames = new Dictionary<string, string>();
+              dicCompNames.Add("StoreComp", cfgSet.getString("StoreComp", "", ref ret_val));
+              dicCompNames.Add("VoiceComp", cfgSet.getString("VoiceComp", "", ref ret_val));
+              dicCompNames.Add("VoiceGW", cfgSet.getString("VoiceGW", "", ref ret_val));
+              dicCompNames.Add("CtiComp", cfgSet.getString("CtiComp", "", ref ret_val));
+              dicCompNames.Add("InfoComp", cfgSet.getString("InfoComp", "", ref ret_val));
+              dicCompNames.Add("FifoComp", cfgSet.getString("FifoComp", "", ref ret_val));
+              dicCompNames.Add("FaxNfyComp", cfgSet.getString("FaxNfyComp", "", ref ret_val));
+              dicCompNames.Add("FaxSndComp", cfgSet.getString("FaxSndComp", "", ref ret_val));
+              dicCompNames.Add("SmsNfyComp", cfgSet.getString("SmsNfyComp", "", ref ret_val));
+              dicCompNames.Add("DialStoreComp", cfgSet.getString("DialStoreComp", "", ref ret_val));
+              rslt.Add(element, dicCompNames);
             }
           }
 

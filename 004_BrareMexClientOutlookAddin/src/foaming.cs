@@ -975,14 +975,14 @@ namespace BrareMex.Client.OutlookAddin
                         string.Format("GetFmsrvCfgSets: Analyzing file data {0}\n", oFileInfo.DumpBuf()));
                 }
                 CsFoamDataUnit oFileData = new CsFoamDataUnit(oFileInfo.getSubUnit(FOAM_CFG_DATA));
-                FOAM_DATA_TYPE eed = oFileData.getFirstElement(ref sElem, ref ptHandle);
+                FOAM_DATA_TYPE eElemType = oFileData.getFirstElement(ref sElem, ref ptHandle);
                 int iErrRec = 0;
                 // Elements are walked until getNextElement reports FOAM_DATA_TYPE.FoamTypeInvalid, which ends
                 // the enumeration; only sub-units become configuration sets and plain values are
                 // skipped.
-                while(eed != FOAM_DATA_TYPE.FoamTypeInvalid)
+                while(eElemType != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
-                    if(eed == FOAM_DATA_TYPE.FoamTypeStruct)
+                    if(eElemType == FOAM_DATA_TYPE.FoamTypeStruct)
                     {
                         CsFoamDataUnit oCfgSet = new CsFoamDataUnit(oFileData.getSubUnit(sElem));
                         if(oCfgSet.isData())
@@ -1005,7 +1005,7 @@ namespace BrareMex.Client.OutlookAddin
                             dicCfgSets.Add(sElem, dicCompNames);
                         }
                     }
-                    eed = oFileData.getNextElement(ref sElem, ref ptHandle);
+                    eElemType = oFileData.getNextElement(ref sElem, ref ptHandle);
                 }
 
                 return dicCfgSets;
