@@ -1043,8 +1043,7 @@ namespace BrareMex.Client.OutlookAddin
         return null;
       }
 
-      string snfsMountPath = "FMSRVCFG_GET_VOICE_PROJECT_NAMES";
-      CsSnfsClient snfsClient = new CsSnfsClient(sSNFSServerName, sSNFSServerPort, FOAM_SNFS_ALIAS, snfsMountPath);
+      CsSnfsClient snfsClient = new CsSnfsClient(sSNFSServerName, sSNFSServerPort, FOAM_SNFS_ALIAS, "FMSRVCFG_GET_VOICE_PROJECT_NAMES");
       if (!snfsClient.isData())
       {
         if (OMClientAddin_Globals.g_log != null)
@@ -1167,8 +1166,7 @@ namespace BrareMex.Client.OutlookAddin
         return null;
       }
 
-      string snfsMountPath = "FMSRVCFG_GET_AUDIO_PROJECT_NAMES";
-      CsSnfsClient snfsClient = new CsSnfsClient(sSNFSServerName, sSNFSServerPort, FOAM_SNFS_ALIAS, snfsMountPath);
+      CsSnfsClient snfsClient = new CsSnfsClient(sSNFSServerName, sSNFSServerPort, FOAM_SNFS_ALIAS, "FMSRVCFG_GET_AUDIO_PROJECT_NAMES");
       if (!snfsClient.isData())
       {
         if (OMClientAddin_Globals.g_log != null)

@@ -1051,9 +1051,7 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 return null;
             }
-            string sMountDir = "FMSRVCFG_GET_VOICE_PROJECT_NAMES";
-         
-            CsSnfsClient oSnfsData = new CsSnfsClient(sSNFSServerName, sSNFSServerPort, FOAM_SNFS_ALIAS, sMountDir);
+            CsSnfsClient oSnfsData = new CsSnfsClient(sSNFSServerName, sSNFSServerPort, FOAM_SNFS_ALIAS, "FMSRVCFG_GET_VOICE_PROJECT_NAMES");
             if (!oSnfsData.isData())
             { 
                 if (OMClientAddin_Globals.g_log != null)
@@ -1195,9 +1193,7 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 return null;
             }
-            string sMountDir = "FMSRVCFG_GET_AUDIO_PROJECT_NAMES";
-         
-            CsSnfsClient oSnfsData = new CsSnfsClient(sSNFSServerName, sSNFSServerPort, FOAM_SNFS_ALIAS, sMountDir);
+            CsSnfsClient oSnfsData = new CsSnfsClient(sSNFSServerName, sSNFSServerPort, FOAM_SNFS_ALIAS, "FMSRVCFG_GET_AUDIO_PROJECT_NAMES");
             if (!oSnfsData.isData())
             { 
                 if (OMClientAddin_Globals.g_log != null)
