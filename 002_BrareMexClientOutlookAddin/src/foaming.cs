@@ -1097,12 +1097,7 @@ namespace BrareMex.Client.OutlookAddin
                 // this method catches it.
                 if (item.Length == 2)
                 {
-                  string name;
-                  string val;
-                  
-                  name = item[0].Trim();
-                  val = item[1].Trim();
-                  ProjDic.Add(name, val);
+                  ProjDic.Add(item[0].Trim(), item[1].Trim());
                 }
               }
             }
@@ -1210,12 +1205,7 @@ namespace BrareMex.Client.OutlookAddin
                 item = lineTrim.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
                 if (item.Length == 2)
                 {
-                  string name;
-                  string val;
-
-                  name = item[0].Trim();
-                  val = item[1].Trim();
-                  ProjDic.Add(name, val);
+                  ProjDic.Add(item[0].Trim(), item[1].Trim());
                 }
               }
             }

@@ -1110,11 +1110,9 @@ namespace BrareMex.Client.OutlookAddin
                             string[] k = t.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
                             if (k.Length == 2)
                             {
-                                string k0 = k[0].Trim();
-                                string k1 = k[1].Trim();
                                 // Dictionary.Add throws on a repeated key, so an event.ini with
                                 // the same key twice raises an exception that is not caught here.
-                                dicElem.Add(k0, k1);
+                                dicElem.Add(k[0].Trim(), k[1].Trim());
                             }
                         }
                     }
@@ -1245,9 +1243,7 @@ namespace BrareMex.Client.OutlookAddin
                             string[] k = t.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
                             if (k.Length == 2)
                             {
-                                string k0 = k[0].Trim();
-                                string k1 = k[1].Trim();
-                                dicElem.Add(k0, k1);
+                                dicElem.Add(k[0].Trim(), k[1].Trim());
                             }
                         }
                     }
