@@ -1061,9 +1061,9 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 return null;
             }
-            string[] ctnames = null;
-            string[] cinames = null;
-            if (!oSnfsData.GetDirectoryContent("data/voice", out ctnames, out cinames))
+            string[] saDirs = null;
+            string[] saFiles = null;
+            if (!oSnfsData.GetDirectoryContent("data/voice", out saDirs, out saFiles))
             {
                 if (OMClientAddin_Globals.g_log != null)
                 {
@@ -1079,11 +1079,11 @@ namespace BrareMex.Client.OutlookAddin
                     "GetVoxProjectNames: analyzing project directories");
             }
 
-            // stCol collects the same names as the keys of oDic but is not returned.
-            StringCollection stCol = new StringCollection();
-            Dictionary<string, string> oDic= new Dictionary<string,string>();
+            // scProjectNames collects the same names as the keys of dicProjects but is not returned.
+            StringCollection scProjectNames = new StringCollection();
+            Dictionary<string, string> dicProjects= new Dictionary<string,string>();
             
-            foreach (string sProdir in ctnames)
+            foreach (string sProdir in saDirs)
             {
                 // Entries starting with "." are skipped.
                 if (sProdir.StartsWith("."))
@@ -1092,7 +1092,7 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 
                 string sEventIni = null;
-                Dictionary<string, string> dicElem = new Dictionary<string,string>();
+                Dictionary<string, string> dicEventIni = new Dictionary<string,string>();
 
                 // A directory whose event.ini cannot be read is left out.
                 if (oSnfsData.ReadTextFile("data/voice/" + sProdir + "/event.ini", out sEventIni))
@@ -1102,56 +1102,56 @@ namespace BrareMex.Client.OutlookAddin
                     // into more than two parts and is ignored. Example: "Name = Main" gives key
                     // "Name", value "Main".
                     string[] saEventIni = sEventIni.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (string s in saEventIni)
+                    foreach (string sLine in saEventIni)
                     {
-                        string t = s.Trim();
-                        if (t.Contains("=") && !t.StartsWith("=") && !t.EndsWith("="))
+                        string sLineTrim = sLine.Trim();
+                        if (sLineTrim.Contains("=") && !sLineTrim.StartsWith("=") && !sLineTrim.EndsWith("="))
                         {
-                            string[] k = t.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
-                            if (k.Length == 2)
+                            string[] saKeyValue = sLineTrim.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (saKeyValue.Length == 2)
                             {
                                 // Dictionary.Add throws on a repeated key, so an event.ini with
                                 // the same key twice raises an exception that is not caught here.
-                                dicElem.Add(k[0].Trim(), k[1].Trim());
+                                dicEventIni.Add(saKeyValue[0].Trim(), saKeyValue[1].Trim());
                             }
                         }
                     }
                     string sVal = null;
                     // Both capitalisations are checked because the dictionary is case-sensitive. A
                     // project without any Loadable or Type line is still listed.
-                    if (dicElem.TryGetValue("Loadable", out sVal) && sVal != "1")
+                    if (dicEventIni.TryGetValue("Loadable", out sVal) && sVal != "1")
                     {
                         continue;
                     }
-                    if (dicElem.TryGetValue("loadable", out sVal) && sVal != "1")
+                    if (dicEventIni.TryGetValue("loadable", out sVal) && sVal != "1")
                     {
                         continue;
                     }
-                    if (dicElem.TryGetValue("Type", out sVal) && sVal != "Project")
+                    if (dicEventIni.TryGetValue("Type", out sVal) && sVal != "Project")
                     {
                         continue;
                     }
-                    if (dicElem.TryGetValue("type", out sVal) && sVal != "Project")
+                    if (dicEventIni.TryGetValue("type", out sVal) && sVal != "Project")
                     {
                         continue;
                     }
                     // The display name comes from Name, then name, else the directory name. The
                     // returned map goes from display name to directory; two projects with the same
                     // display name make Add throw.
-                    if (dicElem.TryGetValue("Name", out sVal))
+                    if (dicEventIni.TryGetValue("Name", out sVal))
                     {
-                        oDic.Add(sVal, sProdir);
-                        stCol.Add(sVal);
+                        dicProjects.Add(sVal, sProdir);
+                        scProjectNames.Add(sVal);
                     }
-                    else if (dicElem.TryGetValue("name", out sVal))
+                    else if (dicEventIni.TryGetValue("name", out sVal))
                     {
-                        oDic.Add(sVal, sProdir);
-                        stCol.Add(sVal);
+                        dicProjects.Add(sVal, sProdir);
+                        scProjectNames.Add(sVal);
                     }
                     else
                     {
-                        oDic.Add(sProdir, sProdir);
-                        stCol.Add(sProdir);
+                        dicProjects.Add(sProdir, sProdir);
+                        scProjectNames.Add(sProdir);
                     }
                     
                }
@@ -1159,7 +1159,7 @@ namespace BrareMex.Client.OutlookAddin
             // The SNFS mount is released on the success path and after a failed directory read;
             // the caller gets null on any failure.
             oSnfsData.UMount();
-            return oDic;
+            return dicProjects;
 
         }
 
@@ -1201,9 +1201,9 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 return null;
             }
-            string[] ctnames = null;
-            string[] cinames = null;
-            if (!oSnfsData.GetDirectoryContent("data/voice/Audio", out ctnames, out cinames))
+            string[] saDirs = null;
+            string[] saFiles = null;
+            if (!oSnfsData.GetDirectoryContent("data/voice/Audio", out saDirs, out saFiles))
             {
                 if (OMClientAddin_Globals.g_log != null)
                 {
@@ -1219,10 +1219,10 @@ namespace BrareMex.Client.OutlookAddin
                     "GetVoxLanguageNames: analyzing project directories");
             }
 
-            StringCollection stCol = new StringCollection();
-            Dictionary<string, string> oDic= new Dictionary<string,string>();
+            StringCollection scProjectNames = new StringCollection();
+            Dictionary<string, string> dicProjects= new Dictionary<string,string>();
             
-            foreach (string sProdir in ctnames)
+            foreach (string sProdir in saDirs)
             {
                 if (sProdir.StartsWith("."))
                 {
@@ -1230,47 +1230,47 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 
                 string sEventIni = null;
-                Dictionary<string, string> dicElem = new Dictionary<string,string>();
+                Dictionary<string, string> dicEventIni = new Dictionary<string,string>();
 
                 if (oSnfsData.ReadTextFile("data/voice/Audio/" + sProdir + "/event.ini", out sEventIni))
                 {
                     string[] saEventIni = sEventIni.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (string s in saEventIni)
+                    foreach (string sLine in saEventIni)
                     {
-                        string t = s.Trim();
-                        if (t.Contains("=") && !t.StartsWith("=") && !t.EndsWith("="))
+                        string sLineTrim = sLine.Trim();
+                        if (sLineTrim.Contains("=") && !sLineTrim.StartsWith("=") && !sLineTrim.EndsWith("="))
                         {
-                            string[] k = t.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
-                            if (k.Length == 2)
+                            string[] saKeyValue = sLineTrim.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
+                            if (saKeyValue.Length == 2)
                             {
-                                dicElem.Add(k[0].Trim(), k[1].Trim());
+                                dicEventIni.Add(saKeyValue[0].Trim(), saKeyValue[1].Trim());
                             }
                         }
                     }
                     string sVal = null;
                     // Only a Type of exactly "Audio" is accepted when the key exists; a directory
                     // without a Type line is listed as a language.
-                    if (dicElem.TryGetValue("Type", out sVal) && sVal != "Audio")
+                    if (dicEventIni.TryGetValue("Type", out sVal) && sVal != "Audio")
                     {
                         continue;
                     }
                     // The map goes from display name to directory under data/voice/Audio; a
                     // repeated name makes Add throw.
-                    if (dicElem.TryGetValue("Name", out sVal))
+                    if (dicEventIni.TryGetValue("Name", out sVal))
                     {
-                        oDic.Add(sVal, sProdir);
-                        stCol.Add(sVal);
+                        dicProjects.Add(sVal, sProdir);
+                        scProjectNames.Add(sVal);
                     }
                     else
                     {
-                        oDic.Add(sProdir, sProdir);
-                        stCol.Add(sProdir);
+                        dicProjects.Add(sProdir, sProdir);
+                        scProjectNames.Add(sProdir);
                     }
                     
                }
             }
             oSnfsData.UMount();
-            return oDic;
+            return dicProjects;
 
         }
 
