@@ -1090,39 +1090,39 @@ namespace BrareMex.Client.OutlookAddin
               // Only lines of the form key=value with text on both sides are used.
               if (lineTrim.Contains("=") && !lineTrim.StartsWith("=") && !lineTrim.EndsWith("="))
               {
-                string[] item;
-                item = lineTrim.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] keyValue;
+                keyValue = lineTrim.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
                 // RemoveEmptyEntries makes "a==b" give two parts. "a=b=c" gives three parts and is
                 // ignored. A key repeated within one event.ini makes Add throw, and nothing in
                 // this method catches it.
-                if (item.Length == 2)
+                if (keyValue.Length == 2)
                 {
-                  ProjDic.Add(item[0].Trim(), item[1].Trim());
+                  ProjDic.Add(keyValue[0].Trim(), keyValue[1].Trim());
                 }
               }
             }
 
-            string loadableValue = null;
+            string iniValue = null;
             // Keys are case-sensitive, so both spellings are checked. A key that is absent passes
             // its test. A directory is listed unless it sets Loadable to something other than "1"
             // or Type to something other than "Project".
-            if ((!ProjDic.TryGetValue(@"Loadable", out loadableValue) || loadableValue == @"1") &&
-                (!ProjDic.TryGetValue(@"loadable", out loadableValue) || loadableValue == @"1") &&
-                (!ProjDic.TryGetValue(@"Type", out loadableValue) || loadableValue == @"Project") &&
-                (!ProjDic.TryGetValue(@"type", out loadableValue) || loadableValue == @"Project"))
+            if ((!ProjDic.TryGetValue(@"Loadable", out iniValue) || iniValue == @"1") &&
+                (!ProjDic.TryGetValue(@"loadable", out iniValue) || iniValue == @"1") &&
+                (!ProjDic.TryGetValue(@"Type", out iniValue) || iniValue == @"Project") &&
+                (!ProjDic.TryGetValue(@"type", out iniValue) || iniValue == @"Project"))
             {
               // The display name comes from Name, then name, then the directory name. Two
               // directories with the same display name make ProjectName.Add succeed but
               // ProjDictionary.Add throw.
-              if (ProjDic.TryGetValue(@"Name", out loadableValue))
+              if (ProjDic.TryGetValue(@"Name", out iniValue))
               {
-                ProjDictionary.Add(loadableValue, projDir);
-                ProjectName.Add(loadableValue);
+                ProjDictionary.Add(iniValue, projDir);
+                ProjectName.Add(iniValue);
               }
-              else if (ProjDic.TryGetValue(@"name", out loadableValue))
+              else if (ProjDic.TryGetValue(@"name", out iniValue))
               {
-                ProjDictionary.Add(loadableValue, projDir);
-                ProjectName.Add(loadableValue);
+                ProjDictionary.Add(iniValue, projDir);
+                ProjectName.Add(iniValue);
               }
               else
               {                
@@ -1201,24 +1201,24 @@ namespace BrareMex.Client.OutlookAddin
               string lineTrim = lines[ii].Trim();
               if (lineTrim.Contains("=") && !lineTrim.StartsWith("=") && !lineTrim.EndsWith("="))
               {
-                string[] item;
-                item = lineTrim.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
-                if (item.Length == 2)
+                string[] keyValue;
+                keyValue = lineTrim.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
+                if (keyValue.Length == 2)
                 {
-                  ProjDic.Add(item[0].Trim(), item[1].Trim());
+                  ProjDic.Add(keyValue[0].Trim(), keyValue[1].Trim());
                 }
               }
             }
 
-            string loadableValue = null;
+            string iniValue = null;
             // A directory without Type is accepted. One with Type is accepted only when the value
             // is exactly "Audio".
-            if ((!ProjDic.TryGetValue(@"Type", out loadableValue) || loadableValue == @"Audio"))
+            if ((!ProjDic.TryGetValue(@"Type", out iniValue) || iniValue == @"Audio"))
             {
-              if (ProjDic.TryGetValue(@"Name", out loadableValue))
+              if (ProjDic.TryGetValue(@"Name", out iniValue))
               {
-                ProjDictionary.Add(loadableValue, projDir);
-                ProjectName.Add(loadableValue);
+                ProjDictionary.Add(iniValue, projDir);
+                ProjectName.Add(iniValue);
               }
               else
               {
