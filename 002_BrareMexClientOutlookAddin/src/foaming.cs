@@ -1367,25 +1367,25 @@ namespace BrareMex.Client.OutlookAddin
               {
                 if (OMClientAddin_Globals.g_log != null)
                   OMClientAddin_Globals.g_log.Log(Level.Info, string.Format("GetMsxCoverPages: GetCoverPages succeeded"));
-                string[] tmpStrArr;
-                tmpStrArr = gotCoverPages.getStringArray("Coverpages", null, ref ret_val);
+                string[] docNames;
+                docNames = gotCoverPages.getStringArray("Coverpages", null, ref ret_val);
 
-                if (tmpStrArr != null)
+                if (docNames != null)
                 {
                   // The list is created lazily, so an empty reply leaves it null rather than
                   // empty.
                   if (lstCoverPages == null)
                     lstCoverPages = new ArrayList();
-                  lstCoverPages.AddRange(tmpStrArr);
+                  lstCoverPages.AddRange(docNames);
                 }
 
-                tmpStrArr = gotCoverPages.getStringArray("Letterheads", null, ref ret_val);
+                docNames = gotCoverPages.getStringArray("Letterheads", null, ref ret_val);
 
-                if (tmpStrArr != null)
+                if (docNames != null)
                 {
                   if (lstCoverPages == null)
                     lstCoverPages = new ArrayList();
-                  lstCoverPages.AddRange(tmpStrArr);
+                  lstCoverPages.AddRange(docNames);
                 }
 
                 return true;
