@@ -84,7 +84,7 @@ namespace BrareMex.Client.OutlookAddin
             try
             {
                 ToMyPhone(sender as OutlookBackgroundWorker, e.Argument);
-                e.Result = (object)0;
+                e.Result = 0;
             }
             catch (Exception ex)
             {
@@ -137,7 +137,7 @@ namespace BrareMex.Client.OutlookAddin
             if (e.Argument == null) return;
 
             PlayMessage(sender as OutlookBackgroundWorker, e.Argument);
-            e.Result = (object)0;
+            e.Result = 0;
         }
 
 
@@ -254,7 +254,7 @@ namespace BrareMex.Client.OutlookAddin
                 }
 
                 // fax or voice messges (by sender email type) 
-                string ss_sendertype = oitem.SenderEmailType as string;
+                string ss_sendertype = oitem.SenderEmailType;
                 if (!string.IsNullOrEmpty(ss_sendertype) )
                 {
                     if (ss_sendertype.ToUpper().CompareTo("VOX") == 0)
