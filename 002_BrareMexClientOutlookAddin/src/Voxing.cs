@@ -465,8 +465,7 @@ namespace BrareMex.Client.OutlookAddin
               if (File.Exists(sTmpFileName))
               {
                 dataToSent.setString("FileName", sDispName);
-                byte[] bytebuf = File.ReadAllBytes(sTmpFileName);
-                dataToSent.setBin("MessageFile", bytebuf, 0);
+                dataToSent.setBin("MessageFile", File.ReadAllBytes(sTmpFileName), 0);
                 File.Delete(sTmpFileName);
                 break;
               }

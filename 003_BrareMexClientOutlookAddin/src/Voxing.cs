@@ -106,8 +106,7 @@ namespace BrareMex.Client.OutlookAddin
 
                     if (vex.Data != null)
                     {
-                        string s_errorlevel = vex.Data["ErrorLevel"] as string;
-                        switch (s_errorlevel)
+                        switch (vex.Data["ErrorLevel"] as string)
                         {
                             case "Warning":
                                 break;
@@ -155,8 +154,7 @@ namespace BrareMex.Client.OutlookAddin
 
                     if (vex.Data != null)
                     {
-                        string s_errorlevel = vex.Data["ErrorLevel"] as string;
-                        switch (s_errorlevel)
+                        switch (vex.Data["ErrorLevel"] as string)
                         {
                             case "Warning":
                                 break;
@@ -217,8 +215,7 @@ namespace BrareMex.Client.OutlookAddin
 
                     if (oheader is string)
                     {
-                        string s = oheader as string;
-                        string[] pagelines = s.Split(new char[] { '\r', '\n' });
+                        string[] pagelines = (oheader as string).Split(new char[] { '\r', '\n' });
                         foreach (string sheaderline in pagelines)
                         {
                             if (sheaderline.ToLower().StartsWith("X-Priroza-Information".ToLower()))
@@ -513,8 +510,7 @@ namespace BrareMex.Client.OutlookAddin
 
                         if (oheader is string)
                         {
-                            string s = oheader as string;
-                            string[] pagelines = s.Split(new char[] { '\r', '\n' });
+                            string[] pagelines = (oheader as string).Split(new char[] { '\r', '\n' });
                             foreach (string sheaderline in pagelines)
                             {
                                 if (sheaderline.ToLower().StartsWith("X-Priroza-Information".ToLower()))
@@ -606,8 +602,7 @@ namespace BrareMex.Client.OutlookAddin
                             if (System.IO.File.Exists(sfullfilename))
                             {
                                 fdu_client.setString("FileName", simagefilename);
-                                byte[] bFile = System.IO.File.ReadAllBytes(sfullfilename);
-                                fdu_client.setBin("MessageFile", bFile, 0);
+                                fdu_client.setBin("MessageFile", System.IO.File.ReadAllBytes(sfullfilename), 0);
 
                                 // clean up temp file
                                 System.IO.File.Delete(sfullfilename);
@@ -713,8 +708,7 @@ namespace BrareMex.Client.OutlookAddin
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(sext))
             {
                 if (key == null) return false;
-                string sperceived = key.GetValue("PerceivedType") as string;
-                return string.Compare(sperceived, "audio", true) == 0;
+                return string.Compare(key.GetValue("PerceivedType") as string, "audio", true) == 0;
             }
         }
 
