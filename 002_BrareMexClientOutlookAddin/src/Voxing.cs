@@ -509,8 +509,8 @@ namespace BrareMex.Client.OutlookAddin
                   }
                   OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Debug, string.Format("ToMyPhone: received data is '{0}'", dataReceived.DumpBuf()));
                   conn.disconnectFromServer();
-                  int value = 0;
-                  int iRes = dataReceived.getLong("PlaySingleMessage", 1, ref value);
+                  int iFound = 0;
+                  int iRes = dataReceived.getLong("PlaySingleMessage", 1, ref iFound);
                   bool bOK = true;
                   if (iRes != 0)
                   {
@@ -521,7 +521,7 @@ namespace BrareMex.Client.OutlookAddin
                                            "Error",
                                            null);
                   }
-                  iRes = dataReceived.getLong("Status", 1, ref value);
+                  iRes = dataReceived.getLong("Status", 1, ref iFound);
                   if (iRes != 0)
                   {
                     bOK = false;

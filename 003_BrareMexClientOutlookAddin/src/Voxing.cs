@@ -182,17 +182,17 @@ namespace BrareMex.Client.OutlookAddin
         {
             get
             {
-                string s = OMClientAddin_Globals.MyWorkPath;
+                string stmpdir = OMClientAddin_Globals.MyWorkPath;
 
-                Directory.CreateDirectory(s);
+                Directory.CreateDirectory(stmpdir);
 
-                s += "\\" + "Clientoutl";
-                Directory.CreateDirectory(s);
+                stmpdir += "\\" + "Clientoutl";
+                Directory.CreateDirectory(stmpdir);
 
-                s += "\\" + "tempvox";
-                Directory.CreateDirectory(s);
+                stmpdir += "\\" + "tempvox";
+                Directory.CreateDirectory(stmpdir);
 
-                return s;
+                return stmpdir;
             }
         }
 
@@ -215,8 +215,8 @@ namespace BrareMex.Client.OutlookAddin
 
                     if (oheader is string)
                     {
-                        string[] pagelines = (oheader as string).Split(new char[] { '\r', '\n' });
-                        foreach (string sheaderline in pagelines)
+                        string[] headerlines = (oheader as string).Split(new char[] { '\r', '\n' });
+                        foreach (string sheaderline in headerlines)
                         {
                             if (sheaderline.ToLower().StartsWith("X-Priroza-Information".ToLower()))
                             {
@@ -305,7 +305,7 @@ namespace BrareMex.Client.OutlookAddin
                 {
                     Outlook.MailItem oitem = arg_item as Outlook.MailItem;
 
-                    string soldsubject = oitem.Subject;
+                    string ssubject = oitem.Subject;
                     
                     if (oitem.Attachments != null)
                     {
@@ -319,22 +319,22 @@ namespace BrareMex.Client.OutlookAddin
                         {
                             if ((arg_worker != null) && (arg_worker.CancellationPending == true)) break;
 
-                            string simagefilename = oatt.DisplayName;
-                            if (string.IsNullOrEmpty(simagefilename)) simagefilename = oatt.FileName;
-                            if (simagefilename.ToLower().Contains("voicemessage"))
+                            string sdispname = oatt.DisplayName;
+                            if (string.IsNullOrEmpty(sdispname)) sdispname = oatt.FileName;
+                            if (sdispname.ToLower().Contains("voicemessage"))
                             {
-                                simagefilename = Path.GetFileName(simagefilename);
-                                if (!IsAudioFile(simagefilename))
+                                sdispname = Path.GetFileName(sdispname);
+                                if (!IsAudioFile(sdispname))
                                 {
-                                    OMClientAddin_Globals.g_log.Log(Level.Warning, String.Format("PlayMessage: Attachment '{0}' is no audio file", simagefilename));
+                                    OMClientAddin_Globals.g_log.Log(Level.Warning, String.Format("PlayMessage: Attachment '{0}' is no audio file", sdispname));
                                     continue;
                                 }
 
                                 // save as temp file
                                 // Important: Outlook does not support overwriting, so it throws an expection if the file already exists!
                                 string sfullfilename = savepath;
-                                sfullfilename = sfullfilename + "\\" + sdate + simagefilename;
-                                OMClientAddin_Globals.g_log.Log(Level.Debug, String.Format("PlayMessage: save Attachment '{0}' as '{1}'", simagefilename, sfullfilename));
+                                sfullfilename = sfullfilename + "\\" + sdate + sdispname;
+                                OMClientAddin_Globals.g_log.Log(Level.Debug, String.Format("PlayMessage: save Attachment '{0}' as '{1}'", sdispname, sfullfilename));
 
                                 if (System.IO.File.Exists(sfullfilename))
                                 {
@@ -350,7 +350,7 @@ namespace BrareMex.Client.OutlookAddin
                                     return sfullfilename;
                                 }
 
-                                OMClientAddin_Globals.g_log.Log(Level.Exception, String.Format("PlayMessage: save Attachment '{0}' as '{1}' failed", simagefilename, sfullfilename));
+                                OMClientAddin_Globals.g_log.Log(Level.Exception, String.Format("PlayMessage: save Attachment '{0}' as '{1}' failed", sdispname, sfullfilename));
                                 throw new VoxException(OMClientAddin_Resources.ResourceManager.GetString("PlayMessage"), OMClientAddin_Resources.ResourceManager.GetString("Save Attachment failed"), "Error", null);
                             }
                         }
@@ -358,7 +358,7 @@ namespace BrareMex.Client.OutlookAddin
                     else
                     {
                         // log exception
-                        OMClientAddin_Globals.g_log.Log(Level.Warning, String.Format("PlayMessage: No Attachments in '{0}'", soldsubject));
+                        OMClientAddin_Globals.g_log.Log(Level.Warning, String.Format("PlayMessage: No Attachments in '{0}'", ssubject));
                         throw new VoxException(OMClientAddin_Resources.ResourceManager.GetString("PlayMessage"), OMClientAddin_Resources.ResourceManager.GetString("No Attachments"), "Error", null);
                     }
                 }
@@ -418,28 +418,28 @@ namespace BrareMex.Client.OutlookAddin
                                 Dictionary<string, string> cfgset = null;
                                 if (dcfgsets.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out cfgset))
                                 {
-                                    string ss;
-                                    if (cfgset.TryGetValue("InfoComp", out ss))
+                                    string scompname;
+                                    if (cfgset.TryGetValue("InfoComp", out scompname))
                                     {
-                                        OMClientAddin_Globals.g_Settings.FmsrvInfoComp = ss;
+                                        OMClientAddin_Globals.g_Settings.FmsrvInfoComp = scompname;
                                     }
                                     else
                                     {
                                         OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
                                     }
 
-                                    if (cfgset.TryGetValue("VoiceComp", out ss))
+                                    if (cfgset.TryGetValue("VoiceComp", out scompname))
                                     {
-                                        OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = ss;
+                                        OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = scompname;
                                     }
                                     else
                                     {
                                         OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
                                     }
 
-                                    if (cfgset.TryGetValue("VoiceGW", out ss))
+                                    if (cfgset.TryGetValue("VoiceGW", out scompname))
                                     {
-                                        OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = ss;
+                                        OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = scompname;
                                     }
                                     else
                                     {
@@ -510,8 +510,8 @@ namespace BrareMex.Client.OutlookAddin
 
                         if (oheader is string)
                         {
-                            string[] pagelines = (oheader as string).Split(new char[] { '\r', '\n' });
-                            foreach (string sheaderline in pagelines)
+                            string[] headerlines = (oheader as string).Split(new char[] { '\r', '\n' });
+                            foreach (string sheaderline in headerlines)
                             {
                                 if (sheaderline.ToLower().StartsWith("X-Priroza-Information".ToLower()))
                                 {
@@ -578,17 +578,17 @@ namespace BrareMex.Client.OutlookAddin
                         if ((arg_worker != null) && (arg_worker.CancellationPending == true)) break;
 
                         // get mp3 file name
-                        string simagefilename = oatt.DisplayName;
+                        string sdispname = oatt.DisplayName;
 
-                        if (string.IsNullOrEmpty(simagefilename)) simagefilename = oatt.FileName;
-                        if (simagefilename.ToLower().Contains("voicemessage"))
+                        if (string.IsNullOrEmpty(sdispname)) sdispname = oatt.FileName;
+                        if (sdispname.ToLower().Contains("voicemessage"))
                         {
-                            simagefilename = Path.GetFileName(simagefilename);
+                            sdispname = Path.GetFileName(sdispname);
                             // save as temp file
                             // Important: Outlook does not support overwriting, so it throws an expection if the file already exists!
                             string sfullfilename = savepath;
-                            sfullfilename = sfullfilename + "\\" + s_date + simagefilename;
-                            OMClientAddin_Globals.g_log.Log(Level.Debug, String.Format("ToMyPhone: save Attachment '{0}' as '{1}'", simagefilename, sfullfilename));
+                            sfullfilename = sfullfilename + "\\" + s_date + sdispname;
+                            OMClientAddin_Globals.g_log.Log(Level.Debug, String.Format("ToMyPhone: save Attachment '{0}' as '{1}'", sdispname, sfullfilename));
 
                             if (System.IO.File.Exists(sfullfilename))
                             {
@@ -601,7 +601,7 @@ namespace BrareMex.Client.OutlookAddin
                             // might have no access rights, cause exception if file does not exist
                             if (System.IO.File.Exists(sfullfilename))
                             {
-                                fdu_client.setString("FileName", simagefilename);
+                                fdu_client.setString("FileName", sdispname);
                                 fdu_client.setBin("MessageFile", System.IO.File.ReadAllBytes(sfullfilename), 0);
 
                                 // clean up temp file
@@ -609,7 +609,7 @@ namespace BrareMex.Client.OutlookAddin
                                 break;
                             }
 
-                            OMClientAddin_Globals.g_log.Log(Level.Exception, String.Format("ToMyPhone: save Attachment '{0}' as '{1}' failed", simagefilename, sfullfilename));
+                            OMClientAddin_Globals.g_log.Log(Level.Exception, String.Format("ToMyPhone: save Attachment '{0}' as '{1}' failed", sdispname, sfullfilename));
                             throw new VoxException(OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone"), OMClientAddin_Resources.ResourceManager.GetString("Save Attachment failed"), "Error", null);
                         }
                     }
@@ -619,31 +619,31 @@ namespace BrareMex.Client.OutlookAddin
 
                     // open a client connect stub in default mode (i.e. bidirectional in non-blocking mode)
                     OMClientAddin_Globals.g_log.Log(Level.Info, String.Format("ToMyPhone: Connect to '{0}' ...", foaming.VoiceConn));
-                    foam_cswrapper.CsFoamConnection connfax = new foam_cswrapper.CsFoamConnection(foaming.VoiceConn);
-                    if (connfax.isOk())
+                    foam_cswrapper.CsFoamConnection connvoice = new foam_cswrapper.CsFoamConnection(foaming.VoiceConn);
+                    if (connvoice.isOk())
                     {
                         foam_cswrapper.CsFoamDataUnit fdu_recv = new foam_cswrapper.CsFoamDataUnit();
 
                         // send the client function request
-                        if (!connfax.sendData(ref fdu_client))
+                        if (!connvoice.sendData(ref fdu_client))
                         {
                             OMClientAddin_Globals.g_log.Log(Level.Exception, String.Format("ToMyPhone: send data failed {0}", foam_cswrapper.CsFec.GetErrorString()));
-                            connfax.disconnectFromServer();
+                            connvoice.disconnectFromServer();
                             throw new VoxException(OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone"), String.Format("send data failed {0}", foam_cswrapper.CsFec.GetErrorString()), "Error", null);
                         }
                         OMClientAddin_Globals.g_log.Log(Level.Verbose, "ToMyPhone: sent data");
 
                         //Receive the reply, disconnect from the server and exit.
-                        connfax.receiveDataTimeout(ref fdu_recv, 20);
-                        connfax.disconnectFromServer();
+                        connvoice.receiveDataTimeout(ref fdu_recv, 20);
+                        connvoice.disconnectFromServer();
 
                         // evaluate connection status
-                        int i_start = 0;
+                        int i_found = 0;
 
                         // evaluate connection status
                         if (fdu_recv.isData())
                         {
-                            int i_connstatus = fdu_recv.getLong("PlaySingleMessage", 1, ref i_start);
+                            int i_connstatus = fdu_recv.getLong("PlaySingleMessage", 1, ref i_found);
                             bool fwecanmark = true;
                             if (i_connstatus != 0)
                             {
@@ -652,7 +652,7 @@ namespace BrareMex.Client.OutlookAddin
                                 throw new VoxException(OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone"), String.Format("Received gateway play error: {0}", i_connstatus), "Error", null);
                             }
 
-                            i_connstatus = fdu_recv.getLong("Status", 1, ref i_start);
+                            i_connstatus = fdu_recv.getLong("Status", 1, ref i_found);
                             if (i_connstatus != 0)
                             {
                                 fwecanmark = false;
