@@ -364,18 +364,18 @@ namespace BrareMex.Client.OutlookAddin {
             // The placeholder entry is matched by its literal text in two languages. If the
             // localized "cboCover.Items" text changes, the server fetch no longer fires.
             if (cboCover.SelectedItem as string == "<get from server>" || cboCover.SelectedItem as string == "<vom Server holen>") {
-                ArrayList lst;
+                ArrayList lstCoverPages;
                 // A failed call and an empty list give the same message. The placeholder stays, so
                 // the user can pick it again to retry.
-                if (foaming.GetMsxCoverPages(out lst)) {
-                    if (lst != null && lst.Count > 0) {
+                if (foaming.GetMsxCoverPages(out lstCoverPages)) {
+                    if (lstCoverPages != null && lstCoverPages.Count > 0) {
                         // Clearing removes the placeholder and the selection. Any re-raised event
                         // sees a null SelectedItem, which matches neither literal, so the fetch
                         // runs only once.
                         cboCover.Items.Clear();
                         // Every element of the returned list must be a string, or the conversion
                         // throws.
-                        cboCover.Items.AddRange((string[])lst.ToArray(typeof(string)));
+                        cboCover.Items.AddRange((string[])lstCoverPages.ToArray(typeof(string)));
                     } else
                         MessageBox.Show(OMClientAddin_Resources.ResourceManager.GetString("Get CoverPages failed"));
                 } else

@@ -102,23 +102,23 @@ namespace BrareMex.Client.OutlookAddin
             if ((cbo.SelectedItem as string) == "<get from server>" || // on english system
                (cbo.SelectedItem as string) == "<vom Server holen>")  // on german system
             {
-                ArrayList cpages = null;
-                ArrayList letters = null;
-                if (foaming.GetMsxCoverPages(out cpages, out letters))
+                ArrayList lstCoverPages = null;
+                ArrayList lstLetterHeads = null;
+                if (foaming.GetMsxCoverPages(out lstCoverPages, out lstLetterHeads))
                 {
                     // Only the cover list is checked for content; the letter list fills both
                     // letter combos.
-                    if (cpages != null && cpages.Count > 0)
+                    if (lstCoverPages != null && lstCoverPages.Count > 0)
                     {
                         // Clearing drops the placeholder and the selection. The event this raises
                         // sees no selected item, so no second fetch starts.
                         this.cboCover.Items.Clear();
-                        this.cboCover.Items.AddRange(cpages.ToArray(typeof (string)) as string[]);   
+                        this.cboCover.Items.AddRange(lstCoverPages.ToArray(typeof (string)) as string[]);   
                         this.cboLetterAtt.Items.Clear();
-                        this.cboLetterAtt.Items.AddRange(letters.ToArray(typeof(string)) as string[]);
+                        this.cboLetterAtt.Items.AddRange(lstLetterHeads.ToArray(typeof(string)) as string[]);
 
                         this.cboLetterBody.Items.Clear();
-                        this.cboLetterBody.Items.AddRange(letters.ToArray(typeof(string)) as string[]);
+                        this.cboLetterBody.Items.AddRange(lstLetterHeads.ToArray(typeof(string)) as string[]);
                     }
                     else
                     {
