@@ -659,22 +659,22 @@ namespace BrareMex.Client.OutlookAddin
                             if (oVoiceConn.receiveDataTimeout(ref oVoiceResult, 10))
                             {
                                 int iResult = 0;
-                                int iRRes = 0;
+                                int iFound = 0;
                                 oVoiceConn.disconnectFromServer();
                                 if (OMClientAddin_Globals.g_log != null)
                                 {
                                     OMClientAddin_Globals.g_log.Log(Level.Debug,
                                         "GetUserInfo: receive GetMsxUserInfo");
                                 }
-                                iResult = oVoiceResult.getLong("ProcessFoamJob", -1, ref iRRes);
+                                iResult = oVoiceResult.getLong("ProcessFoamJob", -1, ref iFound);
                                 // ProcessFoamJob must be present and equal to 0. A missing key
-                                // (iRRes left 0) counts as a failure just like a non-zero code.
-                                if (iResult != 0 || iRRes == 0)
+                                // (iFound left 0) counts as a failure just like a non-zero code.
+                                if (iResult != 0 || iFound == 0)
                                 {
                                     if (OMClientAddin_Globals.g_log != null)
                                     {
                                         OMClientAddin_Globals.g_log.Log(Level.Exception,
-                                            string.Format("GetUserInfo: GetMsxUserInfo failed with rc='{0}' {1}", iResult, oVoiceResult.getString("Error", "", ref iRRes)));
+                                            string.Format("GetUserInfo: GetMsxUserInfo failed with rc='{0}' {1}", iResult, oVoiceResult.getString("Error", "", ref iFound)));
                                     }
                                     return false;
                                 }
@@ -682,17 +682,17 @@ namespace BrareMex.Client.OutlookAddin
                                 // strings for numbers the server did not send, which is the layout
                                 // SetUserInfo writes back as AllowedNumber_1 to _3.
                                 OMClientAddin_Globals.g_Settings.VoxAllowed = new StringCollection();
-                                OMClientAddin_Globals.g_Settings.VoxAllowed.Add(oVoiceResult.getString("AllowedNumber_1", "", ref iRRes));
-                                OMClientAddin_Globals.g_Settings.VoxAllowed.Add(oVoiceResult.getString("AllowedNumber_2", "", ref iRRes)); 
-                                OMClientAddin_Globals.g_Settings.VoxAllowed.Add(oVoiceResult.getString("AllowedNumber_3", "", ref iRRes)); 
-                                OMClientAddin_Globals.g_Settings.VoxPin = oVoiceResult.getString("User_Pin", OMClientAddin_Globals.g_Settings.VoxPin, ref iRRes); 
-                                OMClientAddin_Globals.g_Settings.VoxProject = oVoiceResult.getString("User_Script", OMClientAddin_Globals.g_Settings.VoxProject, ref iRRes); 
-                                OMClientAddin_Globals.g_Settings.VoxLogCall = oVoiceResult.getString("User_Log_Call", OMClientAddin_Globals.g_Settings.VoxLogCall, ref iRRes); 
-                                OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting = oVoiceResult.getString("User_EnableCallerNumberReporting", OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting, ref iRRes); 
-                                OMClientAddin_Globals.g_Settings.VoxEnableCalendarReporting = oVoiceResult.getString("User_EnableCalendarReporting", OMClientAddin_Globals.g_Settings.VoxEnableCalendarReporting, ref iRRes); 
-                                OMClientAddin_Globals.g_Settings.VoxMwiMode = oVoiceResult.getString("User_MWI", OMClientAddin_Globals.g_Settings.VoxMwiMode, ref iRRes); 
-                                OMClientAddin_Globals.g_Settings.VoxToMyPhone = oVoiceResult.getString("User_ToMyPhoneNumber", OMClientAddin_Globals.g_Settings.VoxToMyPhone, ref iRRes); 
-                                OMClientAddin_Globals.g_Settings.VoxLanguage = oVoiceResult.getString("User_Audio", OMClientAddin_Globals.g_Settings.VoxLanguage, ref iRRes); 
+                                OMClientAddin_Globals.g_Settings.VoxAllowed.Add(oVoiceResult.getString("AllowedNumber_1", "", ref iFound));
+                                OMClientAddin_Globals.g_Settings.VoxAllowed.Add(oVoiceResult.getString("AllowedNumber_2", "", ref iFound)); 
+                                OMClientAddin_Globals.g_Settings.VoxAllowed.Add(oVoiceResult.getString("AllowedNumber_3", "", ref iFound)); 
+                                OMClientAddin_Globals.g_Settings.VoxPin = oVoiceResult.getString("User_Pin", OMClientAddin_Globals.g_Settings.VoxPin, ref iFound); 
+                                OMClientAddin_Globals.g_Settings.VoxProject = oVoiceResult.getString("User_Script", OMClientAddin_Globals.g_Settings.VoxProject, ref iFound); 
+                                OMClientAddin_Globals.g_Settings.VoxLogCall = oVoiceResult.getString("User_Log_Call", OMClientAddin_Globals.g_Settings.VoxLogCall, ref iFound); 
+                                OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting = oVoiceResult.getString("User_EnableCallerNumberReporting", OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting, ref iFound); 
+                                OMClientAddin_Globals.g_Settings.VoxEnableCalendarReporting = oVoiceResult.getString("User_EnableCalendarReporting", OMClientAddin_Globals.g_Settings.VoxEnableCalendarReporting, ref iFound); 
+                                OMClientAddin_Globals.g_Settings.VoxMwiMode = oVoiceResult.getString("User_MWI", OMClientAddin_Globals.g_Settings.VoxMwiMode, ref iFound); 
+                                OMClientAddin_Globals.g_Settings.VoxToMyPhone = oVoiceResult.getString("User_ToMyPhoneNumber", OMClientAddin_Globals.g_Settings.VoxToMyPhone, ref iFound); 
+                                OMClientAddin_Globals.g_Settings.VoxLanguage = oVoiceResult.getString("User_Audio", OMClientAddin_Globals.g_Settings.VoxLanguage, ref iFound); 
                                 
                                // This is the only path that returns true; every send, receive or
                                // connect failure falls through to false.
@@ -871,21 +871,21 @@ namespace BrareMex.Client.OutlookAddin
                         if (oVoiceConn.receiveDataTimeout(ref oVoiceResult, 10))
                         {
                             int iResult = 0;
-                            int iRRes = 0;
+                            int iFound = 0;
                             oVoiceConn.disconnectFromServer();
                             if (OMClientAddin_Globals.g_log != null)
                             {
                                 OMClientAddin_Globals.g_log.Log(Level.Debug,
                                     string.Format("SetUserInfo: receive SetMSXUserProps '{0}'", oVoiceResult.DumpBuf()));
                             }
-                            iResult = oVoiceResult.getLong("ProcessFoamJob", -1, ref iRRes);
+                            iResult = oVoiceResult.getLong("ProcessFoamJob", -1, ref iFound);
                             // Same success rule as the read: ProcessFoamJob must be present and 0.
-                            if (iResult != 0 || iRRes == 0)
+                            if (iResult != 0 || iFound == 0)
                             {
                                 if (OMClientAddin_Globals.g_log != null)
                                 {
                                     OMClientAddin_Globals.g_log.Log(Level.Exception,
-                                        string.Format("SetUserInfo: SetMSXUserProps failed with rc='{0}' {1}", iResult, oVoiceResult.getString("Error", "", ref iRRes)));
+                                        string.Format("SetUserInfo: SetMSXUserProps failed with rc='{0}' {1}", iResult, oVoiceResult.getString("Error", "", ref iFound)));
                                 }
                                 return false;
                             }
